@@ -146,7 +146,7 @@ namespace CyvoDor
           eidas.LOTL = new TSL (new Uri (currentDistributionPoint), proxy);
           otherTSLPointers = eidas.LOTL.GetOtherTSLPointersBySchemeTerritory("EU");
           
-          if (eidas.LOTL.Verify(validationDateTime, otherTSLPointers) == TSLValid.VALID)
+          if (eidas.LOTL.Verify(validationDateTime, otherTSLPointers) == TSLVerificationStatus.Valid)
             Cryptography2.eIDAS.eIDAS.SaveLOTLInTSLRepository (eidas.LOTL, ApplicationRegistry.TripleDESKey, ApplicationRegistry.TripleDESIV);
           else throw new System.Security.Cryptography.CryptographicException("Lista LOTL negatywnie walidowana");
         }
@@ -205,7 +205,7 @@ namespace CyvoDor
               TSL tsl = new TSL (tslDistributionPoints[i], proxy);
               otherTSLPointers = eidas.LOTL.GetOtherTSLPointersBySchemeTerritory(tslFriendlyNames[i]);
 
-              if (tsl.Verify(validationDateTime, otherTSLPointers) == TSLValid.VALID)
+              if (tsl.Verify(validationDateTime, otherTSLPointers) == TSLVerificationStatus.Valid)
               {
                 Cryptography2.eIDAS.eIDAS.SaveTSLInTSLRepository(tsl);
                 // Each trust service type updates the certificate store and fills lvi with the CRL

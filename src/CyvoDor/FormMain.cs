@@ -2549,7 +2549,7 @@ namespace CyvoDor
                 // Documents that fail schema validation are rejected before any tree node is
                 // created.
                 XmlSchemaValidationStatus status = XAdESXmlDocument.ValidateAgainstSchema(doc);
-                if (status != XmlSchemaValidationStatus.XmlValid)
+                if (status != XmlSchemaValidationStatus.Valid)
                 {
                     return false;
                 }
@@ -2629,7 +2629,7 @@ namespace CyvoDor
             // Unknown leaves the base index alone, so a signature without a timestamp shows the
             // plain icon. For example, Incomplete with a NotValid timestamp gives 4 + 3 = 7, which
             // is "Status Incomplete Not valid.ico".
-            if (timeStampStatus != SignatureAttributesStatus.Unknown)
+            if (timeStampStatus != SignatureAttributesStatus.NotExist)
             {
                 switch (timeStampStatus)
                 {

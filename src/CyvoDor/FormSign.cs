@@ -51,7 +51,7 @@ namespace CyvoDor
 			this.signatureType = signatureType;
 			// Data signatures start from a fresh envelope; other types load the existing file so
 			// the new signature is added to it.
-			this.document = (signatureType == SignatureType.DataTypeSignature) ? new XAdESXmlDocument() : new XAdESXmlDocument(file);
+			this.document = (signatureType == SignatureType.Signature) ? new XAdESXmlDocument() : new XAdESXmlDocument(file);
 			this.ntpSerwers = ntpSerwers;
 			this.proxy = proxy;
 			this.tsaConfig = tsaConfig;
@@ -113,14 +113,14 @@ namespace CyvoDor
 
 				// The file is overwritten only after a successful signature; any failure before
 				// this leaves the original on disk.
-				if (this.status == SignProcessStatus.OK)
+				if (this.status == SignProcessStatus.Valid)
 				{
 					this.document.Save(this.file);
 					if (this.backgroundWorkerSign.CancellationPending)
 						return;
 				}
 
-				if (this.status != SignProcessStatus.OK)
+				if (this.status != SignProcessStatus.Valid)
 				{
 					MessageBox.Show(XAdESSignedXml.StatusFriendlyName(this.status,this.file), "Błąd podpisywania", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 					// buttonCancel_Click is called from the worker thread here and closes the form
@@ -137,7 +137,7 @@ namespace CyvoDor
 			{
 				// A null provider means key acquisition failed; otherwise the failure is treated
 				// as a save error.
-				this.status = (this.signerRSACryptoServiceProvider == null)?SignProcessStatus.KeyError:SignProcessStatus.SaveError;
+				this.status = (this.signerRSACryptoServiceProvider == null)?SignProcessStatus.GetCspHandlerFailt:SignProcessStatus.SaveDocumentFailt;
 				MessageBox.Show(XAdESSignedXml.StatusFriendlyName(this.status,this.file), "Błąd podpisywania", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 				this.buttonCancel_Click(sender, e);
 			}
@@ -146,7 +146,7 @@ namespace CyvoDor
 		{
 			// On success Cancel becomes Close returning OK; any other status closes at once as
 			// Cancel.
-			if (this.status == SignProcessStatus.OK)
+			if (this.status == SignProcessStatus.Valid)
 			{
 				// Counts shown are fixed: one signature, and one timestamp only when a TSA was
 				// configured.

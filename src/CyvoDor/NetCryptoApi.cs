@@ -450,7 +450,7 @@ namespace CyvoDor
             true // TrustServicesEvidenceRecords
           );
 
-          if (tsaConfig.AuthorizationMode != AuthorizationMode.None)
+          if (tsaConfig.AuthorizationMode != TSAAuthorizationMode.NotRequired)
           {
             // When the TSA requires authorization, the request is signed with the signer's own key
             // together with the configured authorizing certificate.

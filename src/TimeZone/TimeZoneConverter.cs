@@ -4,7 +4,7 @@ using System.Security;
 using System.Security.AccessControl;
 using Microsoft.Win32;
 
-namespace TimeZone
+namespace Cryptography2.TimeZone
 {
     class TimeZoneConverter
     {

@@ -88,7 +88,7 @@ namespace XAdES
 					foreach (XmlElement xmlSignature in this.Signatures)
 					{
 						XAdESSignedXml signedXml = new XAdES.XAdESSignedXml(xmlSignature);
-						if (signedXml.Type == SignatureType.DataTypeSignature)
+						if (signedXml.Type == SignatureType.Signature)
 						{
 							foreach (System.Security.Cryptography.Xml.Reference reference in signedXml.SignedInfo.References)
 							{

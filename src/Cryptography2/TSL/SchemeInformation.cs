@@ -145,11 +145,11 @@ namespace Cryptography2.TSL
 					throw new System.Security.Cryptography.CryptographicException("Brak elementu TSLType");
 
 				// Only the two known URIs are recognised. Any other text, including an unknown or
-				// empty value, is classed as NearlyEUcountry and raises no error.
+				// empty value, is classed as NonEUCountry and raises no error.
 				if (nodeList[0].InnerText.Equals(TSL.EUlistofthelistsUri))
 					this.tslType = TSLTypes.EUlistofthelists;
 				else
-					this.tslType = (nodeList[0].InnerText.Equals(TSL.EUgenericUri) ? TSLTypes.EUgeneric : TSLTypes.NearlyEUcountry);
+					this.tslType = (nodeList[0].InnerText.Equals(TSL.EUgenericUri) ? TSLTypes.EUCountry : TSLTypes.NonEUCountry);
 					
 				nodeList = value.GetElementsByTagName(
 			            "SchemeOperatorName",

@@ -455,7 +455,7 @@ namespace Cryptography2.TSL
 					if(status == TSLVerificationStatus.Valid)
 					{
 						Boolean isSigner = false;
-						if (this.SchemeInformation.TSLType == SchemeInformation.TSLTypeEUID)
+						if (this.SchemeInformation.TSLType == TSLTypes.EUlistofthelists)
 						{
 							foreach (OtherTSLPointer pointer in this.GetOtherTSLPointersBySchemeTerritory(@"EU"))
 							{
@@ -473,22 +473,22 @@ namespace Cryptography2.TSL
 								}
 							}
 						}
-						status = isSigner ? TSLVerificationStatus.Valid : TSLVerificationStatus.FakeCertificate;
+						status = isSigner ? TSLVerificationStatus.Valid : TSLVerificationStatus.UnknownSchemeOperator;
 					}
 
 					if(status == TSLVerificationStatus.Valid || status == TSLVerificationStatus.Incomplete)
 					{
-						status = this.signature.CheckSignature(signerCertificate, true) ? TSLVerificationStatus.Valid : TSLVerificationStatus.TamperingSignature;
+						status = this.signature.CheckSignature(signerCertificate, true) ? TSLVerificationStatus.Valid : TSLVerificationStatus.NotValid;
 					}
 
 					if(status == TSLVerificationStatus.Valid || status == TSLVerificationStatus.Incomplete)
 					{
-						status = this.SchemeInformation.ListIssueDateTime < validationTime.ToUniversalTime() ? status : TSLVerificationStatus.FutureTSL;
+						status = this.SchemeInformation.ListIssueDateTime < validationTime.ToUniversalTime() ? status : TSLVerificationStatus.NotYetValid;
 					}
 
 					if(status == TSLVerificationStatus.Valid || status == TSLVerificationStatus.Incomplete)
 					{
-						status = this.SchemeInformation.NextUpdate > validationTime.ToUniversalTime() ? status : TSLVerificationStatus.OldTSL;
+						status = this.SchemeInformation.NextUpdate > validationTime.ToUniversalTime() ? status : TSLVerificationStatus.Expired;
 					}
 				}
 				catch(Exception ex)
@@ -543,22 +543,22 @@ namespace Cryptography2.TSL
 							break;
 						}
 					}
-					status = isSigner ? TSLVerificationStatus.Valid : TSLVerificationStatus.FakeCertificate;
+					status = isSigner ? TSLVerificationStatus.Valid : TSLVerificationStatus.UnknownSchemeOperator;
 				}
 
 				if(status == TSLVerificationStatus.Valid || status == TSLVerificationStatus.Incomplete)
 				{
-					status = this.signature.CheckSignature(signerCertificate, true) ? TSLVerificationStatus.Valid : TSLVerificationStatus.TamperingSignature;
+					status = this.signature.CheckSignature(signerCertificate, true) ? TSLVerificationStatus.Valid : TSLVerificationStatus.NotValid;
 				}
 
 				if(status == TSLVerificationStatus.Valid || status == TSLVerificationStatus.Incomplete)
 				{
-					status = this.SchemeInformation.ListIssueDateTime < validationTime.ToUniversalTime() ? status : TSLVerificationStatus.FutureTSL;
+					status = this.SchemeInformation.ListIssueDateTime < validationTime.ToUniversalTime() ? status : TSLVerificationStatus.NotYetValid;
 				}
 
 				if(status == TSLVerificationStatus.Valid || status == TSLVerificationStatus.Incomplete)
 				{
-					status = this.SchemeInformation.NextUpdate > validationTime.ToUniversalTime() ? status : TSLVerificationStatus.OldTSL;
+					status = this.SchemeInformation.NextUpdate > validationTime.ToUniversalTime() ? status : TSLVerificationStatus.Expired;
 				}
 			}
 			catch(Exception ex)

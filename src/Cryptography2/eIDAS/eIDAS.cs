@@ -81,7 +81,7 @@ namespace Cryptography2.eIDAS
                 tsl = new TSL.TSL(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + TSLRepositoryDirectory + code.ToLower() + ".tmp");
                 if (tsl == null)
                     throw new CryptographicException("Brak TSL");
-                    if(tsl.Verify(DateTime.Now.ToUniversalTime(), tslPointers) != eIDASCertificateType.NotQualified)
+                    if(tsl.Verify(DateTime.Now.ToUniversalTime(), tslPointers) != TSLVerificationStatus.Valid)
                         throw new CryptographicException("Niepoprawnie walidowany TSL");
                 lastUsedTSLs.Add(tsl);
                 }
@@ -374,7 +374,7 @@ namespace Cryptography2.eIDAS
                 if (tsl == null)
                     // Brak TSL z odpowiedniego kraju
                     throw new CryptographicException("Brak TSL");
-                if (tsl.Verify(DateTime.Now.ToUniversalTime(), tslPointers) != eIDASCertificateType.NotQualified)
+                if (tsl.Verify(DateTime.Now.ToUniversalTime(), tslPointers) != TSLVerificationStatus.Valid)
                     throw new CryptographicException("Niepoprawnie walidowany TSL");
                 if(!found)
                     lastUsedTSLs.Add(tsl);

@@ -1,0 +1,11 @@
+#!/usr/bin/env bash
+# Installs what the build, the tests and the start need from Debian, then builds the stand-ins of stubs/.
+set -e
+need=()
+for pair in mono:mono-devel xvfb-run:xvfb; do
+  command -v "${pair%%:*}" >/dev/null || need+=("${pair#*:}")
+done
+if [ ${#need[@]} -gt 0 ]; then
+  apt-get update -qq
+  DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${need[@]}"
+fi

@@ -50,7 +50,7 @@ cert tsa "/C=PL/O=Test Trust Services/CN=Test TSA" tsa ca 730
 cert tsl "/C=PL/O=Test Trust Services/CN=Test TSL Signer" tsl ca 730
 cert other-ca "/C=PL/O=Other/CN=Other CA" ca self 3650
 cert other "/C=PL/O=Other/CN=Anna Nowak" signer other-ca 730
-openssl pkcs12 -export -in signer.crt -inkey signer.key -passout pass:test -out signer.pfx
+openssl pkcs12 -export -in signer.crt -inkey signer.key -passout pass:test -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1 -out signer.pfx
 # the CA's CRL (empty), a day old, valid for thirty days
 mkdir -p ca-db && : > ca-db/index.txt && echo 01 > ca-db/crlnumber
 cat > ca.cnf <<CNF

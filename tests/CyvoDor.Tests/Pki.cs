@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace CyvoDor.Tests
 {
     /// <summary>

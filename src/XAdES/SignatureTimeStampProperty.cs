@@ -170,8 +170,7 @@ namespace XAdES
 			document.LoadXml(nodeList[0].OuterXml);
 
 			transform.LoadInput(document);
-			SHA1 sha1 = SHA1.Create();
-			return transform.GetDigestedOutput(sha1);
+			return transform.GetDigestedOutput((HashAlgorithm)CryptoConfig.CreateFromName(digestMethod));
 		}
 
 		public bool Verify(XmlElement signature, Transform transform, bool canonizeCarriageReturn)

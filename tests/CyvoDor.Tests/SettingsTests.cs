@@ -9,11 +9,12 @@ namespace CyvoDor.Tests
         [Fact]
         public void LanSettingsWithAPasswordSurviveARestart()
         {
+            WebProxy read = null;
+            ApplicationRegistry.GetLanSettings(ref read); // as FormMain does at start
             WebProxy written = new WebProxy("http://127.0.0.1:3128/");
             written.Credentials = new NetworkCredential("jan", "tajne hasło");
             ApplicationRegistry.SetLanSettings(written);
 
-            WebProxy read = null;
             ApplicationRegistry.GetLanSettings(ref read);
 
             Assert.Equal("http://127.0.0.1:3128/", read.Address.AbsoluteUri);

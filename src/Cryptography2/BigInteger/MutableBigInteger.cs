@@ -472,7 +472,7 @@ namespace Cryptography2.BigInteger
                     qhat = -1;
                     qrem = nh +	nm;
 	                        
-		    skipCorrection = (qrem + 2147483648L) < nh2;
+		    skipCorrection = (int)(qrem + (-2147483648)) < nh2;
                 }
                 else
                 {

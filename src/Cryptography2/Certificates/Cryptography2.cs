@@ -93,6 +93,7 @@ namespace Cryptography2.Certificates
             MemoryStream stream = new MemoryStream();
             string result = string.Empty;
             int counter = 0;
+            int policy = 0;
             stream.Write(this.RawData, 0, this.RawData.Length);
             stream.Position = 0L;
             long lengthSize = 0L;
@@ -116,17 +117,18 @@ namespace Cryptography2.Certificates
                         stream.Position = stream.Position - lengthSize - 1L;
                         stream.Read(buffer, 0, buffer.Length);
                         string oid = ASNProcessor.OidDecode(buffer);
-                        if (result == string.Empty)
+                        if (oid != userNoticeOid && oid != "1.3.6.1.5.5.7.2.1")
                         {
+                            policy++;
                             if (multiLine)
                             {
-                                result = string.Format("[1] Zasady certyfikatu:\n   Identyfikator zasad={0}", oid);
+                                result = string.Format("{0}[{1}] Zasady certyfikatu:\n   Identyfikator zasad={2}", result == string.Empty ? result : result + "\n", policy, oid);
                             }
                             else
                             {
-                                result = string.Format("[1] Zasady certyfikatu: Identyfikator zasad={0}", oid);
+                                result = string.Format("{0}[{1}] Zasady certyfikatu: Identyfikator zasad={2}", result == string.Empty ? result : result + " ", policy, oid);
                             }
-                            counter++;
+                            counter = 1;
                         }
                         if (oid == userNoticeOid)
                         {
@@ -146,11 +148,11 @@ namespace Cryptography2.Certificates
                             stream.Read(buffer, 0, buffer.Length);
                             if (multiLine)
                             {
-                                result = string.Format("{0}\n   [1,{1}] Informacje o kwalifikatorze zasad:\n      Identyfikator kwalifikatora zasad=Powiadomienie użytkownika\n      Kwalifikator:\n      Tekst uwagi={2}", result, counter, ASNProcessor.Utf8StringDecode(buffer));
+                                result = string.Format("{0}\n   [{3},{1}] Informacje o kwalifikatorze zasad:\n      Identyfikator kwalifikatora zasad=Powiadomienie użytkownika\n      Kwalifikator:\n      Tekst uwagi={2}", result, counter, ASNProcessor.Utf8StringDecode(buffer), policy);
                             }
                             else
                             {
-                                result = string.Format("{0} [1,{1}] Informacje o kwalifikatorze zasad: Identyfikator kwalifikatora zasad=Powiadomienie użytkownika Kwalifikator: Tekst uwagi={2}", result, counter, ASNProcessor.Utf8StringDecode(buffer));
+                                result = string.Format("{0} [{3},{1}] Informacje o kwalifikatorze zasad: Identyfikator kwalifikatora zasad=Powiadomienie użytkownika Kwalifikator: Tekst uwagi={2}", result, counter, ASNProcessor.Utf8StringDecode(buffer), policy);
                             }
                             counter++;
                         }
@@ -167,11 +169,11 @@ namespace Cryptography2.Certificates
                             stream.Read(buffer, 0, (int)(length + lengthSize + 1L));
                             if (multiLine)
                             {
-                                result = string.Format("{0}\n   [1,{1}] Informacje o kwalifikatorze zasad:\n      Identyfikator kwalifikatora zasad=CPS\n      Kwalifikator:\n         {2}", result, counter, ASNProcessor.Utf8StringDecode(buffer));
+                                result = string.Format("{0}\n   [{3},{1}] Informacje o kwalifikatorze zasad:\n      Identyfikator kwalifikatora zasad=CPS\n      Kwalifikator:\n         {2}", result, counter, ASNProcessor.Utf8StringDecode(buffer), policy);
                             }
                             else
                             {
-                                result = string.Format("{0} [1,{1}] Informacje o kwalifikatorze zasad: Identyfikator kwalifikatora zasad=CPS Kwalifikator: {2}", result, counter, ASNProcessor.Utf8StringDecode(buffer));
+                                result = string.Format("{0} [{3},{1}] Informacje o kwalifikatorze zasad: Identyfikator kwalifikatora zasad=CPS Kwalifikator: {2}", result, counter, ASNProcessor.Utf8StringDecode(buffer), policy);
                             }
                             counter++;
                         }

@@ -53,6 +53,10 @@ namespace CyvoDor.Tests
             Assert.Equal("[1] Zasady certyfikatu:\n   Identyfikator zasad=1.2.616.1.113527.2.5.1.1\n[2] Zasady certyfikatu:\n   Identyfikator zasad=0.4.0.194112.1.2", shown["2.5.29.32"]);
             Assert.Equal("Oświadczenie wydawcy=Certyfikat jest certyfikatem kwalifikowanym", shown["1.3.6.1.5.5.7.1.3"]);
             Assert.Equal(new object[] { "http://127.0.0.1:8180/ca.crl" }, signer.CRLDistrubitionPoints.ToArray());
+            Assert.Equal("[1] Punkt dystrybucji listy CRL:\n   Nazwa punktu dystrybucji:\n      Pełna nazwa:\n         URL=http://127.0.0.1:8180/ca.crl", shown["2.5.29.31"]);
+            Extension access = new Extension(signer.Extensions["1.3.6.1.5.5.7.1.1"]);
+            Assert.Equal("Dostęp do informacji o urzędach", access.Oid.FriendlyName);
+            Assert.Equal("[1] Dostęp do informacji o urzędach: Metoda dostępu=Wystawca urzędu certyfikacji (1.3.6.1.5.5.7.48.2), Nazwa alternatywna: URL=http://127.0.0.1:8180/ca.crt [2] Dostęp do informacji o urzędach: Metoda dostępu=Protokół stanu certyfikatów online (1.3.6.1.5.5.7.48.1), Nazwa alternatywna: URL=http://127.0.0.1:8180/ocsp", access.Format(false));
             Assert.Equal("CN=Test Qualified CA,O=Test Trust Services,C=PL", signer.RFC2253IssuerName);
         }
 

@@ -477,6 +477,54 @@ namespace Cryptography2.Certificates
             return points;
         }
 
+        private string CRLDistributionPoints(bool multiLine)
+        {
+            string result = string.Empty;
+            ArrayList points = GetCRLDistributionPoint(this.RawData);
+            for (int i = 0; i < points.Count; i++)
+            {
+                result = string.Format(multiLine ? "{0}[{1}] Punkt dystrybucji listy CRL:\n   Nazwa punktu dystrybucji:\n      Pełna nazwa:\n         URL={2}\n" : "{0}[{1}] Punkt dystrybucji listy CRL: Nazwa punktu dystrybucji: Pełna nazwa: URL={2} ", result, i + 1, points[i]);
+            }
+            return result.Trim();
+        }
+
+        private string AuthorityInformationAccess(bool multiLine)
+        {
+            MemoryStream stream = new MemoryStream(this.RawData);
+            string result = string.Empty;
+            int counter = 0;
+            long lengthSize = 0L;
+            byte[] buffer = null;
+            try
+            {
+                stream.ReadByte();
+                ASNProcessor.DataLengthDecode(stream, ref lengthSize);
+                while (stream.Position < stream.Length)
+                {
+                    stream.ReadByte();
+                    ASNProcessor.DataLengthDecode(stream, ref lengthSize);
+                    stream.ReadByte();
+                    buffer = new byte[ASNProcessor.DataLengthDecode(stream, ref lengthSize) + lengthSize + 1L];
+                    stream.Position = stream.Position - lengthSize - 1L;
+                    stream.Read(buffer, 0, buffer.Length);
+                    string oid = ASNProcessor.OidDecode(buffer);
+                    byte tag = (byte)stream.ReadByte();
+                    buffer = new byte[ASNProcessor.DataLengthDecode(stream, ref lengthSize) + lengthSize + 1L];
+                    stream.Position = stream.Position - lengthSize - 1L;
+                    stream.Read(buffer, 0, buffer.Length);
+                    string method = oid == "1.3.6.1.5.5.7.48.2" ? "Wystawca urzędu certyfikacji" : oid == "1.3.6.1.5.5.7.48.1" ? "Protokół stanu certyfikatów online" : "Nieznana metoda dostępu";
+                    string location = tag == 134 ? "URL=" + ASNProcessor.Utf8StringDecode(buffer) : string.Empty;
+                    counter++;
+                    result = string.Format(multiLine ? "{0}[{1}] Dostęp do informacji o urzędach:\n   Metoda dostępu={2} ({3})\n   Nazwa alternatywna:\n      {4}\n" : "{0}[{1}] Dostęp do informacji o urzędach: Metoda dostępu={2} ({3}), Nazwa alternatywna: {4} ", result, counter, method, oid, location);
+                }
+            }
+            catch
+            {
+                result = string.Empty;
+            }
+            return result.Trim();
+        }
+
         private string Unknown(bool multiLine)
         {
             string result = string.Empty;
@@ -536,6 +584,14 @@ namespace Cryptography2.Certificates
             {
                 result = IssuerDeclaration(multiLine);
             }
+            else if (base.Oid.Value == "2.5.29.31")
+            {
+                result = CRLDistributionPoints(multiLine);
+            }
+            else if (base.Oid.Value == "1.3.6.1.5.5.7.1.1")
+            {
+                result = AuthorityInformationAccess(multiLine);
+            }
             else if (base.Oid.FriendlyName != string.Empty)
             {
                 result = base.Format(multiLine);
@@ -558,6 +614,10 @@ namespace Cryptography2.Certificates
             names.Add("Zasady certyfikatu");
             names.Add("1.3.6.1.5.5.7.1.3");
             names.Add("Deklaracja wydawcy");
+            names.Add("2.5.29.31");
+            names.Add("Punkty dystrybucji listy CRL");
+            names.Add("1.3.6.1.5.5.7.1.1");
+            names.Add("Dostęp do informacji o urzędach");
             string name = "Nieznane";
             int index = names.IndexOf(base.Oid.Value);
             if (index > -1)

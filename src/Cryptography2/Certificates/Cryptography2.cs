@@ -93,6 +93,7 @@ namespace Cryptography2.Certificates
             MemoryStream stream = new MemoryStream();
             string result = string.Empty;
             int counter = 0;
+            int policy = 0;
             stream.Write(this.RawData, 0, this.RawData.Length);
             stream.Position = 0L;
             long lengthSize = 0L;
@@ -116,17 +117,18 @@ namespace Cryptography2.Certificates
                         stream.Position = stream.Position - lengthSize - 1L;
                         stream.Read(buffer, 0, buffer.Length);
                         string oid = ASNProcessor.OidDecode(buffer);
-                        if (result == string.Empty)
+                        if (oid != userNoticeOid && oid != "1.3.6.1.5.5.7.2.1")
                         {
+                            policy++;
                             if (multiLine)
                             {
-                                result = string.Format("[1] Zasady certyfikatu:\n   Identyfikator zasad={0}", oid);
+                                result = string.Format("{0}[{1}] Zasady certyfikatu:\n   Identyfikator zasad={2}", result == string.Empty ? result : result + "\n", policy, oid);
                             }
                             else
                             {
-                                result = string.Format("[1] Zasady certyfikatu: Identyfikator zasad={0}", oid);
+                                result = string.Format("{0}[{1}] Zasady certyfikatu: Identyfikator zasad={2}", result == string.Empty ? result : result + " ", policy, oid);
                             }
-                            counter++;
+                            counter = 1;
                         }
                         if (oid == userNoticeOid)
                         {
@@ -146,11 +148,11 @@ namespace Cryptography2.Certificates
                             stream.Read(buffer, 0, buffer.Length);
                             if (multiLine)
                             {
-                                result = string.Format("{0}\n   [1,{1}] Informacje o kwalifikatorze zasad:\n      Identyfikator kwalifikatora zasad=Powiadomienie użytkownika\n      Kwalifikator:\n      Tekst uwagi={2}", result, counter, ASNProcessor.Utf8StringDecode(buffer));
+                                result = string.Format("{0}\n   [{3},{1}] Informacje o kwalifikatorze zasad:\n      Identyfikator kwalifikatora zasad=Powiadomienie użytkownika\n      Kwalifikator:\n      Tekst uwagi={2}", result, counter, ASNProcessor.Utf8StringDecode(buffer), policy);
                             }
                             else
                             {
-                                result = string.Format("{0} [1,{1}] Informacje o kwalifikatorze zasad: Identyfikator kwalifikatora zasad=Powiadomienie użytkownika Kwalifikator: Tekst uwagi={2}", result, counter, ASNProcessor.Utf8StringDecode(buffer));
+                                result = string.Format("{0} [{3},{1}] Informacje o kwalifikatorze zasad: Identyfikator kwalifikatora zasad=Powiadomienie użytkownika Kwalifikator: Tekst uwagi={2}", result, counter, ASNProcessor.Utf8StringDecode(buffer), policy);
                             }
                             counter++;
                         }
@@ -167,11 +169,11 @@ namespace Cryptography2.Certificates
                             stream.Read(buffer, 0, (int)(length + lengthSize + 1L));
                             if (multiLine)
                             {
-                                result = string.Format("{0}\n   [1,{1}] Informacje o kwalifikatorze zasad:\n      Identyfikator kwalifikatora zasad=CPS\n      Kwalifikator:\n         {2}", result, counter, ASNProcessor.Utf8StringDecode(buffer));
+                                result = string.Format("{0}\n   [{3},{1}] Informacje o kwalifikatorze zasad:\n      Identyfikator kwalifikatora zasad=CPS\n      Kwalifikator:\n         {2}", result, counter, ASNProcessor.Utf8StringDecode(buffer), policy);
                             }
                             else
                             {
-                                result = string.Format("{0} [1,{1}] Informacje o kwalifikatorze zasad: Identyfikator kwalifikatora zasad=CPS Kwalifikator: {2}", result, counter, ASNProcessor.Utf8StringDecode(buffer));
+                                result = string.Format("{0} [{3},{1}] Informacje o kwalifikatorze zasad: Identyfikator kwalifikatora zasad=CPS Kwalifikator: {2}", result, counter, ASNProcessor.Utf8StringDecode(buffer), policy);
                             }
                             counter++;
                         }
@@ -475,6 +477,54 @@ namespace Cryptography2.Certificates
             return points;
         }
 
+        private string CRLDistributionPoints(bool multiLine)
+        {
+            string result = string.Empty;
+            ArrayList points = GetCRLDistributionPoint(this.RawData);
+            for (int i = 0; i < points.Count; i++)
+            {
+                result = string.Format(multiLine ? "{0}[{1}] Punkt dystrybucji listy CRL:\n   Nazwa punktu dystrybucji:\n      Pełna nazwa:\n         URL={2}\n" : "{0}[{1}] Punkt dystrybucji listy CRL: Nazwa punktu dystrybucji: Pełna nazwa: URL={2} ", result, i + 1, points[i]);
+            }
+            return result.Trim();
+        }
+
+        private string AuthorityInformationAccess(bool multiLine)
+        {
+            MemoryStream stream = new MemoryStream(this.RawData);
+            string result = string.Empty;
+            int counter = 0;
+            long lengthSize = 0L;
+            byte[] buffer = null;
+            try
+            {
+                stream.ReadByte();
+                ASNProcessor.DataLengthDecode(stream, ref lengthSize);
+                while (stream.Position < stream.Length)
+                {
+                    stream.ReadByte();
+                    ASNProcessor.DataLengthDecode(stream, ref lengthSize);
+                    stream.ReadByte();
+                    buffer = new byte[ASNProcessor.DataLengthDecode(stream, ref lengthSize) + lengthSize + 1L];
+                    stream.Position = stream.Position - lengthSize - 1L;
+                    stream.Read(buffer, 0, buffer.Length);
+                    string oid = ASNProcessor.OidDecode(buffer);
+                    byte tag = (byte)stream.ReadByte();
+                    buffer = new byte[ASNProcessor.DataLengthDecode(stream, ref lengthSize) + lengthSize + 1L];
+                    stream.Position = stream.Position - lengthSize - 1L;
+                    stream.Read(buffer, 0, buffer.Length);
+                    string method = oid == "1.3.6.1.5.5.7.48.2" ? "Wystawca urzędu certyfikacji" : oid == "1.3.6.1.5.5.7.48.1" ? "Protokół stanu certyfikatów online" : "Nieznana metoda dostępu";
+                    string location = tag == 134 ? "URL=" + ASNProcessor.Utf8StringDecode(buffer) : string.Empty;
+                    counter++;
+                    result = string.Format(multiLine ? "{0}[{1}] Dostęp do informacji o urzędach:\n   Metoda dostępu={2} ({3})\n   Nazwa alternatywna:\n      {4}\n" : "{0}[{1}] Dostęp do informacji o urzędach: Metoda dostępu={2} ({3}), Nazwa alternatywna: {4} ", result, counter, method, oid, location);
+                }
+            }
+            catch
+            {
+                result = string.Empty;
+            }
+            return result.Trim();
+        }
+
         private string Unknown(bool multiLine)
         {
             string result = string.Empty;
@@ -534,6 +584,14 @@ namespace Cryptography2.Certificates
             {
                 result = IssuerDeclaration(multiLine);
             }
+            else if (base.Oid.Value == "2.5.29.31")
+            {
+                result = CRLDistributionPoints(multiLine);
+            }
+            else if (base.Oid.Value == "1.3.6.1.5.5.7.1.1")
+            {
+                result = AuthorityInformationAccess(multiLine);
+            }
             else if (base.Oid.FriendlyName != string.Empty)
             {
                 result = base.Format(multiLine);
@@ -556,6 +614,10 @@ namespace Cryptography2.Certificates
             names.Add("Zasady certyfikatu");
             names.Add("1.3.6.1.5.5.7.1.3");
             names.Add("Deklaracja wydawcy");
+            names.Add("2.5.29.31");
+            names.Add("Punkty dystrybucji listy CRL");
+            names.Add("1.3.6.1.5.5.7.1.1");
+            names.Add("Dostęp do informacji o urzędach");
             string name = "Nieznane";
             int index = names.IndexOf(base.Oid.Value);
             if (index > -1)

@@ -704,6 +704,9 @@ namespace CyvoDor
           case "CryptographyNotValid":
             signatureStatus = SignatureStatus.CryptographyNotValid;
             break;
+          case "ReferenceFileNotFound":
+            signatureStatus = SignatureStatus.ReferenceFileNotFound;
+            break;
           default:
             signatureStatus = SignatureStatus.NotValid;
             break;
@@ -899,10 +902,15 @@ namespace CyvoDor
       }
       catch (Exception e)
       {
-        // This overload distinguishes only BadFormat. Every other failure is NotValid.
+        // This overload distinguishes only BadFormat and a missing referenced file. Every other
+        // failure is NotValid.
         if (e.Message == "BadFormat")
         {
           signatureStatus = SignatureStatus.BadFormat;
+        }
+        else if (e.Message == "ReferenceFileNotFound")
+        {
+          signatureStatus = SignatureStatus.ReferenceFileNotFound;
         }
         else
         {

@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Reflection;
 using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
 using System.Security.Permissions;
 using System.Xml;
@@ -314,6 +316,17 @@ namespace XAdES
         }
 
         /// <summary>
+        /// Returns a private field of SignedXml by its .NET Framework name (m_refProcessed,
+        /// bCacheValid) or, where the running framework is the corefx port (Mono), by its name there
+        /// (_refProcessed, _bCacheValid).
+        /// </summary>
+        private static FieldInfo SignedXmlField(string name)
+        {
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            return typeof(SignedXml).GetField(name, flags) ?? typeof(SignedXml).GetField("_" + name.Replace("m_", String.Empty), flags);
+        }
+
+        /// <summary>
         /// Performs the same steps as SignedXml's private reference digesting through reflection,
         /// but prefixes the objects and references before they are canonicalized. It depends on
         /// private member names of System.Security, so renaming any of those strings breaks signing
@@ -324,12 +337,12 @@ namespace XAdES
             ArrayList references = this.SignedInfo.References;
             Type type = typeof(SignedXml);
 
-            FieldInfo refProcessedField = type.GetField("m_refProcessed", BindingFlags.Instance | BindingFlags.NonPublic);
+            FieldInfo refProcessedField = SignedXmlField("m_refProcessed");
             // The per-reference state arrays must be sized to the current reference count before
             // digesting.
             refProcessedField.SetValue(this, new bool[references.Count]);
 
-            FieldInfo refLevelCacheField = type.GetField("m_refLevelCache", BindingFlags.Instance | BindingFlags.NonPublic);
+            FieldInfo refLevelCacheField = SignedXmlField("m_refLevelCache");
             refLevelCacheField.SetValue(this, new int[references.Count]);
 
             Assembly securityAssembly = Assembly.Load("System.Security, Version=2.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a");
@@ -363,7 +376,7 @@ namespace XAdES
                 addMethod.Invoke(nsManager, new object[] { objXml });
             }
 
-            FieldInfo containingDocumentField = type.GetField("m_containingDocument", BindingFlags.Instance | BindingFlags.NonPublic);
+            FieldInfo containingDocumentField = SignedXmlField("m_containingDocument");
             Type refType = typeof(Reference);
             MethodInfo updateHashMethod = refType.GetMethod("UpdateHashValue", BindingFlags.Instance | BindingFlags.NonPublic);
 
@@ -397,7 +410,7 @@ namespace XAdES
         private byte[] GetC14NDigest(HashAlgorithm hash)
         {
             Type signedxml = typeof(SignedXml);
-            FieldInfo cacheValueElement = signedxml.GetField("bCacheValid", BindingFlags.Instance | BindingFlags.NonPublic);
+            FieldInfo cacheValueElement = SignedXmlField("bCacheValid");
             bool cacheValue = (bool)cacheValueElement.GetValue(this);
 
             Type type = typeof(SignedInfo);
@@ -410,12 +423,12 @@ namespace XAdES
             // previously stored digest is returned.
             if (!cacheValue || !cacheinfo)
             {
-                FieldInfo containingdocmentele = signedxml.GetField("m_containingDocument", BindingFlags.NonPublic | BindingFlags.Instance);
+                FieldInfo containingdocmentele = SignedXmlField("m_containingDocument");
                 XmlDocument containingDocment = (XmlDocument)containingdocmentele.GetValue(this);
                 string st = (containingDocment == null) ? null : containingDocment.BaseURI;
-                FieldInfo resolverset = signedxml.GetField("m_bResolverSet", BindingFlags.NonPublic | BindingFlags.Instance);
+                FieldInfo resolverset = SignedXmlField("m_bResolverSet");
                 bool resolverSet = (bool)resolverset.GetValue(this);
-                FieldInfo xmlres = signedxml.GetField("m_xmlResolver", BindingFlags.NonPublic | BindingFlags.Instance);
+                FieldInfo xmlres = SignedXmlField("m_xmlResolver");
                 XmlResolver xmlResolver = (XmlResolver)xmlres.GetValue(this);
                 // Without an explicitly set resolver, external resolution is limited to the
                 // document's base URI.
@@ -430,7 +443,7 @@ namespace XAdES
                 SetSignedXmlPrefix(el);
                 XmlDocument document = (XmlDocument)mi.Invoke(null, new object[] { el, resolver, st });
 
-                FieldInfo contextField = signedxml.GetField("m_context", BindingFlags.Instance | BindingFlags.NonPublic);
+                FieldInfo contextField = SignedXmlField("m_context");
                 MethodInfo getcontextMethod = securityutils.GetMethod("GetPropagatedAttributes", BindingFlags.Static | BindingFlags.NonPublic);
 
 
@@ -536,6 +549,38 @@ namespace XAdES
             // already finished hash.
             GetC14NDigest(hashAlgorithm);
             m_signature.SignatureValue = signatureDescription.CreateFormatter(key).CreateSignature(hashAlgorithm);
+        }
+
+        /// <summary>
+        /// Replacement for SignedXml.CheckSignature. The digests of the files that the references
+        /// name (bare file names, resolved against the current directory, where the document lies)
+        /// are checked here, since the corefx SignedXml resolves no such Uri; SignedXml checks the
+        /// rest with those references left out of SignedInfo meanwhile (its XML stays as loaded).
+        /// A missing file throws "ReferenceFileNotFound".
+        /// </summary>
+        public new bool CheckSignature(X509Certificate2 certificate, bool verifySignatureOnly)
+        {
+            ArrayList references = new ArrayList(SignedInfo.References);
+            try
+            {
+                foreach (Reference reference in references)
+                {
+                    if (reference.Uri.StartsWith("#"))
+                        continue;
+                    if (!File.Exists(reference.Uri))
+                        throw new Exception("ReferenceFileNotFound");
+                    SignedInfo.References.Remove(reference);
+                    using (FileStream file = File.OpenRead(reference.Uri))
+                        if (Convert.ToBase64String(((HashAlgorithm)CryptoConfig.CreateFromName(reference.DigestMethod)).ComputeHash(file)) != Convert.ToBase64String(reference.DigestValue))
+                            return false;
+                }
+                return base.CheckSignature(certificate, verifySignatureOnly);
+            }
+            finally
+            {
+                SignedInfo.References.Clear();
+                SignedInfo.References.AddRange(references);
+            }
         }
 
         /// <summary>

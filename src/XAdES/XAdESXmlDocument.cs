@@ -141,7 +141,6 @@ namespace XAdES
 			XAdESXmlDocument.schemaValidationStatus = XmlSchemaValidationStatus.Valid;
 				
 			XmlTextReader xmlTextReader = new XmlTextReader(document.OuterXml,XmlNodeType.Document,null);
-			xmlTextReader.XmlResolver = null;
 			XmlValidatingReader xmlTextValidator = new XmlValidatingReader(xmlTextReader);
 			xmlTextValidator.ValidationType = ValidationType.Schema;
 			try

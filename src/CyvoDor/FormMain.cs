@@ -2329,6 +2329,7 @@ namespace CyvoDor
                         else
                             if ((signatureInfo.status == SignatureStatus.NotValid) ||
                                 (signatureInfo.status == SignatureStatus.ArchiveNotValid) ||
+                                (signatureInfo.status == SignatureStatus.ReferenceFileNotFound) ||
                                 (signatureInfo.status == SignatureStatus.CryptographyNotValid))
                         {
                             // Sygnatury kilku podpisujących - niepoprawne, potem nieważne, niekompletne...
@@ -2623,6 +2624,7 @@ namespace CyvoDor
                 case XAdES.SignatureStatus.Incomplete: index = 4; break;
                 case XAdES.SignatureStatus.NotValid:
                 case XAdES.SignatureStatus.ArchiveNotValid:
+                case XAdES.SignatureStatus.ReferenceFileNotFound:
                 case XAdES.SignatureStatus.CryptographyNotValid:
                     index = 8; break;
             }

@@ -361,8 +361,9 @@ namespace CyvoDor
           throw new Exception("GetSigningTimeFailt");
         }
         // Signed properties must exist before references are added, because the SignedProperties
-        // reference below points at their Id.
-        if (!AddXAdESSignedProperties(document, xadesSignedXml, serverNow.ToUniversalTime(), x509, references))
+        // reference below points at their Id. The NTP time is Central European time
+        // (TimeZoneConverter), so the same converter gives it back in UTC.
+        if (!AddXAdESSignedProperties(document, xadesSignedXml, new Cryptography2.TimeZone.TimeZoneConverter().ToUniversalTime(serverNow), x509, references))
         {
           throw new Exception("AddSignatureAttributeFailt");
         }

@@ -64,7 +64,8 @@ namespace CyvoDor.Tests
         {
             Directory.SetCurrentDirectory(Path.GetDirectoryName(document));
             XAdESXmlDocument xml = new XAdESXmlDocument(document);
-            Assert.Equal(XmlSchemaValidationStatus.Valid, XAdESXmlDocument.ValidateAgainstSchema(xml));
+            using (Display())
+                Assert.Equal(XmlSchemaValidationStatus.Valid, XAdESXmlDocument.ValidateAgainstSchema(xml));
             List<FormMain.SignatureInfo> signatures = new List<FormMain.SignatureInfo>();
             foreach (XmlElement signature in xml.Signatures)
             {

@@ -335,7 +335,6 @@ namespace XAdES
         private void BuildDigestedReferences()
         {
             ArrayList references = this.SignedInfo.References;
-            Type type = typeof(SignedXml);
 
             FieldInfo refProcessedField = SignedXmlField("m_refProcessed");
             // The per-reference state arrays must be sized to the current reference count before

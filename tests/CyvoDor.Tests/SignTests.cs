@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
@@ -19,17 +18,10 @@ namespace CyvoDor.Tests
         readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "cyvodor-sign-" + Guid.NewGuid().ToString("N"))).FullName;
 
         /// <summary>
-        /// Message boxes and forms need an X server: without DISPLAY one Xvfb is started (it ends
-        /// with this process); while the returned timer runs, message boxes get closed as a user
-        /// would close them.
+        /// While the returned timer runs, message boxes get closed as a user would close them.
         /// </summary>
-        static Timer Display()
+        static Timer MessageBoxCloser()
         {
-            if (Environment.GetEnvironmentVariable("DISPLAY") == null)
-            {
-                Process xvfb = Process.Start(new ProcessStartInfo("Xvfb", "-displayfd 1 -terminate -screen 0 1024x768x24") { UseShellExecute = false, RedirectStandardOutput = true });
-                Environment.SetEnvironmentVariable("DISPLAY", ":" + xvfb.StandardOutput.ReadLine());
-            }
             Timer closer = new Timer { Interval = 200, Enabled = true };
             closer.Tick += (sender, e) => { foreach (Form form in new ArrayList(Application.OpenForms)) if (form.Modal) form.Close(); };
             return closer;
@@ -64,7 +56,7 @@ namespace CyvoDor.Tests
         {
             Directory.SetCurrentDirectory(Path.GetDirectoryName(document));
             XAdESXmlDocument xml = new XAdESXmlDocument(document);
-            using (Display())
+            using (MessageBoxCloser())
                 Assert.Equal(XmlSchemaValidationStatus.Valid, XAdESXmlDocument.ValidateAgainstSchema(xml));
             List<FormMain.SignatureInfo> signatures = new List<FormMain.SignatureInfo>();
             foreach (XmlElement signature in xml.Signatures)
@@ -100,7 +92,7 @@ namespace CyvoDor.Tests
         {
             XAdESXmlDocument document = new XAdESXmlDocument();
             document.LoadXml("<Dokument><Tresc>Ala ma kota</Tresc></Dokument>");
-            using (Display())
+            using (MessageBoxCloser())
                 Assert.Equal(XmlSchemaValidationStatus.NotValid, XAdESXmlDocument.ValidateAgainstSchema(document));
         }
 
@@ -109,7 +101,7 @@ namespace CyvoDor.Tests
         {
             string document = Path.Combine(folder, "umowa.sxml");
             Assert.Equal(SignProcessStatus.Valid, Sign(document, true, File("umowa.txt", "Umowa")));
-            using (Display())
+            using (MessageBoxCloser())
             using (FormMain form = new FormMain(document))
             {
                 form.Show();

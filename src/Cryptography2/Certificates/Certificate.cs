@@ -50,9 +50,9 @@ namespace Cryptography2.Certificates
         /// </summary>
         public X509Certificate2 X509Certificate2
         {
-            // Builds a separate X509Certificate2 over the same handle, so callers get the base
+            // Builds a separate X509Certificate2 of the same certificate, so callers get the base
             // type without this class's overridden members.
-            get { return new X509Certificate2(Handle); }
+            get { return new X509Certificate2((X509Certificate)this); }
         }
 
         /// <summary>
@@ -690,10 +690,11 @@ namespace Cryptography2.Certificates
                 while (enumerator.MoveNext())
                 {
                     caCert = enumerator.Current;
-                    // Candidates must be different certificate objects from the chain issuer. The
-                    // CRL must be signed by the candidate, and the candidate must itself verify as
-                    // Valid; this recursive Verify call uses the current user's stores.
-                    if (caCert != issuer)
+                    // Candidates must be certificates other than the chain issuer (checking the
+                    // issuer itself again would recurse without end). The CRL must be signed by the
+                    // candidate, and the candidate must itself verify as Valid; this recursive
+                    // Verify call uses the current user's stores.
+                    if (!caCert.Equals(issuer))
                     {
                        if (crl.IssuedBy(caCert))
                         {
@@ -762,9 +763,9 @@ namespace Cryptography2.Certificates
                 {
                     caCert = x509Certificate2Enumerator.Current;
                     // Candidates are limited to certificates with the same subject name as the
-                    // issuer, excluding the issuer object itself. Their raw subject DN must then
-                    // match the CRL issuer byte for byte.
-                    if (caCert != issuer && issuer.SubjectName.Name == caCert.SubjectName.Name)
+                    // issuer, excluding the issuer certificate itself. Their raw subject DN must
+                    // then match the CRL issuer byte for byte.
+                    if (!caCert.Equals(issuer) && issuer.SubjectName.Name == caCert.SubjectName.Name)
                     {
                         equalDistinguishedName = (crl.Issuer.RawData.Length == caCert.SubjectName.RawData.Length);
                         if (equalDistinguishedName)

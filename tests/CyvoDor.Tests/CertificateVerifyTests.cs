@@ -1,0 +1,69 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Security.Cryptography.X509Certificates;
+using Cryptography2.Certificates;
+using Cryptography2.CRLs;
+using Cryptography2.eIDAS;
+using Xunit;
+
+namespace CyvoDor.Tests
+{
+    /// <summary>
+    /// A CA hierarchy of the tests' own, made by crl-pki.sh with openssl (names unique to the run).
+    /// </summary>
+    public class CrlPki
+    {
+        public readonly string Dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "crl-" + Guid.NewGuid().ToString("N"));
+
+        public CrlPki()
+        {
+            Pki.Run("bash", System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../crl-pki.sh")) + " " + Dir + " " + System.IO.Path.GetFileName(Dir));
+        }
+
+        public X509Certificate2 Certificate(string name) { return new X509Certificate2(System.IO.Path.Combine(Dir, name + ".cer")); }
+
+        public CRL Crl(string name) { return new CRL(File.ReadAllBytes(System.IO.Path.Combine(Dir, name + ".crl"))); }
+
+        public X509Certificate2Collection CAs()
+        {
+            X509Certificate2Collection cas = new X509Certificate2Collection();
+            foreach (string name in new[] { "root", "ca", "ca-revoked", "ca-hold", "ca-expired" })
+                cas.Add(Certificate(name));
+            return cas;
+        }
+    }
+
+    public class CertificateVerifyTests : IClassFixture<CrlPki>
+    {
+        private readonly CrlPki pki;
+
+        public CertificateVerifyTests(CrlPki pki) { this.pki = pki; }
+
+        private static eIDAS NoTrustedList() { return new eIDAS("PL", null, null); }
+
+        [Theory]
+        [InlineData("good", "ca root", X509CertificateStatus.Valid)]
+        [InlineData("revoked", "ca root", X509CertificateStatus.Revoked)]
+        [InlineData("hold", "ca root", X509CertificateStatus.Hold)]
+        [InlineData("good", "root", X509CertificateStatus.CrlNotFound)]
+        [InlineData("good", "ca-stale root", X509CertificateStatus.CrlTimeNotValid)]
+        [InlineData("root", "root-stale", X509CertificateStatus.CrlTimeNotValid)]
+        [InlineData("expired", "ca root", X509CertificateStatus.TimeNotValid)]
+        [InlineData("ca-revoked-user", "root ca-revoked", X509CertificateStatus.ChainRevoked)]
+        [InlineData("ca-hold-user", "root ca-hold", X509CertificateStatus.ChainHold)]
+        [InlineData("good", "ca", X509CertificateStatus.ChainCrlNotFound)]
+        [InlineData("good", "ca root-stale", X509CertificateStatus.ChainCrlTimeNotValid)]
+        [InlineData("ca-expired-user", "root ca-expired", X509CertificateStatus.ChainTimeNotValid)]
+        public void VerifyWithTheSignaturesCertificatesAndCrls(string certificate, string crls, X509CertificateStatus expected)
+        {
+            CRLCollection crlStore = new CRLCollection();
+            foreach (string crl in crls.Split(' '))
+                crlStore.Add(pki.Crl(crl));
+
+            Certificate subject = new Certificate(pki.Certificate(certificate));
+            Assert.Equal(expected, subject.Verify(NoTrustedList(), pki.CAs(), crlStore, DateTime.UtcNow));
+        }
+    }
+}

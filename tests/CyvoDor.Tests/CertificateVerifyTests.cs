@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using Cryptography2.Certificates;
@@ -64,6 +65,37 @@ namespace CyvoDor.Tests
 
             Certificate subject = new Certificate(pki.Certificate(certificate));
             Assert.Equal(expected, subject.Verify(NoTrustedList(), pki.CAs(), crlStore, DateTime.UtcNow));
+        }
+
+        [Fact]
+        public void CrlsInstalledInTheUsersStoreVerifyTheirCertificates()
+        {
+            pki.Crl("ca").Install(StoreName.CertificateAuthority, StoreLocation.CurrentUser);
+            pki.Crl("root").Install(StoreName.CertificateAuthority, StoreLocation.CurrentUser);
+
+            Assert.Equal(X509CertificateStatus.Valid, new Certificate(pki.Certificate("good")).Verify(NoTrustedList(), pki.CAs(), null, DateTime.UtcNow));
+            Assert.Equal(X509CertificateStatus.Revoked, new Certificate(pki.Certificate("revoked")).Verify(NoTrustedList(), pki.CAs(), null, DateTime.UtcNow));
+            Assert.Equal(X509CertificateStatus.CrlNotFound, new Certificate(pki.Certificate("ca-hold-user")).Verify(NoTrustedList(), pki.CAs(), null, DateTime.UtcNow));
+        }
+
+        [Fact]
+        public void ACrlDownloadedAsDerOrPemAndInstalledIsFoundInTheStore()
+        {
+            CRL der = new CRL("http://127.0.0.1:8180/ca.crl", new WebProxy());
+            CRL pem = new CRL("http://127.0.0.1:8180/ca.crl.pem", new WebProxy());
+            Assert.Equal(der.RawData, pem.RawData);
+
+            // what an earlier run left there goes first
+            string store = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono/certs/CA");
+            foreach (string file in Directory.Exists(store) ? Directory.GetFiles(store, "*.crl") : new string[0])
+                if (File.ReadAllBytes(file).SequenceEqual(der.RawData))
+                    File.Delete(file);
+
+            pem.Install(StoreName.CertificateAuthority, StoreLocation.CurrentUser);
+
+            CRLCollection found = CRL.FindInStore(StoreName.CertificateAuthority, StoreLocation.CurrentUser, Pki.Certificate("ca"), Pki.Certificate("signer"));
+            Assert.Contains(found.Cast<CRL>(), crl => crl.RawData.SequenceEqual(der.RawData));
+            Assert.Empty(CRL.FindInStore(StoreName.CertificateAuthority, StoreLocation.CurrentUser, Pki.Certificate("other-ca"), Pki.Certificate("signer")));
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -14,7 +13,7 @@ namespace CyvoDor.Tests
     /// <summary>
     /// A CA hierarchy of the tests' own, made by crl-pki.sh with openssl (names unique to the run).
     /// </summary>
-    public class CrlPki
+    public class CrlPki : IDisposable
     {
         public readonly string Dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "crl-" + Guid.NewGuid().ToString("N"));
 
@@ -22,6 +21,8 @@ namespace CyvoDor.Tests
         {
             Pki.Run("bash", System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../crl-pki.sh")) + " " + Dir + " " + System.IO.Path.GetFileName(Dir));
         }
+
+        public void Dispose() { Directory.Delete(Dir, true); }
 
         public X509Certificate2 Certificate(string name) { return new X509Certificate2(System.IO.Path.Combine(Dir, name + ".cer")); }
 

@@ -2,7 +2,7 @@
 # Installs what the build, the tests and the start need from Debian, then builds the stand-ins of stubs/.
 set -e
 need=()
-for pair in mono:mono-devel xvfb-run:xvfb openssl:openssl python3:python3; do
+for pair in mono:mono-devel xvfb-run:xvfb openssl:openssl python3:python3 xmlsec1:xmlsec1; do
   command -v "${pair%%:*}" >/dev/null || need+=("${pair#*:}")
 done
 if [ ${#need[@]} -gt 0 ]; then

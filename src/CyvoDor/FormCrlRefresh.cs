@@ -137,7 +137,7 @@ namespace CyvoDor
         OtherTSLPointers otherTSLPointers = null;
 
         currentDistributionPointFriendlyName   = "EU";
-        currentDistributionPoint = @"https://ec.europa.eu/information_society/policy/esignature/trusted-list/tl-mp.xml";
+        currentDistributionPoint = Properties.Settings.Default.UrlLOTL;
         try
         {
           // The list of trusted lists is fetched first because each national list is verified

@@ -24,5 +24,14 @@ namespace CyvoDor.Properties {
                 this["lastWorkingPath"] = value;
             }
         }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute(global::Cryptography2.eIDAS.eIDAS.UrlLOTL)]
+        public string UrlLOTL {
+            get {
+                return ((string)(this["UrlLOTL"]));
+            }
+        }
     }
 }

@@ -4,7 +4,8 @@
 # test CA as a granted qualified CA service (with its CRL at http://127.0.0.1:8180/ca.crl) and the
 # test TSA as a qualified time-stamping service; both are ETSI TS 119 612 lists signed with
 # xmlsec1 under tsl.key/tsl.crt. eu-lotl-expired.xml is the same LOTL, correctly signed, whose
-# NextUpdate has passed. Run again, it writes the lists anew with fresh dates.
+# NextUpdate has passed; eu-lotl-forged.xml is the LOTL altered after signing. Run again, it writes
+# the lists anew with fresh dates.
 # With a program config file as argument (CyvoDor.exe.config), it also points that config's LOTL
 # address (the setting UrlLOTL) at the stand-in.
 set -e
@@ -55,6 +56,7 @@ XML
 pointers="$(pointer $http/eu-lotl.xml EUlistofthelists EU)$(pointer $http/pl-tsl.xml EUgeneric PL)"
 list eu-lotl.xml EUlistofthelists EU "-1 day" "+180 days" "$pointers"
 list eu-lotl-expired.xml EUlistofthelists EU "-200 days" "-20 days" "$pointers"
+sed "s/Test EU scheme operator/Forged EU scheme operator/" eu-lotl.xml > eu-lotl-forged.xml
 list pl-tsl.xml EUgeneric PL "-1 day" "+180 days" "$(pointer $http/eu-lotl.xml EUlistofthelists EU)" \
   "<TrustServiceProviderList><TrustServiceProvider><TSPInformation><TSPName><Name xml:lang=\"en\">Test Trust Services</Name></TSPName>$(address TSPAddress)<TSPInformationURI><URI xml:lang=\"en\">$http/</URI></TSPInformationURI></TSPInformation><TSPServices>$(service CA/QC 'Test Qualified CA' ca.crt "<ServiceSupplyPoints><ServiceSupplyPoint>$http/ca.crl</ServiceSupplyPoint></ServiceSupplyPoints>")$(service TSA/QTST 'Test TSA' tsa.crt)</TSPServices></TrustServiceProvider></TrustServiceProviderList>"
 if [ -n "$config" ]; then

@@ -1,0 +1,71 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography.X509Certificates;
+using System.Windows.Forms;
+using Cryptography2.Certificates;
+using Cryptography2.eIDAS;
+using Cryptography2.TSL;
+using Xunit;
+
+namespace CyvoDor.Tests
+{
+    /// <summary>
+    /// The trusted lists served by stubs/tsl.sh on 127.0.0.1:8180, fetched and checked as "Aktualizuj..." does.
+    /// </summary>
+    public class TslTests
+    {
+        const string Server = "http://127.0.0.1:8180/";
+        static readonly string Repository = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + eIDAS.TSLRepositoryDirectory;
+
+        /// <summary>
+        /// Runs the update window against the LOTL at lotl until its worker has finished, closing the message
+        /// box a failed run shows; returns the window.
+        /// </summary>
+        static FormCrlRefresh Update(string lotl, ArrayList crlItems)
+        {
+            Properties.Settings.Default["UrlLOTL"] = Server + lotl;
+            eIDAS.RebuildTSLRepository();
+            File.Delete(Repository + "eu.tmp");
+            File.Delete(Repository + "pl.tmp");
+            bool closeAfter = false;
+            FormCrlRefresh form = new FormCrlRefresh(new eIDAS("PL", ApplicationRegistry.TripleDESKey, ApplicationRegistry.TripleDESIV), ref crlItems, true, ref closeAfter, null);
+            Timer closer = new Timer { Interval = 100 };
+            closer.Tick += delegate
+            {
+                foreach (Form open in Application.OpenForms)
+                    if (open != form) { open.Close(); break; }
+            };
+            closer.Start();
+            form.Show();
+            for (DateTime end = DateTime.Now.AddSeconds(60); form.Canceled && DateTime.Now < end; )
+                Application.DoEvents();
+            closer.Stop();
+            return form;
+        }
+
+        [Theory]
+        [InlineData("eu-lotl-forged.xml")]
+        [InlineData("eu-lotl-expired.xml")]
+        public void ALotlThatDoesNotVerifyIsReportedAndNotSaved(string lotl)
+        {
+            FormCrlRefresh form = Update(lotl, new ArrayList());
+
+            ArrayList failures = (ArrayList)typeof(FormCrlRefresh).GetField("notRefreshedCrl", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
+            Assert.Contains("EU (TSL)", failures.Cast<string>());
+            Assert.False(File.Exists(Repository + "eu.tmp"));
+        }
+
+        [Fact]
+        public void VerifyNamesAnUnknownSignerAndAListNotYetIssued()
+        {
+            TSL lotl = new TSL(new Uri(Server + "eu-lotl.xml"), null);
+            OtherTSLPointers pointers = lotl.GetOtherTSLPointersBySchemeTerritory("EU");
+
+            Assert.Equal(TSLVerificationStatus.Valid, lotl.Verify(DateTime.Now, pointers));
+            Assert.Equal(TSLVerificationStatus.UnknownSchemeOperator, lotl.Verify(DateTime.Now, new OtherTSLPointers()));
+            Assert.Equal(TSLVerificationStatus.NotYetValid, lotl.Verify(DateTime.Now.AddDays(-2), pointers));
+        }
+    }
+}

@@ -20,17 +20,18 @@ namespace CyvoDor.Tests
         static readonly string Repository = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + eIDAS.TSLRepositoryDirectory;
 
         /// <summary>
-        /// Runs the update window against the LOTL at lotl until its worker has finished, closing the message
-        /// box a failed run shows; returns the window.
+        /// Runs the update window against the LOTL at lotl, from an empty repository, until its worker has
+        /// finished, closing the message box a failed run shows; returns the window.
         /// </summary>
-        static FormCrlRefresh Update(string lotl, ArrayList crlItems)
+        static FormCrlRefresh Update(string lotl, ArrayList crlItems, out eIDAS eidas)
         {
             Properties.Settings.Default["UrlLOTL"] = Server + lotl;
             eIDAS.RebuildTSLRepository();
             File.Delete(Repository + "eu.tmp");
             File.Delete(Repository + "pl.tmp");
             bool closeAfter = false;
-            FormCrlRefresh form = new FormCrlRefresh(new eIDAS("PL", ApplicationRegistry.TripleDESKey, ApplicationRegistry.TripleDESIV), ref crlItems, true, ref closeAfter, null);
+            eidas = new eIDAS("PL", ApplicationRegistry.TripleDESKey, ApplicationRegistry.TripleDESIV);
+            FormCrlRefresh form = new FormCrlRefresh(eidas, ref crlItems, true, ref closeAfter, null);
             Timer closer = new Timer { Interval = 100 };
             closer.Tick += delegate
             {
@@ -50,10 +51,12 @@ namespace CyvoDor.Tests
         [InlineData("eu-lotl-expired.xml")]
         public void ALotlThatDoesNotVerifyIsReportedAndNotSaved(string lotl)
         {
-            FormCrlRefresh form = Update(lotl, new ArrayList());
+            eIDAS eidas;
+            FormCrlRefresh form = Update(lotl, new ArrayList(), out eidas);
 
             ArrayList failures = (ArrayList)typeof(FormCrlRefresh).GetField("notRefreshedCrl", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
             Assert.Contains("EU (TSL)", failures.Cast<string>());
+            Assert.Equal("EU", eidas.LOTL.SchemeInformation.SchemeTerritory);
             Assert.False(File.Exists(Repository + "eu.tmp"));
         }
 

@@ -50,9 +50,9 @@ namespace Cryptography2.Certificates
         /// </summary>
         public X509Certificate2 X509Certificate2
         {
-            // Builds a separate X509Certificate2 over the same handle, so callers get the base
+            // Builds a separate X509Certificate2 of the same certificate, so callers get the base
             // type without this class's overridden members.
-            get { return new X509Certificate2(Handle); }
+            get { return new X509Certificate2((X509Certificate)this); }
         }
 
         /// <summary>

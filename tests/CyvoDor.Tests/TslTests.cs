@@ -46,6 +46,32 @@ namespace CyvoDor.Tests
             return form;
         }
 
+        [Fact]
+        public void UpdateSavesTheListsTrustsTheCaAndMakesTheSignerQualified()
+        {
+            X509Certificate2 ca = Pki.Certificate("ca");
+            X509Store store = new X509Store(StoreName.CertificateAuthority, StoreLocation.CurrentUser);
+            store.Open(OpenFlags.ReadWrite);
+            store.Remove(ca);
+            store.Close();
+            ArrayList crlItems = new ArrayList();
+
+            eIDAS eidas;
+            FormCrlRefresh form = Update("eu-lotl.xml", crlItems, out eidas);
+
+            Assert.True(File.Exists(Repository + "eu.tmp") && File.Exists(Repository + "pl.tmp"));
+            store.Open(OpenFlags.ReadOnly);
+            Assert.NotEmpty(store.Certificates.Find(X509FindType.FindByThumbprint, ca.Thumbprint, false));
+            ListViewItem crl = Assert.Single(crlItems.Cast<ListViewItem>());
+            Assert.Equal("[TSL-PL] Test Qualified CA", crl.Text);
+            Assert.Equal(Server + "ca.crl", crl.SubItems[1].Text);
+            form.Close();
+
+            eidas = new eIDAS("PL", ApplicationRegistry.TripleDESKey, ApplicationRegistry.TripleDESIV);
+            Assert.Equal(TrustServiceType.QualifiedCertificate, eidas.GetX509CertificateType(new Certificate(Pki.Certificate("signer"))));
+            Assert.Equal(TrustServiceType.NotTrustedCertificate, eidas.GetX509CertificateType(new Certificate(Pki.Certificate("other"))));
+        }
+
         [Theory]
         [InlineData("eu-lotl-forged.xml")]
         [InlineData("eu-lotl-expired.xml")]

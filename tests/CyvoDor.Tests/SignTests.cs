@@ -30,9 +30,7 @@ namespace CyvoDor.Tests
         static eIDAS Eidas()
         {
             RSAPKCS1SHA256SignatureDescription.Register();
-            string countries;
-            ApplicationRegistry.GetTSLList(out countries);
-            return new eIDAS(countries, ApplicationRegistry.TripleDESKey, ApplicationRegistry.TripleDESIV);
+            return new eIDAS("PL", ApplicationRegistry.TripleDESKey, ApplicationRegistry.TripleDESIV);
         }
 
         /// <summary>
@@ -73,6 +71,25 @@ namespace CyvoDor.Tests
             string path = Path.Combine(folder, name);
             System.IO.File.WriteAllText(path, text);
             return path;
+        }
+
+        [Fact]
+        public void ASignedDocumentVerifiesAndTakesASecondSignature()
+        {
+            eIDAS eidas;
+            TslTests.Update("eu-lotl.xml", new ArrayList(), out eidas).Close();
+            string document = Path.Combine(folder, "umowa.sxml");
+            Assert.Equal(SignProcessStatus.Valid, Sign(document, true, File("umowa.txt", "Umowa"), File("aneks.txt", "Aneks")));
+
+            FormMain.SignatureInfo signature = Assert.Single(Open(document));
+            Assert.Equal(SignatureStatus.Valid, signature.status);
+            Assert.Equal(Pki.Certificate("signer").Thumbprint, signature.x509.Thumbprint);
+            Assert.InRange(signature.signingTimeUtc, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow);
+
+            Assert.Equal(SignProcessStatus.Valid, Sign(document, false, Path.Combine(folder, "umowa.txt"), Path.Combine(folder, "aneks.txt")));
+            List<FormMain.SignatureInfo> signatures = Open(document);
+            Assert.Equal(2, signatures.Count);
+            Assert.All(signatures, s => Assert.Equal(SignatureStatus.Valid, s.status));
         }
 
         [Fact]

@@ -23,7 +23,7 @@ namespace CyvoDor.Tests
         /// Runs the update window against the LOTL at lotl, from an empty repository, until its worker has
         /// finished, closing the message box a failed run shows; returns the window.
         /// </summary>
-        static FormCrlRefresh Update(string lotl, ArrayList crlItems, out eIDAS eidas)
+        internal static FormCrlRefresh Update(string lotl, ArrayList crlItems, out eIDAS eidas)
         {
             Properties.Settings.Default["UrlLOTL"] = Server + lotl;
             eIDAS.RebuildTSLRepository();

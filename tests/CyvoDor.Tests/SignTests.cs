@@ -13,9 +13,11 @@ using Xunit;
 
 namespace CyvoDor.Tests
 {
-    public class SignTests
+    public class SignTests : IDisposable
     {
         readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "cyvodor-sign-" + Guid.NewGuid().ToString("N"))).FullName;
+
+        public void Dispose() { Directory.Delete(folder, true); }
 
         /// <summary>
         /// While the returned timer runs, message boxes get closed as a user would close them.

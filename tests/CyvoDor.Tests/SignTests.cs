@@ -3,11 +3,13 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml;
 using Cryptography2.CertificatesStore;
 using Cryptography2.CSP;
 using Cryptography2.eIDAS;
+using Cryptography2.RFC3161;
 using XAdES;
 using Xunit;
 
@@ -41,9 +43,14 @@ namespace CyvoDor.Tests
         /// </summary>
         static SignProcessStatus Sign(string document, bool newDocument, params string[] files)
         {
+            return Sign(document, newDocument, null, files);
+        }
+
+        static SignProcessStatus Sign(string document, bool newDocument, TSAConfig tsaConfig, params string[] files)
+        {
             X509Certificate2 signer = Store.FindCertificate(StoreName.My, StoreLocation.CurrentUser, Pki.ImportSigner().Thumbprint);
             XAdESXmlDocument xml = newDocument ? new XAdESXmlDocument() : new XAdESXmlDocument(document);
-            SignProcessStatus status = NetCryptoApi.CreateSignature(xml, Eidas(), signer, RSACSP.GetRSACSP(signer, IntPtr.Zero, null), new ArrayList(files), new ArrayList { "127.0.0.1" }, null, null);
+            SignProcessStatus status = NetCryptoApi.CreateSignature(xml, Eidas(), signer, RSACSP.GetRSACSP(signer, IntPtr.Zero, null), new ArrayList(files), new ArrayList { "127.0.0.1" }, tsaConfig, null);
             if (status == SignProcessStatus.Valid)
                 xml.Save(document);
             return status;
@@ -92,6 +99,40 @@ namespace CyvoDor.Tests
             List<FormMain.SignatureInfo> signatures = Open(document);
             Assert.Equal(2, signatures.Count);
             Assert.All(signatures, s => Assert.Equal(SignatureStatus.Valid, s.status));
+        }
+
+        [Fact]
+        public async Task ASignatureTimeStampIsReadBackAndARefusalOrAForeignTokenFails()
+        {
+            eIDAS eidas;
+            TslTests.Update("eu-lotl.xml", new ArrayList(), out eidas).Close();
+            string document = Path.Combine(folder, "umowa.sxml"), file = File("umowa.txt", "Umowa");
+            Assert.Equal(SignProcessStatus.Valid, Sign(document, true, Tsa(TimeStampTests.Tsa, String.Empty), file));
+            FormMain.SignatureInfo signature = Assert.Single(Open(document));
+            Assert.Equal(SignatureAttributesStatus.Valid, signature.timeStampStatus);
+            Assert.Equal(Pki.Certificate("tsa").Thumbprint, signature.x509TSA.Thumbprint);
+            Assert.InRange(signature.timestampDateTimeUtc, signature.signingTimeUtc.AddSeconds(-2), DateTime.UtcNow);
+
+            // the token of another hash in place of the signature's
+            TimeStamp other = new TimeStamp("2.16.840.1.101.3.4.2.1", new byte[32], String.Empty, 1, true);
+            Assert.True(other.GetResponse(TimeStampTests.Tsa, null));
+            XmlDocument xml = new XmlDocument { PreserveWhitespace = true };
+            xml.Load(document);
+            xml.GetElementsByTagName("EncapsulatedTimeStamp", "http://uri.etsi.org/01903/v1.3.2#")[0].InnerText = Convert.ToBase64String(other.Response.timeStampToken.Encode());
+            xml.Save(document);
+            signature = Assert.Single(Open(document));
+            Assert.Equal(SignatureAttributesStatus.NotValid, signature.timeStampStatus);
+
+            // a policy the TSA does not serve, and an answer to another nonce
+            Assert.Equal(SignProcessStatus.ResponseBadStatus, Sign(document, true, Tsa(TimeStampTests.Tsa, "1.2.3.9"), file));
+            Task relay = TimeStampTests.RelayOnce(request => { request[request.Length - 4] ^= 1; return request; });
+            Assert.Equal(SignProcessStatus.ResponseBadStatus, Sign(document, true, Tsa(TimeStampTests.Relay, String.Empty), file));
+            await relay;
+        }
+
+        static TSAConfig Tsa(string uri, string policy)
+        {
+            return new TSAConfig(new Uri(uri), false, policy, "2.16.840.1.101.3.4.2.1", TSAAuthorizationMode.NotRequired, null);
         }
 
         [Fact]

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml;
 using Cryptography2.CertificatesStore;
@@ -19,7 +18,7 @@ namespace CyvoDor.Tests
     {
         readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "cyvodor-sign-" + Guid.NewGuid().ToString("N"))).FullName;
 
-        public void Dispose() { Directory.Delete(folder, true); }
+        public void Dispose() { Directory.SetCurrentDirectory(Path.GetTempPath()); Directory.Delete(folder, true); }
 
         /// <summary>
         /// While the returned timer runs, message boxes get closed as a user would close them.
@@ -102,7 +101,7 @@ namespace CyvoDor.Tests
         }
 
         [Fact]
-        public async Task ASignatureTimeStampIsReadBackAndARefusalOrAForeignTokenFails()
+        public void ASignatureTimeStampIsReadBackAndARefusalOrAForeignTokenFails()
         {
             eIDAS eidas;
             TslTests.Update("eu-lotl.xml", new ArrayList(), out eidas).Close();
@@ -125,9 +124,8 @@ namespace CyvoDor.Tests
 
             // a policy the TSA does not serve, and an answer to another nonce
             Assert.Equal(SignProcessStatus.ResponseBadStatus, Sign(document, true, Tsa(TimeStampTests.Tsa, "1.2.3.9"), file));
-            Task relay = TimeStampTests.RelayOnce(request => { request[request.Length - 4] ^= 1; return request; });
+            TimeStampTests.RelayOnce(request => { request[request.Length - 4] ^= 1; return request; });
             Assert.Equal(SignProcessStatus.ResponseBadStatus, Sign(document, true, Tsa(TimeStampTests.Relay, String.Empty), file));
-            await relay;
         }
 
         static TSAConfig Tsa(string uri, string policy)

@@ -3,7 +3,6 @@ using System.IO;
 using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using System.Threading.Tasks;
 using Cryptography2.RFC3161;
 using XAdES;
 using Xunit;
@@ -68,7 +67,7 @@ namespace CyvoDor.Tests
         }
 
         [Fact]
-        public async Task RefusalIsReadFromTheStatusAndAForeignImprintFailsVerification()
+        public void RefusalIsReadFromTheStatusAndAForeignImprintFailsVerification()
         {
             // a policy the TSA does not serve: a rejection, which VerifyResponse leaves to the status check
             TimeStamp refused = Request("1.2.3.9", 1);
@@ -78,10 +77,8 @@ namespace CyvoDor.Tests
 
             // the TSA stamps another hash than the one asked for
             TimeStamp timeStamp = Request(String.Empty, 1);
-            Task relay = RelayOnce(request => { request[request.Length - 14] ^= 1; return request; });
-            bool answered = timeStamp.GetResponse(Relay, null);
-            await relay;
-            Assert.True(answered);
+            RelayOnce(request => { request[request.Length - 14] ^= 1; return request; });
+            Assert.True(timeStamp.GetResponse(Relay, null));
             Assert.Equal(PkiStatus.Granted, timeStamp.Response.status.status);
             Assert.False(timeStamp.VerifyResponse());
 
@@ -89,16 +86,16 @@ namespace CyvoDor.Tests
         }
 
         /// <summary>
-        /// Answers one request on 127.0.0.1:8190 with the TSA's answer to the request as tamper changes it.
+        /// Answers the next request on 127.0.0.1:8190 with the TSA's answer to the request as tamper changes it.
         /// </summary>
-        internal static Task RelayOnce(Func<byte[], byte[]> tamper)
+        internal static void RelayOnce(Func<byte[], byte[]> tamper)
         {
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add(Relay);
             listener.Start();
-            return Task.Run(() =>
+            listener.BeginGetContext(result =>
             {
-                HttpListenerContext context = listener.GetContext();
+                HttpListenerContext context = listener.EndGetContext(result);
                 MemoryStream request = new MemoryStream();
                 context.Request.InputStream.CopyTo(request);
                 using (WebClient client = new WebClient())
@@ -109,8 +106,8 @@ namespace CyvoDor.Tests
                     context.Response.OutputStream.Write(reply, 0, reply.Length);
                 }
                 context.Response.Close();
-                listener.Stop();
-            });
+                listener.Close();
+            }, null);
         }
     }
 }

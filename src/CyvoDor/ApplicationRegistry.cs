@@ -610,9 +610,9 @@ namespace CyvoDor
 						// modes the value is absent, and the reader keeps an empty string.
 						SubKey.SetValue(string.Format("{0}", authorizationCertificate), items[i].SubItems[3].Tag);
 					}
-					// The proxy column is compared case-insensitively with "TAK". Anything else is
+					// The proxy column (5) is compared case-insensitively with "TAK". Anything else is
 					// stored as 0.
-					SubKey.SetValue(useProxy, items[i].SubItems[4].Text.ToUpper() == "TAK" ? 1 : 0, RegistryValueKind.DWord);
+					SubKey.SetValue(useProxy, items[i].SubItems[5].Text.ToUpper() == "TAK" ? 1 : 0, RegistryValueKind.DWord);
 					SubKey.Close();
 				}
 				Key.Close();

@@ -1785,17 +1785,16 @@ namespace CyvoDor
                 {
                     case 1:
                         listViewTSA.SelectedItems[0].SubItems[4].Text = "Certyfikatem podpisującego";
-                        listViewTSA.SelectedItems[0].SubItems[4].Tag = null;
+                        listViewTSA.SelectedItems[0].SubItems[3].Tag = null;
                         break;
                     case 2:
                         listViewTSA.SelectedItems[0].SubItems[4].Text = "Certyfikatem uwierzytelniającym";
-                        // Edit stores the fingerprint on SubItems[4].Tag, while the readers take
-                        // it from SubItems[3].Tag.
-                        listViewTSA.SelectedItems[0].SubItems[4].Tag = f_et.AuthorizationCertificateFingerprint;
+                        // The fingerprint goes on SubItems[3].Tag, where add and the readers keep it.
+                        listViewTSA.SelectedItems[0].SubItems[3].Tag = f_et.AuthorizationCertificateFingerprint;
                         break;
                     default:
                         listViewTSA.SelectedItems[0].SubItems[4].Text = "Nie";
-                        listViewTSA.SelectedItems[0].SubItems[4].Tag = null;
+                        listViewTSA.SelectedItems[0].SubItems[3].Tag = null;
                         break;
                 }
                 if (f_et.UseProxy)
@@ -2736,8 +2735,8 @@ namespace CyvoDor
                         StoreName.My, StoreLocation.CurrentUser, listViewTSA.Items[tsaIndex].SubItems[3].Tag.ToString());
                 }
 
-                // Proxy use is read from column 4, while TimeStampConfig reads column 5.
-                proxy = listViewTSA.Items[tsaIndex].SubItems[4].Text.ToUpper() == "TAK";
+                // Proxy use is column 5, as in TimeStampConfig.
+                proxy = listViewTSA.Items[tsaIndex].SubItems[5].Text.ToUpper() == "TAK";
 
                 result = true;
             }

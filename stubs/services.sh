@@ -4,6 +4,7 @@
 set -e
 here=$(cd "$(dirname "$0")" && pwd)
 bash "$here/pki.sh"
+bash "$here/version.sh"
 listening() { (exec 3<>"/dev/tcp/127.0.0.1/$1") 2>/dev/null; }
 if ! listening 8180; then
   nohup python3 -m http.server --bind 127.0.0.1 --directory "$here/data" 8180 >/dev/null 2>&1 &

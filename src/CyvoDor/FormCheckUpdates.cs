@@ -14,9 +14,9 @@ namespace CyvoDor
 		private WebProxy proxy;
 
 		/// <summary>
-		/// Adres serwera uaktualnień.
+		/// Adres serwera uaktualnień (ustawienie checkUpdatesUri w pliku konfiguracyjnym programu).
 		/// </summary>
-		private string uri = "https://updates.example/application/version.xml";
+		private string uri = Properties.Settings.Default.checkUpdatesUri;
 
 		
 		/// <summary>

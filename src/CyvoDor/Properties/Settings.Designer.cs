@@ -24,5 +24,14 @@ namespace CyvoDor.Properties {
                 this["lastWorkingPath"] = value;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://updates.example/application/version.xml")]
+        public string checkUpdatesUri {
+            get {
+                return ((string)(this["checkUpdatesUri"]));
+            }
+        }
     }
 }

@@ -14,9 +14,9 @@ namespace CyvoDor
 		private WebProxy proxy;
 
 		/// <summary>
-		/// Adres serwera uaktualnień (ustawienie checkUpdatesUri w pliku konfiguracyjnym programu).
+		/// Adres serwera uaktualnień (ustawienie UrlUpdates w pliku konfiguracyjnym programu).
 		/// </summary>
-		private string uri = Properties.Settings.Default.checkUpdatesUri;
+		private string uri = Properties.Settings.Default.UrlUpdates;
 
 		
 		/// <summary>

@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using System.Net;
+using System.Windows.Forms;
 using Xunit;
 
 namespace CyvoDor.Tests
@@ -20,6 +22,67 @@ namespace CyvoDor.Tests
             Assert.Equal("http://127.0.0.1:3128/", read.Address.AbsoluteUri);
             Assert.Equal("jan", ((NetworkCredential)read.Credentials).UserName);
             Assert.Equal("tajne hasło", ((NetworkCredential)read.Credentials).Password);
+        }
+
+        /// <summary>
+        /// A row of the TSA list as FormMain's add and edit make it: 0 name, 1 policy, 2 address,
+        /// 3 algorithm (its Tag the authorizing certificate), 4 authorization (the item's Tag its mode), 5 proxy.
+        /// </summary>
+        static ListViewItem Tsa(string name, string algorithm, int authorize, string authorization, string fingerprint, string proxy)
+        {
+            ListViewItem item = new ListViewItem(name);
+            item.SubItems.Add("1.2.3.4." + authorize);
+            item.SubItems.Add("http://127.0.0.1:8318/" + name);
+            item.SubItems.Add(algorithm);
+            item.SubItems[3].Tag = fingerprint;
+            item.SubItems.Add(authorization);
+            item.Tag = authorize;
+            item.SubItems.Add(proxy);
+            return item;
+        }
+
+        [Fact]
+        public void TsaListWithEachAuthorizationModeSurvivesARestart()
+        {
+            ListView written = new ListView();
+            ApplicationRegistry.GetRepositoryTSA(written.Items, new ComboBox().Items); // as FormMain does at start
+            written.Items.Clear();
+            written.Items.Add(Tsa("tsa-none", "SHA-1", 0, "Nie", null, "Tak"));
+            written.Items.Add(Tsa("tsa-signer", "SHA-256", 1, "Certyfikatem podpisującego", null, "Nie"));
+            written.Items.Add(Tsa("tsa-other", "SHA-512", 2, "Certyfikatem uwierzytelniającym", "0A1B2C", "Tak"));
+            ApplicationRegistry.SetRepositoryTSA(written.Items);
+
+            ListView read = new ListView();
+            ComboBox combo = new ComboBox();
+            ApplicationRegistry.GetRepositoryTSA(read.Items, combo.Items);
+
+            Assert.Equal(written.Items.Count + 1, combo.Items.Count);
+            foreach (ListViewItem row in written.Items)
+            {
+                ListViewItem back = read.Items.Cast<ListViewItem>().Single(item => item.Text == row.Text);
+                Assert.Equal(row.Tag, back.Tag);
+                for (int column = 0; column < 6; column++)
+                    Assert.Equal(row.SubItems[column].Text, back.SubItems[column].Text);
+            }
+            Assert.Equal("0A1B2C", read.Items.Cast<ListViewItem>().Single(item => item.Text == "tsa-other").SubItems[3].Tag);
+        }
+
+        [Fact]
+        public void CrlPointsSurviveARestart()
+        {
+            ListView written = new ListView();
+            ApplicationRegistry.GetRepositoryCRL(written.Items); // as FormMain does at start
+            written.Items.Clear();
+            written.Items.Add(new ListViewItem(new[] { "CA testowe", "http://127.0.0.1:8180/ca.crl" }));
+            written.Items.Add(new ListViewItem(new[] { "Inne CA", "http://127.0.0.1:8180/other-ca.crl" }));
+            ApplicationRegistry.SetRepositoryCRL(written.Items);
+
+            ListView read = new ListView();
+            ApplicationRegistry.GetRepositoryCRL(read.Items);
+
+            Assert.Equal(
+                written.Items.Cast<ListViewItem>().Select(item => item.Text + " " + item.SubItems[1].Text).OrderBy(x => x),
+                read.Items.Cast<ListViewItem>().Select(item => item.Text + " " + item.SubItems[1].Text).OrderBy(x => x));
         }
     }
 }

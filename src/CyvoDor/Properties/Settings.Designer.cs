@@ -28,9 +28,9 @@ namespace CyvoDor.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("https://updates.example/application/version.xml")]
-        public string checkUpdatesUri {
+        public string UrlUpdates {
             get {
-                return ((string)(this["checkUpdatesUri"]));
+                return ((string)(this["UrlUpdates"]));
             }
         }
     }

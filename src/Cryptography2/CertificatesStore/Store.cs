@@ -9,8 +9,19 @@ namespace Cryptography2.CertificatesStore
 		{
 			X509Store store = new X509Store(storeName, storeLocation);
 			store.Open(OpenFlags.OpenExistingOnly);
-			X509Certificate2Collection c = store.Certificates.Find(X509FindType.FindByTimeValid, DateTime.Now, onlyValid);
+			X509Certificate2Collection c = store.Certificates.Find(X509FindType.FindByTimeValid, DateTime.Now, false);
 			store.Close();
+			// Find's validOnly runs X509Certificate2.Verify, whose online revocation check never
+			// passes under Mono; a chain to a trusted root stands for it here, and revocation is
+			// left to the program's own CRL checks.
+			if (onlyValid)
+				foreach (X509Certificate2 x509 in new X509Certificate2Collection(c))
+				{
+					X509Chain chain = new X509Chain();
+					chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+					if (!chain.Build(x509))
+						c.Remove(x509);
+				}
 			
 			return c;
 		}

@@ -36,6 +36,7 @@ namespace CyvoDor
 		private const string tslRefreshCRL = "TSLRefreshCRL";
 		private const string crlRefreshCloseAfter = "CrlRefreshCloseAfter";
 		private const string tslList = "TSLList";
+		private const string name = "Name";
 		private const string policy = "Policy";
 		private const string address = "Address";
 		private const string messageImprintAlgorithm = "MessageImprintAlgorithm";
@@ -581,6 +582,8 @@ namespace CyvoDor
 					// the same text therefore merge into one subkey, and the later item's values
 					// win.
 					SubKey = Registry.CurrentUser.CreateSubKey(string.Format("{0}\\{1}\\{2}", application, repositoryTSA, items[i].Text));
+					// Mono's registry keeps key names lower-cased, so the name is also kept as a value.
+					SubKey.SetValue(name, items[i].Text);
 					SubKey.SetValue(string.Format("{0}", policy), items[i].SubItems[1].Text);
 					SubKey.SetValue(string.Format("{0}", address), items[i].SubItems[2].Text);
 					// Sub-item 3 carries the algorithm name as its text and the authorization
@@ -674,6 +677,9 @@ namespace CyvoDor
 						// names with different case still load.
 						switch (oSubEntry.ToUpper().Trim())
 						{
+							case "NAME":
+								Item.Text = SubKey.GetValue(oSubEntry).ToString();
+								break;
 							case "POLICY":
 								policy = SubKey.GetValue(oSubEntry).ToString();
 								break;

@@ -47,9 +47,9 @@ namespace CyvoDor.Tests
             ListView written = new ListView();
             ApplicationRegistry.GetRepositoryTSA(written.Items, new ComboBox().Items); // as FormMain does at start
             written.Items.Clear();
-            written.Items.Add(Tsa("tsa-none", "SHA-1", 0, "Nie", null, "Tak"));
-            written.Items.Add(Tsa("tsa-signer", "SHA-256", 1, "Certyfikatem podpisującego", null, "Nie"));
-            written.Items.Add(Tsa("tsa-other", "SHA-512", 2, "Certyfikatem uwierzytelniającym", "0A1B2C", "Tak"));
+            written.Items.Add(Tsa("TSA-none", "SHA-1", 0, "Nie", null, "Tak"));
+            written.Items.Add(Tsa("TSA-signer", "SHA-256", 1, "Certyfikatem podpisującego", null, "Nie"));
+            written.Items.Add(Tsa("TSA-other", "SHA-512", 2, "Certyfikatem uwierzytelniającym", "0A1B2C", "Tak"));
             ApplicationRegistry.SetRepositoryTSA(written.Items);
 
             ListView read = new ListView();
@@ -64,7 +64,7 @@ namespace CyvoDor.Tests
                 for (int column = 0; column < 6; column++)
                     Assert.Equal(row.SubItems[column].Text, back.SubItems[column].Text);
             }
-            Assert.Equal("0A1B2C", read.Items.Cast<ListViewItem>().Single(item => item.Text == "tsa-other").SubItems[3].Tag);
+            Assert.Equal("0A1B2C", read.Items.Cast<ListViewItem>().Single(item => item.Text == "TSA-other").SubItems[3].Tag);
         }
 
         [Fact]

@@ -56,7 +56,7 @@ XML
 pointers="$(pointer $http/eu-lotl.xml EUlistofthelists EU)$(pointer $http/pl-tsl.xml EUgeneric PL)"
 list eu-lotl.xml EUlistofthelists EU "-1 day" "+180 days" "$pointers"
 list eu-lotl-expired.xml EUlistofthelists EU "-200 days" "-20 days" "$pointers"
-sed "s/Test EU scheme operator/Forged EU scheme operator/" eu-lotl.xml > eu-lotl-forged.xml
+sed "s/Test EU scheme operator/Forged EU scheme operator/" eu-lotl.xml > eu-lotl-forged.new && mv eu-lotl-forged.new eu-lotl-forged.xml
 list pl-tsl.xml EUgeneric PL "-1 day" "+180 days" "$(pointer $http/eu-lotl.xml EUlistofthelists EU)" \
   "<TrustServiceProviderList><TrustServiceProvider><TSPInformation><TSPName><Name xml:lang=\"en\">Test Trust Services</Name></TSPName>$(address TSPAddress)<TSPInformationURI><URI xml:lang=\"en\">$http/</URI></TSPInformationURI></TSPInformation><TSPServices>$(service CA/QC 'Test Qualified CA' ca.crt "<ServiceSupplyPoints><ServiceSupplyPoint>$http/ca.crl</ServiceSupplyPoint></ServiceSupplyPoints>")$(service TSA/QTST 'Test TSA' tsa.crt)</TSPServices></TrustServiceProvider></TrustServiceProviderList>"
 if [ -n "$config" ]; then

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 using Cryptography2.Certificates;
+using Cryptography2.CRLs;
 using Cryptography2.eIDAS;
 using Cryptography2.TSL;
 using Xunit;
@@ -47,24 +48,30 @@ namespace CyvoDor.Tests
         }
 
         [Fact]
-        public void UpdateSavesTheListsTrustsTheCaAndMakesTheSignerQualified()
+        public void UpdateSavesTheListsInstallsTheCaAndItsCrlAndMakesTheSignerQualified()
         {
             X509Certificate2 ca = Pki.Certificate("ca");
             X509Store store = new X509Store(StoreName.CertificateAuthority, StoreLocation.CurrentUser);
             store.Open(OpenFlags.ReadWrite);
             store.Remove(ca);
             store.Close();
+            byte[] caCrl = File.ReadAllBytes(Pki.Path("ca.crl"));
+            foreach (string file in Directory.GetFiles(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono/certs/CA"), "*.crl"))
+                if (File.ReadAllBytes(file).SequenceEqual(caCrl))
+                    File.Delete(file);
             ArrayList crlItems = new ArrayList();
 
             eIDAS eidas;
             FormCrlRefresh form = Update("eu-lotl.xml", crlItems, out eidas);
 
+            Assert.Equal("Aktualizacja TSL i CRL zakończona pomyślnie", form.Controls.Find("labelFriendlyName", true)[0].Text);
             Assert.True(File.Exists(Repository + "eu.tmp") && File.Exists(Repository + "pl.tmp"));
             store.Open(OpenFlags.ReadOnly);
             Assert.NotEmpty(store.Certificates.Find(X509FindType.FindByThumbprint, ca.Thumbprint, false));
             ListViewItem crl = Assert.Single(crlItems.Cast<ListViewItem>());
             Assert.Equal("[TSL-PL] Test Qualified CA", crl.Text);
             Assert.Equal(Server + "ca.crl", crl.SubItems[1].Text);
+            Assert.Contains(CRL.FindInStore(StoreName.CertificateAuthority, StoreLocation.CurrentUser, ca, Pki.Certificate("signer")).Cast<CRL>(), installed => installed.RawData.SequenceEqual(caCrl));
             form.Close();
 
             eidas = new eIDAS("PL", ApplicationRegistry.TripleDESKey, ApplicationRegistry.TripleDESIV);

@@ -361,8 +361,9 @@ namespace CyvoDor
           throw new Exception("GetSigningTimeFailt");
         }
         // Signed properties must exist before references are added, because the SignedProperties
-        // reference below points at their Id.
-        if (!AddXAdESSignedProperties(document, xadesSignedXml, serverNow.ToUniversalTime(), x509, references))
+        // reference below points at their Id. The NTP time is Central European time
+        // (TimeZoneConverter), so the same converter gives it back in UTC.
+        if (!AddXAdESSignedProperties(document, xadesSignedXml, new Cryptography2.TimeZone.TimeZoneConverter().ToUniversalTime(serverNow), x509, references))
         {
           throw new Exception("AddSignatureAttributeFailt");
         }
@@ -704,6 +705,9 @@ namespace CyvoDor
           case "CryptographyNotValid":
             signatureStatus = SignatureStatus.CryptographyNotValid;
             break;
+          case "ReferenceFileNotFound":
+            signatureStatus = SignatureStatus.ReferenceFileNotFound;
+            break;
           default:
             signatureStatus = SignatureStatus.NotValid;
             break;
@@ -899,10 +903,15 @@ namespace CyvoDor
       }
       catch (Exception e)
       {
-        // This overload distinguishes only BadFormat. Every other failure is NotValid.
+        // This overload distinguishes only BadFormat and a missing referenced file. Every other
+        // failure is NotValid.
         if (e.Message == "BadFormat")
         {
           signatureStatus = SignatureStatus.BadFormat;
+        }
+        else if (e.Message == "ReferenceFileNotFound")
+        {
+          signatureStatus = SignatureStatus.ReferenceFileNotFound;
         }
         else
         {

@@ -2328,6 +2328,7 @@ namespace CyvoDor
                         else
                             if ((signatureInfo.status == SignatureStatus.NotValid) ||
                                 (signatureInfo.status == SignatureStatus.ArchiveNotValid) ||
+                                (signatureInfo.status == SignatureStatus.ReferenceFileNotFound) ||
                                 (signatureInfo.status == SignatureStatus.CryptographyNotValid))
                         {
                             // Sygnatury kilku podpisujących - niepoprawne, potem nieważne, niekompletne...
@@ -2622,6 +2623,7 @@ namespace CyvoDor
                 case XAdES.SignatureStatus.Incomplete: index = 4; break;
                 case XAdES.SignatureStatus.NotValid:
                 case XAdES.SignatureStatus.ArchiveNotValid:
+                case XAdES.SignatureStatus.ReferenceFileNotFound:
                 case XAdES.SignatureStatus.CryptographyNotValid:
                     index = 8; break;
             }

@@ -24,6 +24,15 @@ namespace CyvoDor.Properties {
                 this["lastWorkingPath"] = value;
             }
         }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute(global::Cryptography2.eIDAS.eIDAS.UrlLOTL)]
+        public string UrlLOTL {
+            get {
+                return ((string)(this["UrlLOTL"]));
+            }
+        }
         
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]

@@ -823,7 +823,7 @@ namespace CyvoDor
 				{
 					Key = Registry.CurrentUser.CreateSubKey(string.Format("{0}\\{1}", application, signers));
 				}
-				X509Store Store = new X509Store("MY", StoreLocation.CurrentUser);
+				X509Store Store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
 				// OpenExistingOnly makes Open throw if the personal store is missing. Control then
 				// reaches the catch, and nothing is added.
 				Store.Open(OpenFlags.OpenExistingOnly);

@@ -1253,7 +1253,8 @@ namespace CyvoDor
         private void comboBoxSigners_DrawItem(object sender, DrawItemEventArgs e)
         {
             // Brak pozycji w liscie lub aplikacja podczas uruchamiania dopiero wywoluje progresywnie DrawItem...
-            if (comboBoxSigners.Tag.Equals(false) && comboBoxSigners.Items.Count > 0)
+            // Mono paints at once when a signer is added, before the new item is selected.
+            if (comboBoxSigners.Tag.Equals(false) && comboBoxSigners.SelectedIndex > -1)
             {
                 System.Drawing.SolidBrush brushForeColor = new SolidBrush(e.ForeColor);
                 System.Drawing.SolidBrush brushControlText = new SolidBrush(SystemColors.WindowText);

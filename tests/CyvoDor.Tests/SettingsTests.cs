@@ -1,7 +1,10 @@
 using System;
+using System.Collections;
 using System.Linq;
 using System.Net;
+using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
+using Cryptography2.eIDAS;
 using Xunit;
 
 namespace CyvoDor.Tests
@@ -83,6 +86,25 @@ namespace CyvoDor.Tests
             Assert.Equal(
                 written.Items.Cast<ListViewItem>().Select(item => item.Text + " " + item.SubItems[1].Text).OrderBy(x => x),
                 read.Items.Cast<ListViewItem>().Select(item => item.Text + " " + item.SubItems[1].Text).OrderBy(x => x));
+        }
+
+        [Fact]
+        public void AQualifiedSignerPickedFromTheStoreSurvivesARestart()
+        {
+            X509Certificate2 signer = Pki.ImportSigner();
+            eIDAS eidas;
+            TslTests.Update("eu-lotl.xml", new ArrayList(), out eidas).Close();
+            eidas = new eIDAS("PL", ApplicationRegistry.TripleDESKey, ApplicationRegistry.TripleDESIV);
+            int index = -1;
+            ApplicationRegistry.GetSigners(eidas, new ComboBox().Items, ref index); // as FormMain does at start
+            ComboBox written = new ComboBox();
+            written.Items.Add(new SignerComboBoxItem("Jan Kowalski", signer.Thumbprint));
+            ApplicationRegistry.SetSigners(written.Items);
+
+            ComboBox read = new ComboBox();
+            ApplicationRegistry.GetSigners(eidas, read.Items, ref index);
+
+            Assert.Equal(signer.Thumbprint, ((SignerComboBoxItem)Assert.Single(read.Items.Cast<object>())).Tag);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace CyvoDor.Tests
     {
         readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "cyvodor-sign-" + Guid.NewGuid().ToString("N"))).FullName;
 
-        public void Dispose() { Directory.Delete(folder, true); }
+        public void Dispose() { Directory.SetCurrentDirectory(Path.GetTempPath()); Directory.Delete(folder, true); }
 
         /// <summary>
         /// While the returned timer runs, message boxes get closed as a user would close them.

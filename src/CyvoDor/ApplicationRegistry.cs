@@ -36,6 +36,7 @@ namespace CyvoDor
 		private const string tslRefreshCRL = "TSLRefreshCRL";
 		private const string crlRefreshCloseAfter = "CrlRefreshCloseAfter";
 		private const string tslList = "TSLList";
+		private const string name = "Name";
 		private const string policy = "Policy";
 		private const string address = "Address";
 		private const string messageImprintAlgorithm = "MessageImprintAlgorithm";
@@ -581,6 +582,8 @@ namespace CyvoDor
 					// the same text therefore merge into one subkey, and the later item's values
 					// win.
 					SubKey = Registry.CurrentUser.CreateSubKey(string.Format("{0}\\{1}\\{2}", application, repositoryTSA, items[i].Text));
+					// Mono's registry keeps key names lower-cased, so the name is also kept as a value.
+					SubKey.SetValue(name, items[i].Text);
 					SubKey.SetValue(string.Format("{0}", policy), items[i].SubItems[1].Text);
 					SubKey.SetValue(string.Format("{0}", address), items[i].SubItems[2].Text);
 					// Sub-item 3 carries the algorithm name as its text and the authorization
@@ -610,9 +613,9 @@ namespace CyvoDor
 						// modes the value is absent, and the reader keeps an empty string.
 						SubKey.SetValue(string.Format("{0}", authorizationCertificate), items[i].SubItems[3].Tag);
 					}
-					// The proxy column is compared case-insensitively with "TAK". Anything else is
+					// The proxy column (5) is compared case-insensitively with "TAK". Anything else is
 					// stored as 0.
-					SubKey.SetValue(useProxy, items[i].SubItems[4].Text.ToUpper() == "TAK" ? 1 : 0, RegistryValueKind.DWord);
+					SubKey.SetValue(useProxy, items[i].SubItems[5].Text.ToUpper() == "TAK" ? 1 : 0, RegistryValueKind.DWord);
 					SubKey.Close();
 				}
 				Key.Close();
@@ -674,6 +677,9 @@ namespace CyvoDor
 						// names with different case still load.
 						switch (oSubEntry.ToUpper().Trim())
 						{
+							case "NAME":
+								Item.Text = SubKey.GetValue(oSubEntry).ToString();
+								break;
 							case "POLICY":
 								policy = SubKey.GetValue(oSubEntry).ToString();
 								break;
@@ -817,7 +823,7 @@ namespace CyvoDor
 				{
 					Key = Registry.CurrentUser.CreateSubKey(string.Format("{0}\\{1}", application, signers));
 				}
-				X509Store Store = new X509Store("MY", StoreLocation.CurrentUser);
+				X509Store Store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
 				// OpenExistingOnly makes Open throw if the personal store is missing. Control then
 				// reaches the catch, and nothing is added.
 				Store.Open(OpenFlags.OpenExistingOnly);

@@ -33,5 +33,14 @@ namespace CyvoDor.Properties {
                 return ((string)(this["UrlLOTL"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://updates.example/application/version.xml")]
+        public string UrlUpdates {
+            get {
+                return ((string)(this["UrlUpdates"]));
+            }
+        }
     }
 }

@@ -95,6 +95,7 @@ namespace CyvoDor
       this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
       this.Text = "Aktualizacja TSL";
       this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FormCrlRefreshProgress_FormClosing);
+      this.Shown += new System.EventHandler(this.FormCrlRefreshProgress_Shown);
       this.ResumeLayout(false);
       this.PerformLayout();
     }

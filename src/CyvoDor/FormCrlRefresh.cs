@@ -70,8 +70,6 @@ namespace CyvoDor
       labelFriendlyNameValue.Text             = crlDistributionPoints[0];
       this.proxy                              = proxy;
       checkBoxCloseAfter.Checked              = closeAfter;
-
-      backgroundWorkerCrlRefresh.RunWorkerAsync();
     }
 
     public FormCrlRefresh (eIDAS eidas, ref ArrayList crlListViewItems, bool tslRefreshCRL, ref bool closeAfter, WebProxy proxy)
@@ -102,7 +100,11 @@ namespace CyvoDor
       
       Text                                    = "Aktualizacja TSL 1 z " + (tslFriendlyNames.Length + 1).ToString();
       checkBoxCloseAfter.Checked              = closeAfter;
+    }
 
+    private void FormCrlRefreshProgress_Shown (object sender, EventArgs e)
+    {
+      // The worker posts its progress to the window, so it starts once the window exists.
       backgroundWorkerCrlRefresh.RunWorkerAsync();
     }
 

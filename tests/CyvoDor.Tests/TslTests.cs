@@ -40,6 +40,8 @@ namespace CyvoDor.Tests
                     if (open != form) { open.Close(); break; }
             };
             closer.Start();
+            // the window may be shown well after it is made (as ShowDialog can be); its worker posts to it
+            System.Threading.Thread.Sleep(2000);
             form.Show();
             for (DateTime end = DateTime.Now.AddSeconds(60); form.Canceled && DateTime.Now < end; )
                 Application.DoEvents();

@@ -2,7 +2,7 @@
 # Installs what the build, the tests and the start need from Debian, then builds the stand-ins of stubs/.
 set -e
 need=()
-for pair in mono:mono-devel xvfb-run:xvfb openssl:openssl python3:python3 chronyd:chrony xmlsec1:xmlsec1; do
+for pair in mono:mono-devel xvfb-run:xvfb openssl:openssl python3:python3 chronyd:chrony xmlsec1:xmlsec1 xdg-open:xdg-utils; do
   command -v "${pair%%:*}" >/dev/null || need+=("${pair#*:}")
 done
 # what the native stand-ins (stubs/*.c, built by the build) compile with and read

@@ -344,6 +344,14 @@ namespace CyvoDor
 			{
 				Process p= new Process();
                 p.StartInfo.FileName = file;
+                // Pod Mono plik otwiera program skojarzony w środowisku graficznym (xdg-open),
+                // z rzeczywistą ścieżką pliku...
+                if (Type.GetType("Mono.Runtime") != null)
+                {
+                    p.StartInfo.FileName = "xdg-open";
+                    p.StartInfo.Arguments = string.Format("\"{0}\"", Path.GetFullPath(file.Replace('\\', Path.DirectorySeparatorChar)));
+                    p.StartInfo.UseShellExecute = false;
+                }
 				p.Start();
 			}
 			catch

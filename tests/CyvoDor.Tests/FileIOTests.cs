@@ -29,6 +29,30 @@ namespace CyvoDor.Tests
             Assert.False(FileIO.ValidUrl("http://127.0.0.1:8180/lista crl"));
         }
 
+        [Fact]
+        public void AReferenceGoesToTheDesktopsOpenerByItsRealPath()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "cyvodor-open-" + Guid.NewGuid().ToString("N"))).FullName;
+            string opened = Path.Combine(folder, "opened"), path = Environment.GetEnvironmentVariable("PATH");
+            File.WriteAllText(Path.Combine(folder, "xdg-open"), "#!/bin/sh\necho \"$1\" > " + opened + ".new && mv " + opened + ".new " + opened + "\n");
+            Pki.Run("chmod", "+x " + Path.Combine(folder, "xdg-open"));
+            File.WriteAllText(Path.Combine(folder, "a.txt"), "Umowa");
+            Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
+            try
+            {
+                using (SignTests.MessageBoxCloser())
+                    FileIO.FileOpen(folder + "\\a.txt");
+                for (int i = 0; i < 50 && !File.Exists(opened); i++)
+                    System.Threading.Thread.Sleep(100);
+                Assert.Equal(Path.Combine(folder, "a.txt") + "\n", File.ReadAllText(opened));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+                Directory.Delete(folder, true);
+            }
+        }
+
         static string Png(Icon icon)
         {
             using (MemoryStream png = new MemoryStream())

@@ -23,7 +23,7 @@ namespace CyvoDor.Tests
         /// <summary>
         /// While the returned timer runs, message boxes get closed as a user would close them.
         /// </summary>
-        static Timer MessageBoxCloser()
+        internal static Timer MessageBoxCloser()
         {
             Timer closer = new Timer { Interval = 200, Enabled = true };
             closer.Tick += (sender, e) => { foreach (Form form in new ArrayList(Application.OpenForms)) if (form.Modal) form.Close(); };

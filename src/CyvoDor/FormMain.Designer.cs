@@ -1103,9 +1103,6 @@ namespace CyvoDor
             // 
             this.comboBoxNtpSerwer.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.comboBoxNtpSerwer.FormattingEnabled = true;
-            this.comboBoxNtpSerwer.Items.AddRange(new object[] {
-            "tempus1.gum.gov.pl",
-            "tempus2.gum.gov.pl"});
             this.comboBoxNtpSerwer.Location = new System.Drawing.Point(15, 467);
             this.comboBoxNtpSerwer.Name = "comboBoxNtpSerwer";
             this.comboBoxNtpSerwer.Size = new System.Drawing.Size(422, 21);

@@ -348,9 +348,15 @@ namespace CyvoDor
                                 ApplicationRegistry.TripleDESKey,
                                 ApplicationRegistry.TripleDESIV);
 
+            // Serwery czasu z ustawienia NtpServers pliku konfiguracyjnego programu...
+            foreach (string ntpSerwer in Properties.Settings.Default.NtpServers)
+            {
+                comboBoxNtpSerwer.Items.Add(ntpSerwer);
+            }
+
             int index = 0;
             ApplicationRegistry.GetNtpIndex(out index);
-            // The stored NTP index must lie in 0..Items.Count-1 of the two designer entries.
+            // The stored NTP index must lie in 0..Items.Count-1 of the NtpServers entries.
             // Otherwise setting SelectedIndex throws.
             comboBoxNtpSerwer.SelectedIndex = index;
             
@@ -1120,7 +1126,7 @@ namespace CyvoDor
 
                 // Certificates are shown as of the signing time claimed by the signer when
                 // verification used it, otherwise as of the timestamp time.
-                DateTime dateTime = (!signature.verificationOnSigningTime) ? signature.timestampDateTime :
+                DateTime dateTime = (!signature.verificationOnSigningTime) ? signature.timestampDateTimeUtc :
                                                                             signature.signingTimeUtc;
 
                 Cryptography2.Certificates.CertificateDialog certificateDialog = null;
@@ -1161,7 +1167,7 @@ namespace CyvoDor
             {
                 SignatureInfo signature = (SignatureInfo)(treeViewSigns.SelectedNode.Tag);
 
-                DateTime dateTime = (!signature.verificationOnSigningTime) ? signature.timestampDateTime :
+                DateTime dateTime = (!signature.verificationOnSigningTime) ? signature.timestampDateTimeUtc :
                                                                             signature.signingTimeUtc;
 
                 Cryptography2.Certificates.CertificateDialog certificateDialog = null;
@@ -2148,7 +2154,7 @@ namespace CyvoDor
             }
             else
             {
-                if (signature.timestampDateTime != DateTime.MinValue)
+                if (signature.timestampDateTimeUtc != DateTime.MinValue)
                 {
                     // Timestamp times are printed from the UTC field without conversion, unlike
                     // the signing time, which is shown as local time.

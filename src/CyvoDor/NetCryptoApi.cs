@@ -201,7 +201,7 @@ namespace CyvoDor
 
         // Revoked and TimeNotValid both collapse to NotValid here. Any other non-Valid status
         // becomes Incomplete.
-        x509TSAStatus = certificate.Verify(eidas, chain.ChainPolicy.ExtraStore, crlStore, timestampDateTime);
+        x509TSAStatus = certificate.Verify(eidas, chain.ChainPolicy.ExtraStore, crlStore, timestampDateTimeUtc);
         if (x509TSAStatus == X509CertificateStatus.TimeNotValid || x509TSAStatus == X509CertificateStatus.Revoked)
         {
           throw new Exception("NotValid");

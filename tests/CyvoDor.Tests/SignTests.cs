@@ -1,8 +1,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
+using System.Security.Cryptography.Xml;
 using System.Windows.Forms;
 using System.Xml;
 using Cryptography2.CertificatesStore;
@@ -45,11 +47,22 @@ namespace CyvoDor.Tests
             return Sign(document, newDocument, null, files);
         }
 
+        /// <summary>
+        /// The NTP servers as the window hands them to FormSign, with the NtpServers setting pointed at
+        /// this machine as stubs/ntp.sh does.
+        /// </summary>
+        static ArrayList NtpSerwers()
+        {
+            Properties.Settings.Default["NtpServers"] = new StringCollection { "127.0.0.1", "127.0.0.1" };
+            using (FormMain form = new FormMain())
+                return (ArrayList)typeof(FormMain).GetMethod("NtpSerwers", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(form, null);
+        }
+
         static SignProcessStatus Sign(string document, bool newDocument, TSAConfig tsaConfig, params string[] files)
         {
             X509Certificate2 signer = Store.FindCertificate(StoreName.My, StoreLocation.CurrentUser, Pki.ImportSigner().Thumbprint);
             XAdESXmlDocument xml = newDocument ? new XAdESXmlDocument() : new XAdESXmlDocument(document);
-            SignProcessStatus status = NetCryptoApi.CreateSignature(xml, Eidas(), signer, RSACSP.GetRSACSP(signer, IntPtr.Zero, null), new ArrayList(files), new ArrayList { "127.0.0.1" }, tsaConfig, null);
+            SignProcessStatus status = NetCryptoApi.CreateSignature(xml, Eidas(), signer, RSACSP.GetRSACSP(signer, IntPtr.Zero, null), new ArrayList(files), NtpSerwers(), tsaConfig, null);
             if (status == SignProcessStatus.Valid)
                 xml.Save(document);
             return status;
@@ -72,6 +85,42 @@ namespace CyvoDor.Tests
                 signatures.Add(info);
             }
             return signatures;
+        }
+
+        /// <summary>
+        /// Opens the document in the window, selects its first signature and clicks the button; the window
+        /// it opens is read (the status of a certificate dialog, the text of the details) and closed, as are
+        /// message boxes. Returns the signature's label.
+        /// </summary>
+        static string Window(string document, string button, out string shown)
+        {
+            string label, text = null;
+            using (Timer reader = new Timer { Interval = 200, Enabled = true })
+            using (FormMain form = new FormMain(document))
+            {
+                reader.Tick += delegate
+                {
+                    foreach (Form open in new ArrayList(Application.OpenForms))
+                        if (open.Modal)
+                        {
+                            if (open is FormSignDetails)
+                                text = open.Controls.Find("richTextBoxSignDetails", true)[0].Text;
+                            else if (open is Cryptography2.Certificates.CertificateDialog)
+                                foreach (ListViewItem row in ((ListView)open.Controls.Find("listViewCertificateDetails", true)[0]).Items)
+                                    if (row.Text == "Status weryfikacji")
+                                        text = row.SubItems[1].Text;
+                            open.Close();
+                        }
+                };
+                form.Show();
+                Application.DoEvents();
+                TreeView signs = (TreeView)typeof(FormMain).GetField("treeViewSigns", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(form);
+                signs.SelectedNode = signs.Nodes[0];
+                label = signs.SelectedNode.Text;
+                typeof(FormMain).GetMethod(button, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(form, new object[] { form, EventArgs.Empty });
+            }
+            shown = text;
+            return label;
         }
 
         string File(string name, string text)
@@ -101,7 +150,7 @@ namespace CyvoDor.Tests
         }
 
         [Fact]
-        public void ASignatureTimeStampIsReadBackAndARefusalOrAForeignTokenFails()
+        public void ASignatureTimeStampIsReadBackAndShownAndARefusalOrAForeignTokenFails()
         {
             eIDAS eidas;
             TslTests.Update("eu-lotl.xml", new ArrayList(), out eidas).Close();
@@ -111,6 +160,11 @@ namespace CyvoDor.Tests
             Assert.Equal(SignatureAttributesStatus.Valid, signature.timeStampStatus);
             Assert.Equal(Pki.Certificate("tsa").Thumbprint, signature.x509TSA.Thumbprint);
             Assert.InRange(signature.timestampDateTimeUtc, signature.signingTimeUtc.AddSeconds(-2), DateTime.UtcNow);
+
+            // the window labels the signature with its timestamp's time and checks the TSA's certificate at it
+            string tsaStatus;
+            Assert.Contains(signature.timestampDateTimeUtc.ToLongTimeString(), Window(document, "buttonTSACertificate_Click", out tsaStatus));
+            Assert.Equal("Certyfikat poprawny", tsaStatus);
 
             // the token of another hash in place of the signature's
             TimeStamp other = new TimeStamp("2.16.840.1.101.3.4.2.1", new byte[32], String.Empty, 1, true);
@@ -126,6 +180,45 @@ namespace CyvoDor.Tests
             Assert.Equal(SignProcessStatus.ResponseBadStatus, Sign(document, true, Tsa(TimeStampTests.Tsa, "1.2.3.9"), file));
             TimeStampTests.RelayOnce(request => { request[request.Length - 4] ^= 1; return request; });
             Assert.Equal(SignProcessStatus.ResponseBadStatus, Sign(document, true, Tsa(TimeStampTests.Relay, String.Empty), file));
+        }
+
+        [Fact]
+        public void AnArchiveFormVerifiesUntilAnArchivedValueChanges()
+        {
+            const string Xades = "http://uri.etsi.org/01903/v1.3.2#";
+            eIDAS eidas;
+            TslTests.Update("eu-lotl.xml", new ArrayList(), out eidas).Close();
+            string document = Path.Combine(folder, "umowa.sxml");
+            Assert.Equal(SignProcessStatus.Valid, Sign(document, true, Tsa(TimeStampTests.Tsa, String.Empty), File("umowa.txt", "Umowa")));
+
+            // the CA, signer and TSA certificates, the CA's CRL and the local TSA's token over the archive imprint
+            XAdESXmlDocument xml = new XAdESXmlDocument(document);
+            XmlNode properties = xml.GetElementsByTagName("UnsignedSignatureProperties", Xades)[0];
+            XmlNode certificates = properties.AppendChild(xml.CreateElement("xades", "CertificateValues", Xades));
+            foreach (string name in new[] { "ca", "signer", "tsa" })
+                certificates.AppendChild(xml.CreateElement("xades", "EncapsulatedX509Certificate", Xades)).InnerText = Convert.ToBase64String(Pki.Certificate(name).RawData);
+            RevocationValuesProperty crls = new RevocationValuesProperty("xades", null);
+            crls.AddEncapsulatedCRLValue(new EncapsulatedCRLValue(String.Empty, String.Empty, new Cryptography2.CRLs.CRL(System.IO.File.ReadAllBytes(Pki.Path("ca.crl")))));
+            properties.AppendChild(xml.ImportNode(crls.GetXml(), true));
+            byte[] imprint = ArchiveTimeStampProperty.ArchiveTimeStampHash(folder + Path.DirectorySeparatorChar, xml, new XAdESSignedXml((XmlElement)xml.Signatures[0]), xml.CreateElement("xades", "ArchiveTimeStamp", Xades), new XmlDsigExcC14NTransform(), true);
+            TimeStamp token = new TimeStamp("1.3.14.3.2.26", imprint, String.Empty, 1, true);
+            Assert.True(token.GetResponse(TimeStampTests.Tsa, null));
+            ArchiveTimeStampProperty archive = new ArchiveTimeStampProperty("xades", "ds");
+            archive.AddEncapsulatedTimeStamp(new EncapsulatedTimeStamp(String.Empty, String.Empty, new TimeStamp(token.Response.rawData)));
+            properties.AppendChild(xml.ImportNode(archive.GetXml(), true));
+            xml.Save(document);
+
+            string details;
+            Window(document, "buttonSignDetails_Click", out details);
+            Assert.Contains("Postać archiwalna podpisu:", details);
+            Assert.DoesNotContain("Negatywnie", details);
+
+            XmlDocument changed = new XmlDocument { PreserveWhitespace = true };
+            changed.Load(document);
+            ((XmlElement)changed.GetElementsByTagName("RevocationValues", Xades)[0]).SetAttribute("Id", "rv");
+            changed.Save(document);
+            Window(document, "buttonSignDetails_Click", out details);
+            Assert.Contains("powód: Niepoprawna postać archiwalna podpisu", details);
         }
 
         static TSAConfig Tsa(string uri, string policy)

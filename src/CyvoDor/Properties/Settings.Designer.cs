@@ -42,5 +42,14 @@ namespace CyvoDor.Properties {
                 return ((string)(this["UrlUpdates"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("<?xml version=\"1.0\" encoding=\"utf-16\"?>\r\n<ArrayOfString xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\">\r\n  <string>tempus1.gum.gov.pl</string>\r\n  <string>tempus2.gum.gov.pl</string>\r\n</ArrayOfString>")]
+        public global::System.Collections.Specialized.StringCollection NtpServers {
+            get {
+                return ((global::System.Collections.Specialized.StringCollection)(this["NtpServers"]));
+            }
+        }
     }
 }

@@ -51,18 +51,18 @@ namespace CyvoDor.Tests
         /// The NTP servers as the window hands them to FormSign, with the NtpServers setting pointed at
         /// this machine as stubs/ntp.sh does.
         /// </summary>
-        static ArrayList NtpSerwers()
+        static readonly Lazy<ArrayList> NtpSerwers = new Lazy<ArrayList>(() =>
         {
             Properties.Settings.Default["NtpServers"] = new StringCollection { "127.0.0.1", "127.0.0.1" };
             using (FormMain form = new FormMain())
                 return (ArrayList)typeof(FormMain).GetMethod("NtpSerwers", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(form, null);
-        }
+        });
 
         static SignProcessStatus Sign(string document, bool newDocument, TSAConfig tsaConfig, params string[] files)
         {
             X509Certificate2 signer = Store.FindCertificate(StoreName.My, StoreLocation.CurrentUser, Pki.ImportSigner().Thumbprint);
             XAdESXmlDocument xml = newDocument ? new XAdESXmlDocument() : new XAdESXmlDocument(document);
-            SignProcessStatus status = NetCryptoApi.CreateSignature(xml, Eidas(), signer, RSACSP.GetRSACSP(signer, IntPtr.Zero, null), new ArrayList(files), NtpSerwers(), tsaConfig, null);
+            SignProcessStatus status = NetCryptoApi.CreateSignature(xml, Eidas(), signer, RSACSP.GetRSACSP(signer, IntPtr.Zero, null), new ArrayList(files), NtpSerwers.Value, tsaConfig, null);
             if (status == SignProcessStatus.Valid)
                 xml.Save(document);
             return status;

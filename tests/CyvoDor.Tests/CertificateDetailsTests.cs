@@ -61,6 +61,17 @@ namespace CyvoDor.Tests
         }
 
         [Fact]
+        public void EveryCrlDistributionPointAndAQcStatementOfAnotherKindAreRead()
+        {
+            Certificate certificate = Made("1", "crlDistributionPoints = a, b\nqcStatements = ASN1:SEQUENCE:statements\n[a]\nfullname = URI:http://127.0.0.1:8180/a.crl\n[b]\nfullname = URI:http://127.0.0.1:8180/b.crl\n" +
+                "[statements]\na = SEQUENCE:other\nb = SEQUENCE:compliance\n[other]\no = OID:1.2.3.4\nv = INTEGER:5\n[compliance]\no = OID:0.4.0.1862.1.1\n");
+            Assert.Equal(new object[] { "http://127.0.0.1:8180/a.crl", "http://127.0.0.1:8180/b.crl" }, certificate.CRLDistrubitionPoints.ToArray());
+            System.Threading.Tasks.Task<string> shown = System.Threading.Tasks.Task.Run(() => new Extension(certificate.Extensions["1.3.6.1.5.5.7.1.3"]).Format(false));
+            Assert.True(shown.Wait(10000));
+            Assert.Equal("Oświadczenie wydawcy=Certyfikat jest certyfikatem kwalifikowanym", shown.Result);
+        }
+
+        [Fact]
         public void PolicyQualifiersQcStatementsAndDirectoryAttributesShowTheirValues()
         {
             string notice = "Certyfikat kwalifikowany wydany zgodnie z rozporządzeniem eIDAS; zasady stosowania i ograniczenia odpowiedzialności opisuje polityka – zażółć";

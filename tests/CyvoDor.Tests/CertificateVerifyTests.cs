@@ -5,13 +5,15 @@ using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using Cryptography2.Certificates;
 using Cryptography2.CRLs;
+using Cryptography2.CertificatesStore;
 using Cryptography2.eIDAS;
 using Xunit;
 
 namespace CyvoDor.Tests
 {
     /// <summary>
-    /// A CA hierarchy of the tests' own, made by crl-pki.sh with openssl (names unique to the run).
+    /// A CA hierarchy of the tests' own, made by crl-pki.sh with openssl (names unique to the run);
+    /// its root is trusted while the tests run, as a user trusts one: in CurrentUser Root.
     /// </summary>
     public class CrlPki : IDisposable
     {
@@ -20,9 +22,18 @@ namespace CyvoDor.Tests
         public CrlPki()
         {
             Pki.Run("bash", System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../crl-pki.sh")) + " " + Dir + " " + System.IO.Path.GetFileName(Dir));
+            Roots(store => store.Add(Certificate("root")));
         }
 
-        public void Dispose() { Directory.Delete(Dir, true); }
+        public void Dispose() { Roots(store => store.Remove(Certificate("root"))); Directory.Delete(Dir, true); }
+
+        public static void Roots(Action<X509Store> change)
+        {
+            X509Store store = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
+            store.Open(OpenFlags.ReadWrite);
+            change(store);
+            store.Close();
+        }
 
         public X509Certificate2 Certificate(string name) { return new X509Certificate2(System.IO.Path.Combine(Dir, name + ".cer")); }
 
@@ -31,7 +42,7 @@ namespace CyvoDor.Tests
         public X509Certificate2Collection CAs()
         {
             X509Certificate2Collection cas = new X509Certificate2Collection();
-            foreach (string name in new[] { "root", "ca", "ca-revoked", "ca-hold", "ca-expired" })
+            foreach (string name in new[] { "root", "ca", "ca-revoked", "ca-hold", "ca-expired", "rogue" })
                 cas.Add(Certificate(name));
             return cas;
         }
@@ -48,6 +59,7 @@ namespace CyvoDor.Tests
         [Theory]
         [InlineData("good", "ca root", X509CertificateStatus.Valid)]
         [InlineData("revoked", "ca root", X509CertificateStatus.Revoked)]
+        [InlineData("unspecified", "ca root", X509CertificateStatus.Revoked)]
         [InlineData("hold", "ca root", X509CertificateStatus.Hold)]
         [InlineData("good", "root", X509CertificateStatus.CrlNotFound)]
         [InlineData("good", "ca-stale root", X509CertificateStatus.CrlTimeNotValid)]
@@ -58,6 +70,7 @@ namespace CyvoDor.Tests
         [InlineData("good", "ca", X509CertificateStatus.ChainCrlNotFound)]
         [InlineData("good", "ca root-stale", X509CertificateStatus.ChainCrlTimeNotValid)]
         [InlineData("ca-expired-user", "root ca-expired", X509CertificateStatus.ChainTimeNotValid)]
+        [InlineData("rogue-user", "rogue", X509CertificateStatus.ChainNotBuild)]
         public void VerifyWithTheSignaturesCertificatesAndCrls(string certificate, string crls, X509CertificateStatus expected)
         {
             CRLCollection crlStore = new CRLCollection();
@@ -66,6 +79,16 @@ namespace CyvoDor.Tests
 
             Certificate subject = new Certificate(pki.Certificate(certificate));
             Assert.Equal(expected, subject.Verify(NoTrustedList(), pki.CAs(), crlStore, DateTime.UtcNow));
+        }
+
+        [Fact]
+        public void TheStoreListsItsExpiredCertificatesUnlessOnlyValidOnesAreAsked()
+        {
+            X509Certificate2 expired = pki.Certificate("expired");
+            CrlPki.Roots(store => store.Add(expired));
+            Assert.Contains(Store.Certificates(StoreName.Root, StoreLocation.CurrentUser, false).Cast<X509Certificate2>(), c => c.Thumbprint == expired.Thumbprint);
+            Assert.DoesNotContain(Store.Certificates(StoreName.Root, StoreLocation.CurrentUser, true).Cast<X509Certificate2>(), c => c.Thumbprint == expired.Thumbprint);
+            CrlPki.Roots(store => store.Remove(expired));
         }
 
         [Fact]

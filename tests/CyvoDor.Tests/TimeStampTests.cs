@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Security.Cryptography;
+using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
 using Cryptography2.RFC3161;
 using XAdES;
@@ -48,6 +49,20 @@ namespace CyvoDor.Tests
             Assert.Equal(Sha256, token.Response.tstInfo.messageImprint.pszObjId);
             Assert.Equal(timeStamp.Response.tstInfo.messageImprint.hashedMessage, token.Response.tstInfo.messageImprint.hashedMessage);
             Assert.Equal(timeStamp.X509Tsa.Thumbprint, token.X509Tsa.Thumbprint);
+        }
+
+        [Fact]
+        public void TheCertificateOfATokenThatCarriesItsChainIsItsSigners()
+        {
+            X509Certificate2 signer = new X509Certificate2(Pki.Path("signer.pfx"), "test"), x509 = null;
+            SignedCms cms = new SignedCms(new ContentInfo(new byte[] { 1, 2, 3 }));
+            CmsSigner cmsSigner = new CmsSigner(signer);
+            cmsSigner.Certificates.Add(Pki.Certificate("ca"));
+            cms.ComputeSignature(cmsSigner, true);
+            byte[] content = null;
+            bool valid = false;
+            Assert.True(Cryptography2.PKCS7.PKCS7.Verify(cms, ref content, ref x509, ref valid));
+            Assert.Equal(signer.Thumbprint, x509.Thumbprint);
         }
 
         [Fact]

@@ -79,6 +79,11 @@ namespace CyvoDor.Tests
             eidas = new eIDAS("PL", ApplicationRegistry.TripleDESKey, ApplicationRegistry.TripleDESIV);
             Assert.Equal(TrustServiceType.QualifiedCertificate, eidas.GetX509CertificateType(new Certificate(Pki.Certificate("signer"))));
             Assert.Equal(TrustServiceType.NotTrustedCertificate, eidas.GetX509CertificateType(new Certificate(Pki.Certificate("other"))));
+
+            // the listed CA vouches for its chain; its CRL is in the CA store, not in another one
+            Certificate signer = new Certificate(Pki.Certificate("signer"));
+            Assert.Equal(X509CertificateStatus.Valid, signer.Verify(eidas, StoreName.CertificateAuthority, StoreLocation.CurrentUser, DateTime.UtcNow));
+            Assert.Equal(X509CertificateStatus.CrlNotFound, signer.Verify(eidas, StoreName.AddressBook, StoreLocation.CurrentUser, DateTime.UtcNow));
         }
 
         [Theory]

@@ -2,8 +2,9 @@
 # Makes with openssl, in $1, a CA hierarchy for the certificate verification tests; $2 goes into
 # every name, so that each run's CAs are its own. A root (root) issues a CA (ca) and the CAs
 # ca-revoked, ca-hold (listed on root.crl) and ca-expired, each with a certificate (ca-*-user);
-# ca issues good, revoked and hold (listed on ca.crl) and expired. Each CA has a CRL (<ca>.crl);
-# *-stale.crl are out of date.
+# ca issues good, revoked, unspecified (revoked with no reason) and hold (listed on ca.crl) and
+# expired. A root of its own (rogue), which the tests do not trust, issues rogue-user. Each CA has
+# a CRL (<ca>.crl); *-stale.crl are out of date.
 set -e
 mkdir -p "$1" && cd "$1"
 tag=$2
@@ -36,7 +37,8 @@ subjectKeyIdentifier = hash
 basicConstraints = CA:false
 keyUsage = critical, digitalSignature, nonRepudiation
 CNF
-: > root.txt && : > ca.txt
+: > root.txt && : > ca.txt && : > rogue.txt
+sed -n "/^\[root\]/,/^rand_serial/p" ca.cnf | sed "s/root/rogue/" >> ca.cnf
 req() { openssl req -new -newkey rsa:2048 -nodes -keyout "$1.key" -subj "/CN=$1 $tag" -out "$1.csr" 2>/dev/null; }
 issue() { # name issuer extension [from to]
   req "$1"
@@ -49,9 +51,12 @@ crl() { # issuer file [from to]
     -crl_nextupdate "${4:-$(date -u -d '+30 days' +%Y%m%d%H%M%SZ)}" 2>/dev/null
   openssl crl -in "$2.pem" -outform DER -out "$2"
 }
-req root
-openssl x509 -req -in root.csr -signkey root.key -days 3650 -sha256 -extfile ca.cnf -extensions ca_ext -out root.crt 2>/dev/null
-openssl x509 -in root.crt -outform DER -out root.cer
+for r in root rogue; do
+  req $r
+  openssl x509 -req -in $r.csr -signkey $r.key -days 3650 -sha256 -extfile ca.cnf -extensions ca_ext -out $r.crt 2>/dev/null
+  openssl x509 -in $r.crt -outform DER -out $r.cer
+done
+issue rogue-user rogue user
 issue ca root ca_ext
 issue ca-revoked root ca_ext
 issue ca-hold root ca_ext
@@ -64,13 +69,16 @@ done
 issue good ca user
 issue revoked ca user
 issue hold ca user
+issue unspecified ca user
 issue expired ca user 20200101000000Z 20210101000000Z
 openssl ca -config ca.cnf -name ca -revoke revoked.crt -crl_reason keyCompromise 2>/dev/null
+openssl ca -config ca.cnf -name ca -revoke unspecified.crt 2>/dev/null
 openssl ca -config ca.cnf -name ca -revoke hold.crt -crl_hold holdInstructionReject 2>/dev/null
 openssl ca -config ca.cnf -name root -revoke ca-revoked.crt -crl_reason keyCompromise 2>/dev/null
 openssl ca -config ca.cnf -name root -revoke ca-hold.crt -crl_hold holdInstructionReject 2>/dev/null
 crl ca ca.crl
 crl root root.crl
+crl rogue rogue.crl
 for c in revoked hold expired; do crl "ca-$c" "ca-$c.crl"; done
 crl ca ca-stale.crl 20200101000000Z 20200201000000Z
 crl root root-stale.crl 20200101000000Z 20200201000000Z

@@ -38,6 +38,7 @@ namespace Cryptography2.CSP
         public static RSACryptoServiceProvider GetRSACSP(X509Certificate2 x509, IntPtr parentWindowHandle, SecureString password)
         {
             UInt32 CERT_KEY_PROV_INFO_PROP_ID = 2;
+            int CRYPT_MACHINE_KEYSET = 0x20;
             int pcbData = 0;
             RSACryptoServiceProvider rsaService = null;
             IntPtr pProvInfo = IntPtr.Zero;
@@ -63,13 +64,20 @@ namespace Cryptography2.CSP
                 CRYPT_KEY_PROV_INFO CryptKeyProvInfo = (CRYPT_KEY_PROV_INFO)Marshal.PtrToStructure(pProvInfo, typeof(CRYPT_KEY_PROV_INFO));
 
                 CspParameters rsaParams = new CspParameters();
-                // This is the parent window for any provider prompt, such as a PIN dialog.
+                // This is the parent window for any provider prompt, such as a PIN dialog. A
+                // supplied password (a PIN) is given to the provider instead of that prompt.
                 rsaParams.ParentWindowHandle = parentWindowHandle;
+                if (password != null)
+                    rsaParams.KeyPassword = password;
 
                 rsaParams.KeyContainerName = CryptKeyProvInfo.pwszContainerName;
                 rsaParams.ProviderName = CryptKeyProvInfo.pwszProvName;
                 rsaParams.ProviderType = CryptKeyProvInfo.dwProvType;
                 rsaParams.KeyNumber = CryptKeyProvInfo.dwKeySpec;
+                // Only the recorded key is opened, never a new one made, and in the machine's
+                // key store when the flags say so (CRYPT_MACHINE_KEYSET).
+                rsaParams.Flags = CspProviderFlags.UseExistingKey |
+                                  (((CryptKeyProvInfo.dwFlags & CRYPT_MACHINE_KEYSET) != 0) ? CspProviderFlags.UseMachineKeyStore : CspProviderFlags.NoFlags);
 
                 rsaService = new RSACryptoServiceProvider(rsaParams);
             }

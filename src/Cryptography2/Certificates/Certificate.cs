@@ -530,17 +530,24 @@ namespace Cryptography2.Certificates
         /// Metoda odpowiada na pytanie, czy budowa struktury ścieżki ceryfikacji
         /// zakończona została sukcesem
         /// </summary>
+        /// <param name="eidas">Obiekt listy zaufania kwalifikowanych usługodawców</param>
         /// <param name="x509Chain">Struktura ścieżki certyfikacji</param>
         /// <returns>True - budowa struktury ścieżki ceryfikacji zakończona sukcesem, false - budowa struktury ścieżki ceryfikacji - błąd</returns>
-        private bool FullChain(X509Chain x509Chain)
+        private bool FullChain(eIDAS.eIDAS eidas, X509Chain x509Chain)
         {
             bool fullChain = true;
 
             foreach (X509ChainStatus x509ChainStatus in x509Chain.ChainStatus)
             {
-                // Only PartialChain makes the chain incomplete. Other chain flags are checked
+                // PartialChain makes the chain incomplete, and so do an issuer that is no CA by
+                // its basic constraints or key usage, and a root that is neither in the Root
+                // store nor a service on the trust list. Other chain flags are checked
                 // separately or ignored.
-                if (x509ChainStatus.Status == X509ChainStatusFlags.PartialChain)
+                if ((x509ChainStatus.Status == X509ChainStatusFlags.PartialChain) ||
+                    (x509ChainStatus.Status == X509ChainStatusFlags.InvalidBasicConstraints) ||
+                    (x509ChainStatus.Status == X509ChainStatusFlags.NotValidForUsage) ||
+                    ((x509ChainStatus.Status == X509ChainStatusFlags.UntrustedRoot) &&
+                     !eIDAS.eIDAS.TrustServices.Contains(eidas.GetX509CertificateType(new Certificate(x509Chain.ChainElements[x509Chain.ChainElements.Count - 1].Certificate)))))
                 {
                     fullChain = false;
                     break;
@@ -831,9 +838,11 @@ namespace Cryptography2.Certificates
             if (x509CRLEntry != null)
             {
                 // An entry counts only if its revocation date is on or before dateTime. A
-                // certificate revoked after the checked date is still Valid for that date.
+                // certificate revoked after the checked date is still Valid for that date. An entry
+                // without a reason code counts as Revoked; only the reason certificateHold gives Hold.
                 if (DateTime.Compare(x509CRLEntry.RevocationDate, dateTime) <= 0)
                 {
+                    revocationStatus = X509CertificateStatus.Revoked;
                     foreach (X509Extension extension in x509CRLEntry.Extensions)
                     {
                         if (extension.Oid.Value == "2.5.29.21")
@@ -900,15 +909,16 @@ namespace Cryptography2.Certificates
                 }
 
                 // Unknown roots are allowed so that a chain to a root outside the trusted store
-                // still builds. Revocation is left to the CRL logic below, and the verification
-                // time is fixed so that Windows checks the chain as of the requested date.
+                // still builds; FullChain then accepts such a root only from the trust list.
+                // Revocation is left to the CRL logic below, and the verification time is fixed
+                // so that Windows checks the chain as of the requested date.
                 chain.ChainPolicy.VerificationFlags = X509VerificationFlags.AllowUnknownCertificateAuthority;
                 chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
                 chain.ChainPolicy.VerificationTime = dateTime;
 
                 Chain.Build(ref chain, subject);
 
-                if (!FullChain(chain))
+                if (!FullChain(eidas, chain))
                     status = X509CertificateStatus.ChainNotBuild;
 
                 if ((status == X509CertificateStatus.Valid) && (!IntegralChain(chain)))
@@ -1030,7 +1040,7 @@ namespace Cryptography2.Certificates
                 status = X509CertificateStatus.Valid;
 
             if (status == X509CertificateStatus.Valid)
-                status = Verify(eidas, chain, null, null, StoreName.CertificateAuthority, StoreLocation.CurrentUser, null, X509Certificate2, dateTime);
+                status = Verify(eidas, chain, null, null, storeName, storeLocation, null, X509Certificate2, dateTime);
 
             if (status == X509CertificateStatus.Valid)
             {
@@ -1046,8 +1056,8 @@ namespace Cryptography2.Certificates
                                chain,
                                null,
                                null,
-                               StoreName.CertificateAuthority,
-                               StoreLocation.CurrentUser,
+                               storeName,
+                               storeLocation,
                                chain.ChainElements[((chain.ChainElements.Count - 1) == index) ? index : (index + 1)].Certificate, 
                                chain.ChainElements[index].Certificate, 
                                dateTime);

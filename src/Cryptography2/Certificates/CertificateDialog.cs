@@ -425,6 +425,8 @@ namespace Cryptography2.Certificates
                 components.Dispose();
             }
             base.Dispose(disposing);
+            if (disposing)
+                monospacedFont.Dispose();
         }
 
         private void InitializeComponent()

@@ -70,7 +70,7 @@ namespace Cryptography2.Certificates
                     {
                         result = string.Format("{0}{1}Kraj pobytu={2}", result, separator, ASNProcessor.Utf8StringDecode(valueData));
                     }
-                    index += attribute.Length;
+                    index += attribute.Length + 1;
                 }
             }
             return result.Trim();
@@ -212,6 +212,7 @@ namespace Cryptography2.Certificates
             byte tag = 0;
             int length = 0;
             long lengthSize = 0L;
+            long position = 0L;
             string oid = string.Empty;
             MemoryStream stream = new MemoryStream();
             byte[] buffer = null;
@@ -227,6 +228,7 @@ namespace Cryptography2.Certificates
                 }
                 while (stream.Position != stream.Length)
                 {
+                    position = stream.Position;
                     while (tag == 48)
                     {
                         length = ASNProcessor.DataLengthDecode(stream, ref lengthSize);
@@ -312,7 +314,7 @@ namespace Cryptography2.Certificates
                         string yearsWord = "rok";
                         if (years > 1)
                         {
-                            yearsWord = years % 10 > 4 || years % 10 == 0 ? "lat" : "lata";
+                            yearsWord = years % 10 >= 2 && years % 10 <= 4 && (years % 100 < 12 || years % 100 > 14) ? "lata" : "lat";
                         }
                         retention = string.Format("Okres przechowywania danych certyfikatu={0} {1}", years, yearsWord);
                         if (stream.Position < stream.Length)
@@ -379,6 +381,14 @@ namespace Cryptography2.Certificates
                             tag = (byte)stream.ReadByte();
                         }
                     }
+                    if (stream.Position == position)
+                    {
+                        // Nothing above read this element (such as the value of a statement of
+                        // another kind), so it is skipped.
+                        length = ASNProcessor.DataLengthDecode(stream, ref lengthSize);
+                        stream.Position = stream.Position + length;
+                        tag = (byte)stream.ReadByte();
+                    }
                 }
                 if (statement != string.Empty)
                 {
@@ -434,7 +444,9 @@ namespace Cryptography2.Certificates
                         tag = (byte)stream.ReadByte();
                         while (stream.Position != stream.Length)
                         {
-                            if (tag == 48)
+                            // Only the outer SEQUENCE opens the extension; each later 0x30 is
+                            // a distribution point, read next.
+                            if (tag == 48 && stream.Position == 1)
                             {
                                 length = ASNProcessor.DataLengthDecode(stream, ref lengthSize);
                                 tag = (byte)stream.ReadByte();
@@ -592,7 +604,7 @@ namespace Cryptography2.Certificates
             {
                 result = AuthorityInformationAccess(multiLine);
             }
-            else if (base.Oid.FriendlyName != string.Empty)
+            else if (!string.IsNullOrEmpty(base.Oid.FriendlyName))
             {
                 result = base.Format(multiLine);
             }
@@ -624,7 +636,7 @@ namespace Cryptography2.Certificates
             {
                 name = (string)names[index + 1];
             }
-            else if (base.Oid.FriendlyName != string.Empty)
+            else if (!string.IsNullOrEmpty(base.Oid.FriendlyName))
             {
                 name = base.Oid.FriendlyName;
             }

@@ -9,7 +9,7 @@ namespace Cryptography2.CertificatesStore
 		{
 			X509Store store = new X509Store(storeName, storeLocation);
 			store.Open(OpenFlags.OpenExistingOnly);
-			X509Certificate2Collection c = store.Certificates.Find(X509FindType.FindByTimeValid, DateTime.Now, false);
+			X509Certificate2Collection c = onlyValid ? store.Certificates.Find(X509FindType.FindByTimeValid, DateTime.Now, false) : new X509Certificate2Collection(store.Certificates);
 			store.Close();
 			// Find's validOnly runs X509Certificate2.Verify, whose online revocation check never
 			// passes under Mono; a chain to a trusted root stands for it here, and revocation is

@@ -94,9 +94,9 @@ namespace Cryptography2.PKCS7
 
 				content = cms.ContentInfo.Content;
 
-				if(cms.Certificates.Count>0) 
+				if(cms.SignerInfos.Count>0 && cms.SignerInfos[0].Certificate!=null) 
 				{
-					x509 = cms.Certificates[0];
+					x509 = cms.SignerInfos[0].Certificate;
 				}
 
 				try

@@ -8,6 +8,7 @@ using Cryptography2.eIDAS;
 using Cryptography2.TSL;
 using Microsoft.Win32;
 using System.Security.Cryptography.X509Certificates;
+using System.Security.Cryptography;
 
 namespace CyvoDor
 {
@@ -53,8 +54,9 @@ namespace CyvoDor
 
 		/// <summary>
 		/// Shared key and IV for the TripleDES values this class writes and reads back: the
-		/// trusted-list countries and the proxy password. Changing either makes values already in
-		/// the registry undecryptable, and their readers then fall back to defaults.
+		/// trusted-list countries, and the proxy password as stored before it was protected for the
+		/// user. Changing either makes values already in the registry undecryptable, and their
+		/// readers then fall back to defaults.
 		/// </summary>
 		public static byte[] TripleDESKey = new byte[] {
 			0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08, 0x09, 0x0a, 0x0b, 0x0c, 0x0d, 0x0e, 0x0f, 0x10,
@@ -818,6 +820,7 @@ namespace CyvoDor
 				}
 				// Only the Signers subkey is enumerated. The parent key is opened first only so
 				// that it exists.
+				Key.Close();
 				Key = Registry.CurrentUser.OpenSubKey(string.Format("{0}\\{1}", application, signers));
 				if (Key == null)
 				{
@@ -894,10 +897,9 @@ namespace CyvoDor
 				Key.SetValue("Login", ((NetworkCredential)proxy.Credentials).UserName);
 
 				System.Text.Encoding oEncoding = new System.Text.UTF8Encoding();
-				// The password is stored only encrypted and Base64-encoded, using the same scheme
-				// as the trusted-list countries.
+				// The password is stored only encrypted for the current user and Base64-encoded.
 				byte[] bValue = oEncoding.GetBytes(((NetworkCredential)proxy.Credentials).Password);
-				string value = Convert.ToBase64String(Cryptography2.Symetric.TripleDES.Encrypt(bValue, TripleDESKey, TripleDESIV));
+				string value = Convert.ToBase64String(ProtectedData.Protect(bValue, null, DataProtectionScope.CurrentUser));
 				Key.SetValue("Password", value);
 				Key.Close();
 			}
@@ -952,7 +954,11 @@ namespace CyvoDor
 						}
 						System.Text.Encoding oEncoding = new System.Text.UTF8Encoding();
 						byte[] bValue = Convert.FromBase64String(Key.GetValue(oEntry).ToString());
-						((NetworkCredential)proxy.Credentials).Password = oEncoding.GetString(Cryptography2.Symetric.TripleDES.Decrypt(bValue, TripleDESKey, TripleDESIV));
+						byte[] password;
+						// A password stored before it was protected for the user is still read with the TripleDES key.
+						try { password = ProtectedData.Unprotect(bValue, null, DataProtectionScope.CurrentUser); }
+						catch (Exception) { password = Cryptography2.Symetric.TripleDES.Decrypt(bValue, TripleDESKey, TripleDESIV); }
+						((NetworkCredential)proxy.Credentials).Password = oEncoding.GetString(password);
 					}
 				}
 				Key.Close();

@@ -264,6 +264,15 @@ namespace CyvoDor
                 HttpWebResponse response = (HttpWebResponse)getData.GetResponse();
                 Int32 readed;
                 buffer = new BufferedStream(response.GetResponseStream());
+                // Bez podanej długości (np. przesyłanie porcjami) dane czytane są do końca strumienia
+                if (response.ContentLength < 0)
+                {
+                    MemoryStream whole = new MemoryStream();
+                    buffer.CopyTo(whole);
+                    data = whole.ToArray();
+                    buffer.Close();
+                    return true;
+                }
                 data = new byte[response.ContentLength];
                 Int32 readFrom = 0;
                 readed = data.Length;
@@ -271,6 +280,8 @@ namespace CyvoDor
                 do
                 {
                     readed = buffer.Read(data, readFrom, readed);
+                    // Połączenie zamknięte przed odebraniem podanej długości
+                    if (readed == 0 && readFrom != data.Length) throw new EndOfStreamException();
                     readFrom = readFrom + readed;
                     if ((readFrom + readed) > (data.Length - 1)) readed = data.Length - readFrom;
                 } while (readFrom != data.Length);
@@ -353,6 +364,7 @@ namespace CyvoDor
                     p.StartInfo.UseShellExecute = false;
                 }
 				p.Start();
+				p.Dispose();
 			}
 			catch
 			{

@@ -155,7 +155,7 @@ namespace CyvoDor
 			try
 			{
 				// Sprawdź, czy wersja programu to same cyfry bez kropek oddzielających grupy cyfr.
-				Convert.ToInt32(this.version.Replace(".", String.Empty).Trim());
+				Decimal.Parse(this.version.Replace(".", String.Empty).Trim(), System.Globalization.NumberStyles.Integer);
 
 				// Jeżeli nie udało się pobrać wersji lub jest nieprawidłowa, zgłoś błąd.
 				if (version.Equals(String.Empty) || lastVersion.Equals(String.Empty)) throw new Exception();

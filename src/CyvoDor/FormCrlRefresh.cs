@@ -64,6 +64,12 @@ namespace CyvoDor
       // The caller's array is copied, so later changes to it do not affect this run.
       this.crlDistributionPoints = new string[crlDistributionPoints.Length];
       crlDistributionPoints.CopyTo(this.crlDistributionPoints, 0);
+      // Without eIDAS no trusted list is refreshed; the worker refreshes only the CRLs of the given
+      // points, each named by its address.
+      tslFriendlyNames                        = new string[0];
+      crlListViewItems                        = new ArrayList();
+      foreach (string point in crlDistributionPoints)
+        crlListViewItems.Add(new ListViewItem(new string[] { point, point }));
 
       refreshProgress                         = new RefreshProgress(OnRefreshProgress);
       // Throws if crlDistributionPoints is empty.
@@ -140,16 +146,21 @@ namespace CyvoDor
 
         currentDistributionPointFriendlyName   = "EU";
         currentDistributionPoint = Properties.Settings.Default.UrlLOTL;
+        // A form made for given CRL distribution points has no eIDAS and skips the trusted lists.
+        if (eidas != null)
         try
         {
           // The list of trusted lists is fetched first because each national list is verified
-          // against pointers taken from eidas.LOTL; if this fetch fails, eidas.LOTL keeps whatever
-          // it held before.
-          eidas.LOTL = new TSL (new Uri (currentDistributionPoint), proxy);
-          otherTSLPointers = eidas.LOTL.GetOtherTSLPointersBySchemeTerritory("EU");
+          // against pointers taken from eidas.LOTL; if this fetch or its verification fails,
+          // eidas.LOTL keeps whatever it held before.
+          TSL lotl = new TSL (new Uri (currentDistributionPoint), proxy);
+          otherTSLPointers = lotl.GetOtherTSLPointersBySchemeTerritory("EU");
           
-          if (eidas.LOTL.Verify(validationDateTime, otherTSLPointers) == TSLVerificationStatus.Valid)
+          if (lotl.Verify(validationDateTime, otherTSLPointers) == TSLVerificationStatus.Valid)
+          {
+            eidas.LOTL = lotl;
             Cryptography2.eIDAS.eIDAS.SaveLOTLInTSLRepository (eidas.LOTL, ApplicationRegistry.TripleDESKey, ApplicationRegistry.TripleDESIV);
+          }
           else throw new System.Security.Cryptography.CryptographicException("Lista LOTL negatywnie walidowana");
         }
         catch
@@ -162,12 +173,12 @@ namespace CyvoDor
         Object[] param;
         
         param                       = new object [4];
-        param[0]                    = true;
-        param[1]                    = tslFriendlyNames[0];
+        param[0]                    = (eidas != null);
+        param[1]                    = (eidas != null) ? tslFriendlyNames[0] : crlDistributionPoints[0];
         // Counts run over the list of lists plus every national list, so with 27 countries the
         // title reads "Aktualizacja TSL 2 z 28" as the first national list starts.
-        param[2]                    = (1 + tslFriendlyNames.Length);
-        param[3]                    = 2;
+        param[2]                    = (eidas != null) ? (1 + tslFriendlyNames.Length) : crlDistributionPoints.Length;
+        param[3]                    = (eidas != null) ? 2 : 0;
 
         // Progress is posted to the UI thread and the worker waits for it, so the shared param
         // array is not overwritten before the form has read it.
@@ -193,7 +204,7 @@ namespace CyvoDor
           refreshed = true;
         }
         
-        Uri[] tslDistributionPoints = (Uri[])eidas.TSLDistributionPoints.ToArray(typeof(Uri));
+        Uri[] tslDistributionPoints = (eidas != null) ? (Uri[])eidas.TSLDistributionPoints.ToArray(typeof(Uri)) : new Uri[0];
         for (int i = 0; i < tslDistributionPoints.Length; i++)
         {
           currentDistributionPointFriendlyName   = tslFriendlyNames[i];
@@ -293,7 +304,7 @@ namespace CyvoDor
             param[0]        = true;
             param[1]        = string.Empty;
             param[2]        = 1 + tslFriendlyNames.Length;
-            param[3]        = i + 1;
+            param[3]        = i + 2;
             result          = this.BeginInvoke(refreshProgress, param);
           }
 
@@ -386,9 +397,9 @@ namespace CyvoDor
 
     private void backgroundWorkerCrlRefresh_RunWorkerCompleted (object sender, RunWorkerCompletedEventArgs e)
     {
-      // canceled starts as true in both constructors and becomes false only here, so a form closed
-      // before the worker finishes still reports Canceled as true.
-      canceled  = false;
+      // canceled starts as true in both constructors and becomes false only here, for a run that
+      // was not cancelled, so a form closed before the worker finishes still reports Canceled as true.
+      canceled  = backgroundWorkerCrlRefresh.CancellationPending;
 
       // Cancellation or a failure outside the per-list handlers closes the form with no summary.
       if (refreshed && !backgroundWorkerCrlRefresh.CancellationPending)

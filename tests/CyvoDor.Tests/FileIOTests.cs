@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace CyvoDor.Tests
@@ -51,6 +55,34 @@ namespace CyvoDor.Tests
                 Environment.SetEnvironmentVariable("PATH", path);
                 Directory.Delete(folder, true);
             }
+        }
+
+        [Theory]
+        [InlineData("Content-Length: 5", "Umowa")]
+        [InlineData("Transfer-Encoding: chunked", "5\r\nUmowa\r\n0\r\n")]
+        [InlineData("Content-Length: 100", "Umowa")]
+        public void ADownloadReadsTheWholeBodyOrFails(string header, string body)
+        {
+            TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            Task.Run(() =>
+            {
+                using (TcpClient client = server.AcceptTcpClient())
+                {
+                    StreamReader request = new StreamReader(client.GetStream());
+                    while (request.ReadLine() != "") { }
+                    byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nConnection: close\r\n" + header + "\r\n\r\n" + body + "\r\n");
+                    client.GetStream().Write(reply, 0, reply.Length);
+                }
+                server.Stop();
+            });
+            byte[] data = null;
+            Task<bool> download = Task.Run(() => FileIO.FileDownload("http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port + "/umowa.txt", ref data, null));
+
+            Assert.True(download.Wait(20000), "the download ends");
+            Assert.Equal(!header.EndsWith("100"), download.Result);
+            if (download.Result)
+                Assert.Equal("Umowa", Encoding.ASCII.GetString(data));
         }
 
         static string Png(Icon icon)

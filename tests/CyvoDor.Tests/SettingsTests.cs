@@ -25,6 +25,15 @@ namespace CyvoDor.Tests
             Assert.Equal("http://127.0.0.1:3128/", read.Address.AbsoluteUri);
             Assert.Equal("jan", ((NetworkCredential)read.Credentials).UserName);
             Assert.Equal("tajne hasło", ((NetworkCredential)read.Credentials).Password);
+
+            // stored for the user, not with the key in the program; a password stored that way is still read
+            Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\BRILADOR Katowice\\SYMERA QuaveLio\\LANSettings", true);
+            string old = Convert.ToBase64String(Cryptography2.Symetric.TripleDES.Encrypt(System.Text.Encoding.UTF8.GetBytes("stare hasło"), ApplicationRegistry.TripleDESKey, ApplicationRegistry.TripleDESIV));
+            Assert.NotEqual(Convert.ToBase64String(Cryptography2.Symetric.TripleDES.Encrypt(System.Text.Encoding.UTF8.GetBytes("tajne hasło"), ApplicationRegistry.TripleDESKey, ApplicationRegistry.TripleDESIV)), key.GetValue("Password"));
+            key.SetValue("Password", old);
+            key.Close();
+            ApplicationRegistry.GetLanSettings(ref read);
+            Assert.Equal("stare hasło", ((NetworkCredential)read.Credentials).Password);
         }
 
         /// <summary>

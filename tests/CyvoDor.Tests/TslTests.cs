@@ -32,7 +32,11 @@ namespace CyvoDor.Tests
             File.Delete(Repository + "pl.tmp");
             bool closeAfter = false;
             eidas = new eIDAS("PL", ApplicationRegistry.TripleDESKey, ApplicationRegistry.TripleDESIV);
-            FormCrlRefresh form = new FormCrlRefresh(eidas, ref crlItems, true, ref closeAfter, null);
+            return Run(new FormCrlRefresh(eidas, ref crlItems, true, ref closeAfter, null));
+        }
+
+        static FormCrlRefresh Run(FormCrlRefresh form)
+        {
             Timer closer = new Timer { Interval = 100 };
             closer.Tick += delegate
             {
@@ -91,8 +95,18 @@ namespace CyvoDor.Tests
 
             ArrayList failures = (ArrayList)typeof(FormCrlRefresh).GetField("notRefreshedCrl", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
             Assert.Contains("EU (TSL)", failures.Cast<string>());
-            Assert.Equal("EU", eidas.LOTL.SchemeInformation.SchemeTerritory);
-            Assert.False(File.Exists(Repository + "eu.tmp"));
+            Assert.Null(eidas.LOTL);
+            Assert.False(File.Exists(Repository + "eu.tmp") || File.Exists(Repository + "pl.tmp"));
+        }
+
+        [Fact]
+        public void AWindowForGivenCrlPointsRefreshesThem()
+        {
+            bool closeAfter = false;
+            FormCrlRefresh form = Run(new FormCrlRefresh(new[] { Server + "ca.crl" }, ref closeAfter, null));
+
+            Assert.Equal("Aktualizacja TSL i CRL zakończona pomyślnie", form.Controls.Find("labelFriendlyName", true)[0].Text);
+            form.Close();
         }
 
         [Fact]

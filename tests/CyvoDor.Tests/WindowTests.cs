@@ -17,7 +17,8 @@ namespace CyvoDor.Tests
         [InlineData("99.0.0.0", "Istnieje nowsza wersja aplikacji SYMERA.Quavelio.")]
         [InlineData(null, "Uruchomiono najnowszą wersję aplikacji.")]
         [InlineData("0.0.0.0", "Uruchomiono nieprawidłową wersję aplikacji.")]
-        public void UpdateCheckComparesTheServersVersionWithTheProgramsOwn(string onServer, string shown)
+        [InlineData("3.0.1234.5678", "Uruchomiono najnowszą wersję aplikacji.", "3.0.1234.5678")]
+        public void UpdateCheckComparesTheServersVersionWithTheProgramsOwn(string onServer, string shown, string running = null)
         {
             string own = typeof(FormMain).Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>().InformationalVersion;
             string file = Path.Combine(Path.GetTempPath(), "cyvodor-version-" + Guid.NewGuid().ToString("N") + ".xml");
@@ -26,7 +27,14 @@ namespace CyvoDor.Tests
             try
             {
                 using (FormCheckUpdates form = new FormCheckUpdates(null, false))
+                {
+                    if (running != null)
+                    {
+                        typeof(FormCheckUpdates).GetField("version", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, running);
+                        typeof(FormCheckUpdates).GetMethod("VersionInformation", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
+                    }
                     Assert.Equal(shown, form.Controls.Find("labelInformation", true)[0].Text);
+                }
             }
             finally
             {

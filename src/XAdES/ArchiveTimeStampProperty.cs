@@ -161,7 +161,7 @@ namespace XAdES
 			timeStamps.Add(timeStamp);
 			if (element != null)
 			{
-				XmlDocument document = new XmlDocument();
+				XmlDocument document = element.OwnerDocument;
 				XmlElement newChild = document.CreateElement(prefix, "EncapsulatedTimeStamp", "http://uri.etsi.org/01903/v1.3.2#");
 				if (!timeStamp.Id.Equals(string.Empty))
 				{
@@ -186,7 +186,7 @@ namespace XAdES
 			{
 				string baseFolder = Path.GetFullPath(string.IsNullOrEmpty(path) ? "." : path);
 				if (!baseFolder.EndsWith(Path.DirectorySeparatorChar.ToString())) baseFolder += Path.DirectorySeparatorChar;
-				string fullName = Path.GetFullPath(string.Format("{0}{1}", path, uri));
+				string fullName = Path.GetFullPath(string.Format("{0}{1}", baseFolder, uri));
 				return fullName.StartsWith(baseFolder, System.StringComparison.OrdinalIgnoreCase) ? fullName : null;
 			}
 			catch (System.Exception)
@@ -209,7 +209,7 @@ namespace XAdES
 			catch (System.Exception)
 			{
 				if (fileStream != null) fileStream.Close();
-				bytes = null;
+				throw;
 			}
 			return bytes;
 		}
@@ -243,6 +243,32 @@ namespace XAdES
             transform.LoadInput(innerDocument);
 			Stream stream = (Stream)transform.GetOutput();
 			bytes = new byte[stream.Length];
+			stream.Read(bytes, 0, bytes.Length);
+			stream.Close();
+
+			return bytes;
+		}
+
+		private static byte[] GetReferenceBytes(XmlDocument document, TransformChain transformChain, bool canonizeCarriageReturn)
+		{
+			XmlDocument innerDocument = new XmlDocument();
+			innerDocument.PreserveWhitespace = true;
+			innerDocument.LoadXml(canonizeCarriageReturn ? document.OuterXml.Replace("\r", string.Empty) : document.OuterXml);
+
+			object output = innerDocument;
+			foreach (Transform transform in transformChain)
+			{
+				transform.LoadInput(output);
+				output = transform.GetOutput();
+			}
+			if (!(output is Stream))
+			{
+				Transform transform = new XmlDsigC14NTransform();
+				transform.LoadInput(output);
+				output = transform.GetOutput();
+			}
+			Stream stream = (Stream)output;
+			byte[] bytes = new byte[stream.Length];
 			stream.Read(bytes, 0, bytes.Length);
 			stream.Close();
 
@@ -304,7 +330,7 @@ namespace XAdES
 
 				foreach (Reference reference in signature.SignedInfo.References)
 				{
-					bytes = !reference.Uri.StartsWith("#") ? GetReferenceBytes(GetReferencePath(path, reference.Uri)) : GetReferenceBytes(document, reference.Uri.Substring(1), new XmlDsigC14NTransform(), canonizeCarriageReturn);
+					bytes = reference.Uri.Length == 0 ? GetReferenceBytes(document, reference.TransformChain, canonizeCarriageReturn) : !reference.Uri.StartsWith("#") ? GetReferenceBytes(GetReferencePath(path, reference.Uri)) : GetReferenceBytes(document, reference.Uri.Substring(1), new XmlDsigC14NTransform(), canonizeCarriageReturn);
 					memoryStream.Write(bytes, 0, bytes.Length);
 				}
 
@@ -375,6 +401,7 @@ namespace XAdES
 						passed = (archiveHash[i] == timeStamp.Value.Response.tstInfo.messageImprint.hashedMessage[i]);
 						if (!passed) break;
                     }
+					if (!passed) break;
 				}
 			}
 			catch (System.Exception exception)

@@ -50,7 +50,8 @@ namespace XAdES
         { 
 			this.objectReference = element.GetAttribute("ObjectReference").Substring(1);
 
-            this.mimeType = element.InnerText;
+            XmlElement mimeType = element["MimeType", "http://uri.etsi.org/01903/v1.3.2#"];
+            this.mimeType = mimeType != null ? mimeType.InnerText : string.Empty;
         }
 
 	}

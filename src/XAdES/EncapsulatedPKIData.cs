@@ -4,8 +4,8 @@ namespace XAdES
 {
     /// <summary>
     /// Base type for the encapsulated values; its public fields are hidden, not overridden, by the
-    /// same-named read-only properties in the derived classes, so code holding the base type sees
-    /// these fields, which the derived constructors never set.
+    /// same-named read-only properties in the derived classes, so the derived constructors set
+    /// these fields too, for code holding the base type.
     /// </summary>
     public abstract class EncapsulatedPKIData
     {
@@ -47,6 +47,7 @@ namespace XAdES
             this.id = id;
             this.encoding = encoding;
             this.value = value;
+            base.Id = this.id; base.Encoding = this.encoding; base.Value = this.value;
         }
 
         /// <summary>
@@ -71,6 +72,7 @@ namespace XAdES
             // The element text must be valid Base64, otherwise Convert.FromBase64String throws
             // FormatException and no object is built.
             this.value = new Cryptography2.CRLs.CRL(Convert.FromBase64String(value.InnerText));
+            base.Id = this.id; base.Encoding = this.encoding; base.Value = this.value;
         }
     }
 
@@ -231,6 +233,7 @@ namespace XAdES
             this.id = id;
             this.encoding = encoding;
             this.value = value;
+            base.Id = this.id; base.Encoding = this.encoding; base.Value = this.value;
         }
 
         /// <summary>
@@ -251,6 +254,7 @@ namespace XAdES
             // The OCSP value is kept as raw decoded bytes, and the XML writer casts Value back to
             // byte[]; invalid Base64 throws FormatException.
             this.value = Convert.FromBase64String(value.InnerText);
+            base.Id = this.id; base.Encoding = this.encoding; base.Value = this.value;
         }
     }
 }

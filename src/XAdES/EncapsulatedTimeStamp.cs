@@ -20,6 +20,7 @@ namespace XAdES
 			this.id = id;
 			this.encoding = encoding;
 			this.value = value;
+			base.Id = this.id; base.Encoding = this.encoding; base.Value = this.value;
 		}
 
 		public EncapsulatedTimeStamp(XmlElement value)
@@ -32,6 +33,7 @@ namespace XAdES
 			SignedCms message = new SignedCms();
 			message.Decode(System.Convert.FromBase64String(value.InnerText));
 			this.value = new TimeStamp(message);
+			base.Id = this.id; base.Encoding = this.encoding; base.Value = this.value;
 		}
 	}
 }

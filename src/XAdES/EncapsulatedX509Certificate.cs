@@ -20,6 +20,7 @@ namespace XAdES
 			this.id = id;
 			this.encoding = encoding;
 			this.value = value;
+			base.Id = this.id; base.Encoding = this.encoding; base.Value = this.value;
 		}
 
 		public EncapsulatedX509Certificate(XmlElement value)
@@ -30,6 +31,7 @@ namespace XAdES
 			attribute = value.GetAttributeNode("Encoding");
 			encoding = attribute != null ? attribute.InnerText : string.Empty;
 			this.value = new Certificate(new X509Certificate2(System.Convert.FromBase64String(value.InnerText)));
+			base.Id = this.id; base.Encoding = this.encoding; base.Value = this.value;
 		}
 	}
 }

@@ -129,7 +129,7 @@ namespace XAdES
 			timeStamps.Add(timeStamp);
 			if (element != null)
 			{
-				XmlDocument document = new XmlDocument();
+				XmlDocument document = element.OwnerDocument;
 				XmlElement tsElement = document.CreateElement("xades", "EncapsulatedTimeStamp", "http://uri.etsi.org/01903/v1.3.2#");
 				if (!timeStamp.Id.Equals(string.Empty))
 				{
@@ -186,6 +186,7 @@ namespace XAdES
                         passed = signatureValueHash[i] == timeStamp.Value.Response.tstInfo.messageImprint.hashedMessage[i];
                         if (!passed) break;
                     }
+                    if (!passed) break;
                 }
             }
             catch
@@ -208,6 +209,7 @@ namespace XAdES
                         passed = signatureValueHash[i] == timeStamp.Value.Response.tstInfo.messageImprint.hashedMessage[i];
                         if (!passed) break;
                     }
+                    if (!passed) break;
                 }
             }
             catch

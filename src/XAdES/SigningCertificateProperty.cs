@@ -128,7 +128,8 @@ namespace XAdES
 								break;
 						}
 						certDigest = hashAlgorithm.ComputeHash(certificate.RawData);
-						for(int i = 0; i < certId.CertDigest.DigestValue.Length; i++)
+						status = certId.CertDigest.DigestValue.Length == certDigest.Length;
+						for(int i = 0; status && i < certDigest.Length; i++)
 						{
 							status = certId.CertDigest.DigestValue[i] == certDigest[i];
 							if(!status)

@@ -91,15 +91,15 @@ namespace XAdES
 			int seconds = Convert.ToInt32( dateTime.Substring( 17, 2 ) );
 			if( dateTime.Length > 20 )
 			{
-				// The sign comes from the three characters "+hh" or "-hh". For "T12:00:00+02:00"
+				// The sign comes from the character before "hh", "+" or "-". For "T12:00:00+02:00"
 				// the offset is +2 h and the stored value is 10:00.
-				int sgn = Convert.ToInt32(dateTime.Substring(19, 3)) < 0 ? -1 : +1;
+				int sgn = dateTime[19] == '-' ? -1 : +1;
 				int offsetHours = Convert.ToInt32(dateTime.Substring(20, 2));
 				int offsetMinutes = Convert.ToInt32(dateTime.Substring(23, 2));
 				
 				this.offset = new TimeSpan( sgn * offsetHours, sgn * offsetMinutes, 0 );
 
-				this.value = new DateTime( year, month, day, hours, minutes, seconds, DateTimeKind.Local ) - this.offset;
+				this.value = new DateTime( year, month, day, hours, minutes, seconds, DateTimeKind.Utc ) - this.offset;
 			}
 			else
 			{

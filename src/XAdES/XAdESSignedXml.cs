@@ -97,7 +97,7 @@ namespace XAdES
         /// <summary>
         /// RSA with SHA-512 signature message-digest algorithm OID
         /// </summary>
-        public const string RSASha512Oid = "1.2.840.113549.1.1.16";
+        public const string RSASha512Oid = "1.2.840.113549.1.1.13";
 
         /// <summary>
         /// RSA with SHA-512 signature message-digest algorithm URL
@@ -171,8 +171,8 @@ namespace XAdES
         /// </summary>
         public XAdESSignatureFormat Format
         {
-            // Levels are tested in order BES, then T, then A; each stage runs only while the
-            // status is not Unknown, so a failed BES check stops the later ones.
+            // Levels are tested in order BES, then T, then A; the T stage runs only while the
+            // status is not Unknown, so a failed BES check stops the later ones, and A only from T.
             get
             {
                 XAdESSignatureFormat status = XAdESSignatureFormat.XAdESBES;
@@ -222,7 +222,7 @@ namespace XAdES
                 {
                     // The A level is reached only from T; a signature with archive elements but no
                     // single SignatureTimeStamp stays at BES.
-                    if (status != XAdESSignatureFormat.Unknown)
+                    if (status == XAdESSignatureFormat.XAdEST)
                     {
                         XmlNodeList xmlArchiveTimeStampList = GetXml().GetElementsByTagName("ArchiveTimeStamp", XAdESNamespaceUri);
                         // ArchiveTimeStamp, CertificateValues and RevocationValues must each
@@ -277,6 +277,7 @@ namespace XAdES
         /// Loads an existing Signature element so that it can be inspected or verified.
         /// </summary>
         public XAdESSignedXml(XmlElement element)
+            : base(element)
         {
             this.LoadXml(element);
         }
@@ -554,7 +555,8 @@ namespace XAdES
         /// Replacement for SignedXml.CheckSignature. The digests of the files that the references
         /// name (bare file names, resolved against the current directory, where the document lies)
         /// are checked here, since the corefx SignedXml resolves no such Uri; SignedXml checks the
-        /// rest with those references left out of SignedInfo meanwhile (its XML stays as loaded).
+        /// rest (an empty Uri, the whole document, and "#" ones) with those references left out of
+        /// SignedInfo meanwhile (its XML stays as loaded).
         /// A missing file throws "ReferenceFileNotFound".
         /// </summary>
         public new bool CheckSignature(X509Certificate2 certificate, bool verifySignatureOnly)
@@ -564,7 +566,7 @@ namespace XAdES
             {
                 foreach (Reference reference in references)
                 {
-                    if (reference.Uri.StartsWith("#"))
+                    if (reference.Uri.StartsWith("#") || reference.Uri.Length == 0)
                         continue;
                     if (!File.Exists(reference.Uri))
                         throw new Exception("ReferenceFileNotFound");

@@ -7,6 +7,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
 using System.Windows.Forms;
 using System.Xml;
+using Cryptography2.Certificates;
 using Cryptography2.CertificatesStore;
 using Cryptography2.CSP;
 using Cryptography2.eIDAS;
@@ -166,12 +167,16 @@ namespace CyvoDor.Tests
             Assert.Contains(signature.timestampDateTimeUtc.ToLongTimeString(), Window(document, "buttonTSACertificate_Click", out tsaStatus));
             Assert.Equal("Certyfikat poprawny", tsaStatus);
 
-            // the token of another hash in place of the signature's
+            // the token of another hash before the signature's, then in its place
             TimeStamp other = new TimeStamp("2.16.840.1.101.3.4.2.1", new byte[32], String.Empty, 1, true);
             Assert.True(other.GetResponse(TimeStampTests.Tsa, null));
             XmlDocument xml = new XmlDocument { PreserveWhitespace = true };
             xml.Load(document);
-            xml.GetElementsByTagName("EncapsulatedTimeStamp", "http://uri.etsi.org/01903/v1.3.2#")[0].InnerText = Convert.ToBase64String(other.Response.timeStampToken.Encode());
+            XmlNode stamp = xml.GetElementsByTagName("EncapsulatedTimeStamp", "http://uri.etsi.org/01903/v1.3.2#")[0];
+            stamp.ParentNode.InsertBefore(stamp.CloneNode(false), stamp).InnerText = Convert.ToBase64String(other.Response.timeStampToken.Encode());
+            xml.Save(document);
+            Assert.Equal(SignatureAttributesStatus.NotValid, Assert.Single(Open(document)).timeStampStatus);
+            stamp.ParentNode.RemoveChild(stamp);
             xml.Save(document);
             signature = Assert.Single(Open(document));
             Assert.Equal(SignatureAttributesStatus.NotValid, signature.timeStampStatus);
@@ -213,12 +218,62 @@ namespace CyvoDor.Tests
             Assert.Contains("Postać archiwalna podpisu:", details);
             Assert.DoesNotContain("Negatywnie", details);
 
+            // the token of another hash before the archive's
+            TimeStamp other = new TimeStamp("1.3.14.3.2.26", new byte[20], String.Empty, 1, true);
+            Assert.True(other.GetResponse(TimeStampTests.Tsa, null));
             XmlDocument changed = new XmlDocument { PreserveWhitespace = true };
             changed.Load(document);
+            XmlNode stamp = changed.GetElementsByTagName("EncapsulatedTimeStamp", Xades)[1];
+            XmlNode foreign = stamp.ParentNode.InsertBefore(stamp.CloneNode(false), stamp);
+            foreign.InnerText = Convert.ToBase64String(other.Response.timeStampToken.Encode());
+            changed.Save(document);
+            Window(document, "buttonSignDetails_Click", out details);
+            Assert.Contains("powód: Niepoprawna postać archiwalna podpisu", details);
+
+            stamp.ParentNode.RemoveChild(foreign);
             ((XmlElement)changed.GetElementsByTagName("RevocationValues", Xades)[0]).SetAttribute("Id", "rv");
             changed.Save(document);
             Window(document, "buttonSignDetails_Click", out details);
             Assert.Contains("powód: Niepoprawna postać archiwalna podpisu", details);
+        }
+
+        [Fact]
+        public void AnEnvelopedSignatureOfTheWholeDocumentVerifiesAndItsArchiveImprintTakesTheDocument()
+        {
+            X509Certificate2 signer = Store.FindCertificate(StoreName.My, StoreLocation.CurrentUser, Pki.ImportSigner().Thumbprint);
+            XmlDocument xml = new XmlDocument { PreserveWhitespace = true };
+            xml.LoadXml("<Dokument><Tresc>Umowa</Tresc></Dokument>");
+            SignedXml signed = new SignedXml(xml) { SigningKey = signer.PrivateKey, KeyInfo = new KeyInfo() };
+            signed.KeyInfo.AddClause(new KeyInfoX509Data(signer));
+            Reference reference = new Reference(String.Empty);
+            reference.AddTransform(new XmlDsigEnvelopedSignatureTransform());
+            signed.AddReference(reference);
+            signed.ComputeSignature();
+            XmlElement signature = (XmlElement)xml.DocumentElement.AppendChild(xml.ImportNode(signed.GetXml(), true));
+            Assert.True(new XAdESSignedXml(signature).CheckSignature(signer, true));
+
+            byte[] imprint = ArchiveTimeStampProperty.ArchiveTimeStampHash(folder, xml, new XAdESSignedXml(signature), xml.CreateElement("ArchiveTimeStamp"), new XmlDsigExcC14NTransform(), true);
+            xml.DocumentElement.FirstChild.InnerText = "Aneks";
+            Assert.NotEqual(imprint, ArchiveTimeStampProperty.ArchiveTimeStampHash(folder, xml, new XAdESSignedXml(signature), xml.CreateElement("ArchiveTimeStamp"), new XmlDsigExcC14NTransform(), true));
+        }
+
+        [Fact]
+        public void LoadedPropertiesReadTheirOwnValues()
+        {
+            // a signing certificate's digest cut to nothing matches no certificate
+            SigningCertificateProperty written = new SigningCertificateProperty(), read = new SigningCertificateProperty();
+            written.AddCertID(new CertID(new Certificate(Pki.Certificate("signer"))));
+            XmlDocument xml = new XmlDocument();
+            xml.LoadXml(written.GetXml().OuterXml);
+            xml.GetElementsByTagName("DigestValue", SignedXml.XmlDsigNamespaceUrl)[0].InnerText = String.Empty;
+            read.LoadXml(xml.DocumentElement);
+            CertificateCollection certificates = new CertificateCollection();
+            certificates.Add(new Certificate(Pki.Certificate("signer")));
+            Assert.False(read.Verify(certificates));
+
+            // the MIME type of a data object format among its other elements
+            xml.LoadXml("<DataObjectFormat xmlns='http://uri.etsi.org/01903/v1.3.2#' ObjectReference='#r-id-1'><Description>Umowa</Description><MimeType>text/plain</MimeType><Encoding>UTF-8</Encoding></DataObjectFormat>");
+            Assert.Equal("text/plain", new DataObjectFormat(xml.DocumentElement).MimeType);
         }
 
         static TSAConfig Tsa(string uri, string policy)

@@ -48,6 +48,16 @@ namespace CyvoDor.Tests
             Assert.Equal(Sha256, token.Response.tstInfo.messageImprint.pszObjId);
             Assert.Equal(timeStamp.Response.tstInfo.messageImprint.hashedMessage, token.Response.tstInfo.messageImprint.hashedMessage);
             Assert.Equal(timeStamp.X509Tsa.Thumbprint, token.X509Tsa.Thumbprint);
+
+            // another time stamp added to a property read from the document
+            EncapsulatedTimeStamp stamp = new EncapsulatedTimeStamp(String.Empty, String.Empty, token);
+            read.AddEncapsulatedTimeStamp(stamp);
+            Assert.Equal(2, read.GetXml().ChildNodes.Count);
+            ArchiveTimeStampProperty archive = new ArchiveTimeStampProperty("xades", "ds"), archived = new ArchiveTimeStampProperty();
+            archive.AddEncapsulatedTimeStamp(stamp);
+            archived.LoadXml(archive.GetXml());
+            archived.AddEncapsulatedTimeStamp(stamp);
+            Assert.Equal(2, archived.GetXml().ChildNodes.Count);
         }
 
         [Fact]

@@ -10,7 +10,9 @@ using System.Xml;
 using Cryptography2.CertificatesStore;
 using Cryptography2.CSP;
 using Cryptography2.eIDAS;
+using Cryptography2.NTP;
 using Cryptography2.RFC3161;
+using Cryptography2.TimeZone;
 using XAdES;
 using Xunit;
 
@@ -147,6 +149,21 @@ namespace CyvoDor.Tests
             List<FormMain.SignatureInfo> signatures = Open(document);
             Assert.Equal(2, signatures.Count);
             Assert.All(signatures, s => Assert.Equal(SignatureStatus.Valid, s.status));
+        }
+
+        /// <summary>
+        /// The signing time's NTP server on this machine, asked twice and by an IPv6 form of its address;
+        /// the server's time is Polish time, the local clock that of this machine.
+        /// </summary>
+        [Fact]
+        public void TheNtpServerAnswersAgainAndByIPv6WithItsPrecisionDelayAndOffset()
+        {
+            NTP ntp = new NTP("127.0.0.1", 3, false);
+            Assert.True(ntp.Synchronize() && ntp.Synchronize());
+            Assert.InRange(ntp.Precision(), 0, 1);
+            Assert.InRange(ntp.RoundTripDelay(), -1, 1000);
+            Assert.InRange(ntp.LocalClockOffset() - (new TimeZoneConverter().ToLocalTime(DateTime.UtcNow) - DateTime.Now).TotalMilliseconds, -1000, 1000);
+            Assert.True(new NTP("::ffff:127.0.0.1", 3, false).Synchronize());
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
+using System.Xml;
 using Cryptography2.Certificates;
 using Cryptography2.CRLs;
 using Cryptography2.eIDAS;
@@ -96,7 +97,7 @@ namespace CyvoDor.Tests
         }
 
         [Fact]
-        public void VerifyNamesAnUnknownSignerAndAListNotYetIssued()
+        public void VerifyNamesAnUnknownSignerAListNotYetIssuedAndOneWithoutItsSignersCertificate()
         {
             TSL lotl = new TSL(new Uri(Server + "eu-lotl.xml"), null);
             OtherTSLPointers pointers = lotl.GetOtherTSLPointersBySchemeTerritory("EU");
@@ -104,6 +105,15 @@ namespace CyvoDor.Tests
             Assert.Equal(TSLVerificationStatus.Valid, lotl.Verify(DateTime.Now, pointers));
             Assert.Equal(TSLVerificationStatus.UnknownSchemeOperator, lotl.Verify(DateTime.Now, new OtherTSLPointers()));
             Assert.Equal(TSLVerificationStatus.NotYetValid, lotl.Verify(DateTime.Now.AddDays(-2), pointers));
+
+            XmlNode certificate = lotl.XmlDocument.GetElementsByTagName("X509Data", "http://www.w3.org/2000/09/xmldsig#")[0];
+            certificate.ParentNode.RemoveChild(certificate);
+            lotl = new TSL(lotl.XmlDocument);
+            using (SignTests.MessageBoxCloser())
+            {
+                Assert.Equal(TSLVerificationStatus.Incomplete, lotl.Verify(DateTime.Now, pointers));
+                Assert.Equal(TSLVerificationStatus.Incomplete, lotl.Verify(DateTime.Now));
+            }
         }
     }
 }

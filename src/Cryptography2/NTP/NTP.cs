@@ -207,7 +207,7 @@ namespace Cryptography2.NTP
         See <see href="http://www.ntp.org/rfc/rfc1305.txt">RFC1305, Appendix A</see> for more information. */
 		public double Precision()
 		{
-			return 1000 * Math.Pow(2, ntpMessage[3]);
+			return 1000 * Math.Pow(2, (sbyte)ntpMessage[3]);
 		}
 
 		/*** Describe Root Delay value.
@@ -333,15 +333,15 @@ namespace Cryptography2.NTP
         See <see href="http://www.ntp.org/rfc/rfc1305.txt">RFC1305, Appendix A</see> for more information. */
 		public int RoundTripDelay()
 		{
-			return (int)((DestinationTimestamp - OriginateTimestamp()) +
-				   (DestinationTimestamp - TransmitTimestamp())).TotalMilliseconds;
+			return (int)((DestinationTimestamp - OriginateTimestamp()) -
+				   (TransmitTimestamp() - ReceiveTimestamp())).TotalMilliseconds;
 		}
 
 		/*** Describe Local Clock Offset value.
         See <see href="http://www.ntp.org/rfc/rfc1305.txt">RFC1305, Appendix A</see> for more information. */
 		public int LocalClockOffset()
 		{
-			return (int)(((ReceiveTimestamp() - OriginateTimestamp()) -
+			return (int)(((ReceiveTimestamp() - OriginateTimestamp()) +
 				   (TransmitTimestamp() - DestinationTimestamp)).TotalMilliseconds / 2d);
 		}
 		#endregion
@@ -352,6 +352,8 @@ namespace Cryptography2.NTP
 		/*** Initializes the NTP request message. */
 		private void Initialize()
 		{
+			ntpMessage = new byte[ntpMessageLength];
+
 			// 0x1B is LI 0, version 3, mode 3 (client); any other version number sends 0x23, which
 			// is version 4, client.
 			if (versionNumber == 3)
@@ -429,14 +431,14 @@ namespace Cryptography2.NTP
 		    bool tstatus = true;
             try
             {
-                // Only the first resolved address is used, and the socket is IPv4 only.
+                // Only the first resolved address is used, and the socket takes its address family.
                 IPHostEntry serverHostEntry = Dns.GetHostEntry(serverAddress);
 
                 // The request is built after DNS resolution, so a resolution failure leaves the
                 // buffer untouched.
                 Initialize();
 
-                Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+                Socket s = new Socket(serverHostEntry.AddressList[0].AddressFamily, SocketType.Dgram, ProtocolType.Udp);
 
                 s.Connect(serverHostEntry.AddressList[0], udpPortNumber);
 
@@ -456,6 +458,7 @@ namespace Cryptography2.NTP
                 // The arrival time is taken as local time and only after the reply has passed the
                 // check. A failed exchange leaves it unchanged.
                 destinationTimestamp = DateTime.Now;
+                if (synchronizeLocalClock) tstatus = SetLocalTime(DateTime.Now.AddMilliseconds(LocalClockOffset()));
             }
             catch { tstatus = false; }
             return tstatus;

@@ -478,7 +478,7 @@ namespace Cryptography2.TSL
 
 					if(status == TSLVerificationStatus.Valid || status == TSLVerificationStatus.Incomplete)
 					{
-						status = this.signature.CheckSignature(signerCertificate, true) ? TSLVerificationStatus.Valid : TSLVerificationStatus.NotValid;
+						status = signerCertificate == null || this.signature.CheckSignature(signerCertificate, true) ? status : TSLVerificationStatus.NotValid;
 					}
 
 					if(status == TSLVerificationStatus.Valid || status == TSLVerificationStatus.Incomplete)
@@ -548,7 +548,7 @@ namespace Cryptography2.TSL
 
 				if(status == TSLVerificationStatus.Valid || status == TSLVerificationStatus.Incomplete)
 				{
-					status = this.signature.CheckSignature(signerCertificate, true) ? TSLVerificationStatus.Valid : TSLVerificationStatus.NotValid;
+					status = signerCertificate == null || this.signature.CheckSignature(signerCertificate, true) ? status : TSLVerificationStatus.NotValid;
 				}
 
 				if(status == TSLVerificationStatus.Valid || status == TSLVerificationStatus.Incomplete)

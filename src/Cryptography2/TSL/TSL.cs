@@ -101,6 +101,7 @@ namespace Cryptography2.TSL
             document.PreserveWhitespace = true; 
 
             textReader = new XmlTextReader(path);
+            textReader.XmlResolver = null;
             document.Load(textReader);
 
             textReader.Close();
@@ -136,6 +137,7 @@ namespace Cryptography2.TSL
             MemoryStream stream = new MemoryStream(client.DownloadData(uri));
 
             textReader = new XmlTextReader(stream);
+            textReader.XmlResolver = null;
             document.Load(textReader);
 
             textReader.Close();

@@ -252,7 +252,7 @@ namespace Cryptography2.TSL
             LoadXml(element);
         }
         /// <summary>
-        /// Lang is optional here. It is read only when the element carries attributes and otherwise
+        /// Lang is optional here. It is read only when the element carries xml:lang and otherwise
         /// stays null.
         /// </summary>
         public void LoadXml(XmlElement value)
@@ -260,7 +260,7 @@ namespace Cryptography2.TSL
 			try
 			{
                 uri = new UriBuilder(value.InnerText).Uri;
-                if (value.Attributes.Count > 0) lang = value.Attributes["xml:lang"].InnerText;
+                if (value.Attributes["xml:lang"] != null) lang = value.Attributes["xml:lang"].InnerText;
 			}
 			catch { throw new CryptographicException("Błąd parsowania NonEmptyMultiLangURI"); }
 		}
@@ -549,7 +549,7 @@ namespace Cryptography2.TSL
         }
 
         public Uri Add(Uri objectToAdd) { base.Add(objectToAdd); return objectToAdd; }
-        public Uri Add() { return this.Add(new Uri(string.Empty)); }
+        public Uri Add() { return this.Add(new Uri(string.Empty, UriKind.Relative)); }
     }
 
     public class TSPInformation
@@ -627,7 +627,7 @@ namespace Cryptography2.TSL
         }
 
         public Uri Add(Uri objectToAdd) { base.Add(objectToAdd); return objectToAdd; }
-        public Uri Add() { return this.Add(new Uri(string.Empty)); }
+        public Uri Add() { return this.Add(new Uri(string.Empty, UriKind.Relative)); }
     }
 
     /// <summary>
@@ -642,7 +642,7 @@ namespace Cryptography2.TSL
         }
 
         public Uri Add(Uri objectToAdd) { base.Add(objectToAdd); return objectToAdd; }
-        public Uri Add() { return this.Add(new Uri(string.Empty)); }
+        public Uri Add() { return this.Add(new Uri(string.Empty, UriKind.Relative)); }
     }
 
     public class TSPServiceInformation

@@ -101,6 +101,7 @@ namespace Cryptography2.TSL
             document.PreserveWhitespace = true; 
 
             textReader = new XmlTextReader(path);
+            textReader.XmlResolver = null;
             document.Load(textReader);
 
             textReader.Close();
@@ -136,6 +137,7 @@ namespace Cryptography2.TSL
             MemoryStream stream = new MemoryStream(client.DownloadData(uri));
 
             textReader = new XmlTextReader(stream);
+            textReader.XmlResolver = null;
             document.Load(textReader);
 
             textReader.Close();
@@ -478,7 +480,7 @@ namespace Cryptography2.TSL
 
 					if(status == TSLVerificationStatus.Valid || status == TSLVerificationStatus.Incomplete)
 					{
-						status = this.signature.CheckSignature(signerCertificate, true) ? TSLVerificationStatus.Valid : TSLVerificationStatus.NotValid;
+						status = signerCertificate == null || this.signature.CheckSignature(signerCertificate, true) ? status : TSLVerificationStatus.NotValid;
 					}
 
 					if(status == TSLVerificationStatus.Valid || status == TSLVerificationStatus.Incomplete)
@@ -548,7 +550,7 @@ namespace Cryptography2.TSL
 
 				if(status == TSLVerificationStatus.Valid || status == TSLVerificationStatus.Incomplete)
 				{
-					status = this.signature.CheckSignature(signerCertificate, true) ? TSLVerificationStatus.Valid : TSLVerificationStatus.NotValid;
+					status = signerCertificate == null || this.signature.CheckSignature(signerCertificate, true) ? status : TSLVerificationStatus.NotValid;
 				}
 
 				if(status == TSLVerificationStatus.Valid || status == TSLVerificationStatus.Incomplete)

@@ -226,6 +226,7 @@ namespace CyvoDor
 				// The fingerprint is only replaced on OK, so cancelling keeps the previous choice.
 				this.authorizationCertificateFingerprint = storeDialog.Certificate.X509Certificate2.Thumbprint.ToString();
 			}
+			storeDialog.Dispose();
 		}
 
 		/// <summary>

@@ -604,6 +604,9 @@ namespace CyvoDor
                     buttonSignerCertificate.Enabled = false;
                     buttonTSACertificate.Enabled = false;
                     buttonSignDetails.Enabled = false;
+
+                    buttonAddReference.Enabled = false;
+                    buttonReferenceDelete.Enabled = false;
                     
                     buttonSign.Enabled = false;
                     buttonCountersign.Enabled = false;
@@ -1933,7 +1936,7 @@ namespace CyvoDor
                 MessageBoxButtons.YesNo, MessageBoxIcon.Information) == DialogResult.Yes)
             {
                 // Trwałe usunięcie repozytorium TSL i utworzenie nowego, pustego repozytorium...
-                if (!eIDAS.ClearTSLRepository() && !eIDAS.RebuildTSLRepository())
+                if (!eIDAS.ClearTSLRepository() || !eIDAS.RebuildTSLRepository())
                 {
                     str = "Usuwanie plików z repozytorium nie powiodło się. \r\n\r\n" +
                         "Sprawdź uprawnienia dostępu do folderów i plików aplikacji.";
@@ -2156,10 +2159,9 @@ namespace CyvoDor
             {
                 if (signature.timestampDateTimeUtc != DateTime.MinValue)
                 {
-                    // Timestamp times are printed from the UTC field without conversion, unlike
-                    // the signing time, which is shown as local time.
-                    str2 = string.Format("{0} {1}", signature.timestampDateTimeUtc.ToString("dd MMMM yyyy"),
-                        signature.timestampDateTimeUtc.ToLongTimeString());
+                    // Timestamp times are shown as local time, like the signing time.
+                    str2 = string.Format("{0} {1}", signature.timestampDateTimeUtc.ToLocalTime().ToString("dd MMMM yyyy"),
+                        signature.timestampDateTimeUtc.ToLocalTime().ToLongTimeString());
                     str = string.Format("{0}, {1}", str, str2);
                 }
             }
@@ -3023,10 +3025,8 @@ private void buttonCountersign_Click(object sender, EventArgs e)
     bool withTimeStamp = SignatureWithTimeStamp(ref tsaAddress, ref tsaPolicy,
                                     ref tsaAuthorize, ref x509TSAAuthorizing, ref tsaProxy);
 
-    // Proceeds when the signer exists, or when a separate TSA authorizing certificate exists even
-    // without a signer.
-    if ((signerX509Certificate != null) ||
-        ((tsaAuthorize == 2) && (x509TSAAuthorizing != null)))
+    // Proceeds only when the signer exists: the prompt is built from its certificate.
+    if (signerX509Certificate != null)
     {
         if (MessageBox.Show(
             SignPrompt(signerX509Certificate,

@@ -103,10 +103,12 @@ namespace CyvoDor
 					Application.DoEvents();
 					asyncResult.AsyncWaitHandle.WaitOne(System.Threading.Timeout.Infinite, false);
 				}
-				// For countersignatures no signing call is made, so status keeps its default
-				// value.
+				// No signing call makes countersignatures, so one ends as a signing failure
+				// rather than as the unchanged document saved and reported as signed.
 				if (this.signatureType != SignatureType.CounterSignature)
 					this.status = NetCryptoApi.CreateSignature(this.document, this.eidas, this.x509, this.signerRSACryptoServiceProvider, this.references, this.ntpSerwers, this.tsaConfig, this.proxy);
+				else
+					this.status = SignProcessStatus.SignFailt;
 
 				if (this.backgroundWorkerSign.CancellationPending)
 					return;
@@ -123,9 +125,8 @@ namespace CyvoDor
 				if (this.status != SignProcessStatus.Valid)
 				{
 					MessageBox.Show(XAdESSignedXml.StatusFriendlyName(this.status,this.file), "Błąd podpisywania", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-					// buttonCancel_Click is called from the worker thread here and closes the form
-					// from off the UI thread.
-					this.buttonCancel_Click(sender, e);
+					// buttonCancel_Click closes the form, so it runs on the UI thread.
+					this.Invoke(new EventHandler(this.buttonCancel_Click), sender, e);
 				}
 				if (this.backgroundWorkerSign.CancellationPending)
 				{
@@ -139,7 +140,7 @@ namespace CyvoDor
 				// as a save error.
 				this.status = (this.signerRSACryptoServiceProvider == null)?SignProcessStatus.GetCspHandlerFailt:SignProcessStatus.SaveDocumentFailt;
 				MessageBox.Show(XAdESSignedXml.StatusFriendlyName(this.status,this.file), "Błąd podpisywania", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-				this.buttonCancel_Click(sender, e);
+				this.Invoke(new EventHandler(this.buttonCancel_Click), sender, e);
 			}
 		}
 		private void backgroundWorkerSign_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)

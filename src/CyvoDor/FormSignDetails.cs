@@ -357,9 +357,9 @@ namespace CyvoDor
                 this.richTextBoxSignDetails.AppendText("\nPostać archiwalna podpisu:\n");
                 if (signatureInfo.archiveTimeStampDateTimeUtc != DateTime.MinValue)
                 {
-                    // Unlike the other times, this one is formatted without converting to local
-                    // time and has no trailing newline.
-                    this.richTextBoxSignDetails.AppendText(string.Format(" • moment utworzenia: {0} {1}", signatureInfo.archiveTimeStampDateTimeUtc.ToString("dd MMMM yyyy"), signatureInfo.archiveTimeStampDateTimeUtc.ToLongTimeString()));
+                    // Shown as local time like the other times; unlike them, it has no trailing
+                    // newline.
+                    this.richTextBoxSignDetails.AppendText(string.Format(" • moment utworzenia: {0} {1}", signatureInfo.archiveTimeStampDateTimeUtc.ToLocalTime().ToString("dd MMMM yyyy"), signatureInfo.archiveTimeStampDateTimeUtc.ToLocalTime().ToLongTimeString()));
                 }
                 else
                 {

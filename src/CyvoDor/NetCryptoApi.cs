@@ -344,6 +344,9 @@ namespace CyvoDor
     public static SignProcessStatus CreateSignature(XAdESXmlDocument document, eIDAS eidas, X509Certificate2 x509, RSACryptoServiceProvider signerRSACryptoServiceProvider, ArrayList references, ArrayList ntpServers, TSAConfig tsaConfig, WebProxy proxy)
     {
       SignProcessStatus signProcessStatus = SignProcessStatus.Valid;
+      // The referenced files are read when the signature is computed, and are closed whatever the
+      // outcome.
+      ArrayList files = new ArrayList();
 
       try
       {
@@ -371,6 +374,7 @@ namespace CyvoDor
         foreach (string path in references)
         {
           FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read);
+          files.Add(file);
           Reference reference = new Reference(file);
 
           reference.Id = String.Format("r-id-{0}", document.UniqGuidString().Replace("-", String.Empty));
@@ -543,6 +547,13 @@ namespace CyvoDor
             break;
         }
 
+      }
+      finally
+      {
+        foreach (FileStream file in files)
+        {
+          file.Close();
+        }
       }
 
       return signProcessStatus;

@@ -167,11 +167,11 @@ namespace CyvoDor
 		{
 			get
 			{
-				return archiveTSAX509Chain;
+				return archiveX509Chain;
 			} 
 			set
 			{
-				archiveTSAX509Chain = value;
+				archiveX509Chain = value;
 			}
 		}
 		//fin Campos y propiedades para los prestores de certificados y OCSP

@@ -31,7 +31,7 @@ namespace CyvoDor.Tests
         /// A row of the TSA list as FormMain's add and edit make it: 0 name, 1 policy, 2 address,
         /// 3 algorithm (its Tag the authorizing certificate), 4 authorization (the item's Tag its mode), 5 proxy.
         /// </summary>
-        static ListViewItem Tsa(string name, string algorithm, int authorize, string authorization, string fingerprint, string proxy)
+        internal static ListViewItem Tsa(string name, string algorithm, int authorize, string authorization, string fingerprint, string proxy)
         {
             ListViewItem item = new ListViewItem(name);
             item.SubItems.Add("1.2.3.4." + authorize);

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
 using System.Windows.Forms;
@@ -123,6 +124,33 @@ namespace CyvoDor.Tests
             return label;
         }
 
+        static T Field<T>(FormMain form, string name)
+        {
+            return (T)typeof(FormMain).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(form);
+        }
+
+        /// <summary>
+        /// Runs FormSign as the window does: its message boxes get closed, and its "Zamknij" clicked once it offers it.
+        /// </summary>
+        static DialogResult SignDialog(string document, SignatureType type, params string[] files)
+        {
+            X509Certificate2 signer = Store.FindCertificate(StoreName.My, StoreLocation.CurrentUser, Pki.ImportSigner().Thumbprint);
+            using (Timer closer = new Timer { Interval = 200, Enabled = true })
+            using (FormSign dialog = new FormSign(Eidas(), signer, document, new ArrayList(files), type, NtpSerwers.Value, null, null))
+            {
+                Button close = (Button)dialog.Controls.Find("buttonCancel", true)[0];
+                closer.Tick += delegate
+                {
+                    foreach (Form form in new ArrayList(Application.OpenForms))
+                        if (form != dialog && form.Modal)
+                            form.Close();
+                    if (close.Text == "Zamknij")
+                        close.PerformClick();
+                };
+                return dialog.ShowDialog();
+            }
+        }
+
         string File(string name, string text)
         {
             string path = Path.Combine(folder, name);
@@ -147,6 +175,60 @@ namespace CyvoDor.Tests
             List<FormMain.SignatureInfo> signatures = Open(document);
             Assert.Equal(2, signatures.Count);
             Assert.All(signatures, s => Assert.Equal(SignatureStatus.Valid, s.status));
+        }
+
+        [Fact]
+        public void TheSignDialogEndsWithOkOnlyForASignatureItMade()
+        {
+            string document = Path.Combine(folder, "umowa.sxml"), file = File("umowa.txt", "Umowa");
+            Assert.Equal(DialogResult.OK, SignDialog(document, SignatureType.Signature, file));
+            // a file gone before signing, and a countersignature, which the dialog does not make
+            Assert.Equal(DialogResult.Cancel, SignDialog(document, SignatureType.Multisignature, file, Path.Combine(folder, "brak.txt")));
+            Assert.Equal(DialogResult.Cancel, SignDialog(document, SignatureType.CounterSignature));
+            Assert.Single(Open(document));
+        }
+
+        [Fact]
+        public void CountersigningWithoutTheSignersCertificateIsRefused()
+        {
+            string authorizing = Pki.ImportSigner().Thumbprint;
+            using (MessageBoxCloser())
+            using (FormMain form = new FormMain(Path.Combine(folder, "nowy.sxml")))
+            {
+                form.Show();
+                Application.DoEvents();
+                ComboBox signers = Field<ComboBox>(form, "comboBoxSigners"), tsas = Field<ComboBox>(form, "comboBoxTSA");
+                signers.Tag = true;
+                signers.SelectedIndex = signers.Items.Add(new SignerComboBoxItem("Usunięty", "00"));
+                ListViewItem tsa = form.listViewTSA.Items.Add(SettingsTests.Tsa("TSA-other", "SHA-256", 2, "Certyfikatem uwierzytelniającym", authorizing, "Nie"));
+                tsas.SelectedIndex = tsas.Items.Add(new TsaComboBoxItem(tsa.Text, tsa.Index));
+                typeof(FormMain).GetMethod("buttonCountersign_Click", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(form, new object[] { form, EventArgs.Empty });
+            }
+        }
+
+        [Fact]
+        public void ANewDocumentGivenUpInTheSaveDialogTakesNoReference()
+        {
+            using (Timer answer = new Timer { Interval = 200, Enabled = true })
+            using (FormMain form = new FormMain(Path.Combine(folder, "nowy.sxml")))
+            {
+                // "Yes" to closing the current document, then the save dialog cancelled
+                answer.Tick += delegate
+                {
+                    foreach (Form open in new ArrayList(Application.OpenForms))
+                        if (open.Modal)
+                        {
+                            Control[] yes = open.Controls.Cast<Control>().Where(control => control.Text == "Yes").ToArray();
+                            if (yes.Length > 0) ((Button)yes[0]).PerformClick(); else open.Close();
+                        }
+                };
+                form.Show();
+                Application.DoEvents();
+                Assert.True(Field<Button>(form, "buttonAddReference").Enabled);
+                typeof(FormMain).GetMethod("buttonDocumentNew_Click", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(form, new object[] { form, EventArgs.Empty });
+                Assert.Empty(Field<TreeView>(form, "treeViewDocument").Nodes);
+                Assert.False(Field<Button>(form, "buttonAddReference").Enabled);
+            }
         }
 
         [Fact]
@@ -231,6 +313,9 @@ namespace CyvoDor.Tests
         {
             string document = Path.Combine(folder, "umowa.sxml");
             Assert.Equal(SignProcessStatus.Valid, Sign(document, true, File("umowa.txt", "Umowa"), File("aneks.txt", "Aneks")));
+            // a file gone at signing fails it, and leaves the files read before it free to change
+            Assert.Equal(SignProcessStatus.SignFailt, Sign(document, false, Path.Combine(folder, "umowa.txt"), Path.Combine(folder, "brak.txt")));
+            File("umowa.txt", "Umowa");
 
             File("aneks.txt", "Anekd");
             Assert.Equal(SignatureStatus.NotValid, Open(document)[0].status);

@@ -45,7 +45,13 @@ cert() { # name subject extension issuer days
   openssl x509 -in "$1.crt" -outform DER -out "$1.cer"
 }
 cert ca "/C=PL/O=Test Trust Services/CN=Test Qualified CA" ca self 3650
-cert signer "/C=PL/O=Test Company/CN=Jan Kowalski/serialNumber=PNOPL-80010112345" signer ca 730
+# Mono keeps an imported key's D, DP, DQ and qInv padded to full length, and its native store then
+# refuses a key where one of them begins with a zero byte: the signer's key is made until none does.
+full() {
+  openssl rsa -in "$1.key" -traditional -outform DER 2>/dev/null | openssl asn1parse -inform DER |
+    awk -F: '/INTEGER/ { l[++i] = length($NF) } END { exit !(l[4] == l[2] && l[7] == l[5] && l[8] == l[5] && l[9] == l[5]) }'
+}
+until cert signer "/C=PL/O=Test Company/CN=Jan Kowalski/serialNumber=PNOPL-80010112345" signer ca 730 && full signer; do :; done
 cert tsa "/C=PL/O=Test Trust Services/CN=Test TSA" tsa ca 730
 cert tsl "/C=PL/O=Test Trust Services/CN=Test TSL Signer" tsl ca 730
 cert other-ca "/C=PL/O=Other/CN=Other CA" ca self 3650

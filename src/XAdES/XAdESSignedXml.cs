@@ -348,39 +348,39 @@ namespace XAdES
             Assembly securityAssembly = Assembly.Load("System.Security, Version=2.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a");
 
             Type referenceLevelSortOrderType = securityAssembly.GetType("System.Security.Cryptography.Xml.SignedXml+ReferenceLevelSortOrder");
-            ConstructorInfo rlsoConstructor = referenceLevelSortOrderType.GetConstructor(new Type[] { });
-            Object rlso = rlsoConstructor.Invoke(null);
-            PropertyInfo rlsoProperty = referenceLevelSortOrderType.GetProperty("References", BindingFlags.Instance | BindingFlags.Public);
-            rlsoProperty.SetValue(rlso, references, null);
+            ConstructorInfo sortOrderConstructor = referenceLevelSortOrderType.GetConstructor(new Type[] { });
+            Object sortOrder = sortOrderConstructor.Invoke(null);
+            PropertyInfo sortOrderReferencesProperty = referenceLevelSortOrderType.GetProperty("References", BindingFlags.Instance | BindingFlags.Public);
+            sortOrderReferencesProperty.SetValue(sortOrder, references, null);
 
-            ArrayList alist = new ArrayList();
+            ArrayList sortedReferences = new ArrayList();
             foreach (Reference reference in references)
             {
-                alist.Add(reference);
+                sortedReferences.Add(reference);
             }
             // Sorts by reference level, so that references pointing at other references, such as
             // the SignedProperties, are hashed after their targets.
-            alist.Sort((System.Collections.IComparer)rlso);
+            sortedReferences.Sort((System.Collections.IComparer)sortOrder);
 
-            Type canXmlNodeList = securityAssembly.GetType("System.Security.Cryptography.Xml.CanonicalXmlNodeList");
-            ConstructorInfo cxnlConstructor = canXmlNodeList.GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null, new Type[] { }, null);
-            Object nsManager = cxnlConstructor.Invoke(null);
-            MethodInfo addMethod = canXmlNodeList.GetMethod("Add", BindingFlags.Instance | BindingFlags.Public);
+            Type canonicalXmlNodeListType = securityAssembly.GetType("System.Security.Cryptography.Xml.CanonicalXmlNodeList");
+            ConstructorInfo nodeListConstructor = canonicalXmlNodeListType.GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null, new Type[] { }, null);
+            Object nodeList = nodeListConstructor.Invoke(null);
+            MethodInfo addMethod = canonicalXmlNodeListType.GetMethod("Add", BindingFlags.Instance | BindingFlags.Public);
 
             // Every object is added to the node list used to resolve same-document URIs; it is
             // prefixed first so that its digest matches what gets written out.
-            foreach (DataObject obj in m_signature.ObjectList)
+            foreach (DataObject dataObject in m_signature.ObjectList)
             {
-                XmlElement objXml = obj.GetXml();
-                SetSignedXmlPrefix(objXml);
-                addMethod.Invoke(nsManager, new object[] { objXml });
+                XmlElement dataObjectXml = dataObject.GetXml();
+                SetSignedXmlPrefix(dataObjectXml);
+                addMethod.Invoke(nodeList, new object[] { dataObjectXml });
             }
 
             FieldInfo containingDocumentField = SignedXmlField("m_containingDocument");
             Type refType = typeof(Reference);
             MethodInfo updateHashMethod = refType.GetMethod("UpdateHashValue", BindingFlags.Instance | BindingFlags.NonPublic);
 
-            foreach (Reference reference in alist)
+            foreach (Reference reference in sortedReferences)
             {
                 // SHA-1 is the fallback when a reference has no digest method set.
                 if (reference.DigestMethod == null)
@@ -389,7 +389,7 @@ namespace XAdES
                 }
 
                 Object containingDocument = containingDocumentField.GetValue(this);
-                updateHashMethod.Invoke(reference, new object[] { containingDocument, nsManager });
+                updateHashMethod.Invoke(reference, new object[] { containingDocument, nodeList });
 
                 // Only references that carry an Id are added, because only those can be the target
                 // of a later reference.
@@ -397,7 +397,7 @@ namespace XAdES
                 {
                     XmlElement referenceXml = reference.GetXml();
                     SetSignedXmlPrefix(referenceXml);
-                    addMethod.Invoke(nsManager, new object[] { referenceXml });
+                    addMethod.Invoke(nodeList, new object[] { referenceXml });
                 }
             }
         }
@@ -409,62 +409,61 @@ namespace XAdES
         /// </summary>
         private byte[] GetC14NDigest(HashAlgorithm hash)
         {
-            Type signedxml = typeof(SignedXml);
-            FieldInfo cacheValueElement = SignedXmlField("bCacheValid");
-            bool cacheValue = (bool)cacheValueElement.GetValue(this);
+            Type signedXmlType = typeof(SignedXml);
+            FieldInfo cacheValidField = SignedXmlField("bCacheValid");
+            bool cacheValid = (bool)cacheValidField.GetValue(this);
 
-            Type type = typeof(SignedInfo);
-            PropertyInfo property = type.GetProperty("CacheValid", BindingFlags.NonPublic | BindingFlags.Instance);
+            Type signedInfoType = typeof(SignedInfo);
+            PropertyInfo cacheValidProperty = signedInfoType.GetProperty("CacheValid", BindingFlags.NonPublic | BindingFlags.Instance);
 
-            bool cacheinfo = (bool)property.GetValue(this.SignedInfo, null);
+            bool signedInfoCacheValid = (bool)cacheValidProperty.GetValue(this.SignedInfo, null);
 
-            FieldInfo digestinfo = signedxml.GetField("_digestedSignedInfo", BindingFlags.NonPublic | BindingFlags.Instance);
+            FieldInfo digestedSignedInfoField = signedXmlType.GetField("_digestedSignedInfo", BindingFlags.NonPublic | BindingFlags.Instance);
             // The digest is recomputed whenever either cache flag is false; otherwise the
             // previously stored digest is returned.
-            if (!cacheValue || !cacheinfo)
+            if (!cacheValid || !signedInfoCacheValid)
             {
-                FieldInfo containingdocmentele = SignedXmlField("m_containingDocument");
-                XmlDocument containingDocment = (XmlDocument)containingdocmentele.GetValue(this);
-                string st = (containingDocment == null) ? null : containingDocment.BaseURI;
-                FieldInfo resolverset = SignedXmlField("m_bResolverSet");
-                bool resolverSet = (bool)resolverset.GetValue(this);
-                FieldInfo xmlres = SignedXmlField("m_xmlResolver");
-                XmlResolver xmlResolver = (XmlResolver)xmlres.GetValue(this);
+                FieldInfo containingDocumentField = SignedXmlField("m_containingDocument");
+                XmlDocument containingDocument = (XmlDocument)containingDocumentField.GetValue(this);
+                string baseUri = (containingDocument == null) ? null : containingDocument.BaseURI;
+                FieldInfo resolverSetField = SignedXmlField("m_bResolverSet");
+                bool resolverSet = (bool)resolverSetField.GetValue(this);
+                FieldInfo xmlResolverField = SignedXmlField("m_xmlResolver");
+                XmlResolver xmlResolver = (XmlResolver)xmlResolverField.GetValue(this);
                 // Without an explicitly set resolver, external resolution is limited to the
                 // document's base URI.
-                XmlResolver resolver = resolverSet ? xmlResolver : new XmlSecureResolver(new XmlUrlResolver(), st);
-                Assembly assem = Assembly.Load("System.Security, Version=2.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a");
-                Type securityutils = assem.GetType("System.Security.Cryptography.Xml.Utils");
-                MethodInfo mi = securityutils.GetMethod("PreProcessElementInput", BindingFlags.Static | BindingFlags.NonPublic);
+                XmlResolver resolver = resolverSet ? xmlResolver : new XmlSecureResolver(new XmlUrlResolver(), baseUri);
+                Assembly securityAssembly = Assembly.Load("System.Security, Version=2.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a");
+                Type utilsType = securityAssembly.GetType("System.Security.Cryptography.Xml.Utils");
+                MethodInfo preProcessElementInputMethod = utilsType.GetMethod("PreProcessElementInput", BindingFlags.Static | BindingFlags.NonPublic);
 
-                XmlElement el = this.SignedInfo.GetXml();
+                XmlElement signedInfoXml = this.SignedInfo.GetXml();
                 // SignedInfo is prefixed before canonicalization so that the signed bytes match
                 // the serialized ds: form.
-                SetSignedXmlPrefix(el);
-                XmlDocument document = (XmlDocument)mi.Invoke(null, new object[] { el, resolver, st });
+                SetSignedXmlPrefix(signedInfoXml);
+                XmlDocument document = (XmlDocument)preProcessElementInputMethod.Invoke(null, new object[] { signedInfoXml, resolver, baseUri });
 
                 FieldInfo contextField = SignedXmlField("m_context");
-                MethodInfo getcontextMethod = securityutils.GetMethod("GetPropagatedAttributes", BindingFlags.Static | BindingFlags.NonPublic);
+                MethodInfo propagatedAttributesMethod = utilsType.GetMethod("GetPropagatedAttributes", BindingFlags.Static | BindingFlags.NonPublic);
 
 
                 Object context = contextField.GetValue(this);
-                Object ss = (context == null) ? null : getcontextMethod.Invoke(null, new object[] { context });
-                Type cnodelist = assem.GetType("System.Security.Cryptography.Xml.CanonicalXmlNodeList");
-                MethodInfo method = securityutils.GetMethod("AddNamespaces", BindingFlags.Static | BindingFlags.NonPublic, null, new Type[] { typeof(XmlElement), cnodelist }, null);
+                Object propagatedAttributes = (context == null) ? null : propagatedAttributesMethod.Invoke(null, new object[] { context });
+                Type canonicalXmlNodeListType = securityAssembly.GetType("System.Security.Cryptography.Xml.CanonicalXmlNodeList");
+                MethodInfo addNamespacesMethod = utilsType.GetMethod("AddNamespaces", BindingFlags.Static | BindingFlags.NonPublic, null, new Type[] { typeof(XmlElement), canonicalXmlNodeListType }, null);
                 // Namespaces propagated from the enclosing context are copied onto the SignedInfo
                 // root so the canonical form includes them.
-                method.Invoke(null, new object[] { document.DocumentElement, ss });
+                addNamespacesMethod.Invoke(null, new object[] { document.DocumentElement, propagatedAttributes });
                 Transform canonicalizationMethodObject = this.SignedInfo.CanonicalizationMethodObject;
                 canonicalizationMethodObject.Resolver = resolver;
-                Type transform = typeof(Transform);
-                PropertyInfo tt = transform.GetProperty("BaseURI", BindingFlags.NonPublic | BindingFlags.Instance);
-                tt.SetValue(canonicalizationMethodObject, st, null);
+                Type transformType = typeof(Transform);
+                PropertyInfo baseUriProperty = transformType.GetProperty("BaseURI", BindingFlags.NonPublic | BindingFlags.Instance);
+                baseUriProperty.SetValue(canonicalizationMethodObject, baseUri, null);
                 canonicalizationMethodObject.LoadInput(document);
-                digestinfo.SetValue(this, canonicalizationMethodObject.GetDigestedOutput(hash));
-                cacheValueElement.SetValue(this, true);
+                digestedSignedInfoField.SetValue(this, canonicalizationMethodObject.GetDigestedOutput(hash));
+                cacheValidField.SetValue(this, true);
             }
-            byte[] digestinf = (byte[])digestinfo.GetValue(this);
-            return digestinf;
+            return (byte[])digestedSignedInfoField.GetValue(this);
         }
         #endregion
         #region Public methods

@@ -202,48 +202,48 @@ namespace XAdES
                     attr.Value = this.id;
                     element.Attributes.Append(attr);
                 }
-                foreach (object ocxValue in this.RevocationValues)
+                foreach (object revocationValue in this.RevocationValues)
                 {
-                    if (ocxValue is EncapsulatedCRLValue)
+                    if (revocationValue is EncapsulatedCRLValue)
                     {
-                        EncapsulatedCRLValue ocxValueCRL = (EncapsulatedCRLValue)ocxValue;
+                        EncapsulatedCRLValue crlValue = (EncapsulatedCRLValue)revocationValue;
                         XmlElement nodeCRL = document.CreateElement(this.prefix, "EncapsulatedCRLValue", "http://uri.etsi.org/01903/v1.3.2#");
-                        if (!System.String.IsNullOrEmpty(ocxValueCRL.Id))
+                        if (!System.String.IsNullOrEmpty(crlValue.Id))
                         {
                             attr = document.CreateAttribute(System.String.Empty, "Id", System.String.Empty);
-                            attr.Value = ocxValueCRL.Id;
+                            attr.Value = crlValue.Id;
                             nodeCRL.Attributes.Append(attr);
                         }
-                        if (!System.String.IsNullOrEmpty(ocxValueCRL.Encoding))
+                        if (!System.String.IsNullOrEmpty(crlValue.Encoding))
                         {
                             attr = document.CreateAttribute(System.String.Empty, "Encoding", System.String.Empty);
-                            attr.Value = ocxValueCRL.Encoding;
+                            attr.Value = crlValue.Encoding;
                             nodeCRL.Attributes.Append(attr);
                         }
                         // Assumes the CRL object is not null; the XML constructor always sets it,
                         // the other constructor takes it as given.
-                        nodeCRL.InnerText = Convert.ToBase64String(ocxValueCRL.Value.RawData);
+                        nodeCRL.InnerText = Convert.ToBase64String(crlValue.Value.RawData);
                         element.AppendChild(nodeCRL);
                     }
-                    else if (ocxValue is EncapsulatedOCSPValue)
+                    else if (revocationValue is EncapsulatedOCSPValue)
                     {
-                        EncapsulatedOCSPValue ocxValueOCSP = (EncapsulatedOCSPValue)ocxValue;
+                        EncapsulatedOCSPValue ocspValue = (EncapsulatedOCSPValue)revocationValue;
                         XmlElement nodeOCSP = document.CreateElement(this.prefix, "EncapsulatedOCSPValue", "http://uri.etsi.org/01903/v1.3.2#");
-                        if (!System.String.IsNullOrEmpty(ocxValueOCSP.Id))
+                        if (!System.String.IsNullOrEmpty(ocspValue.Id))
                         {
                             attr = document.CreateAttribute(System.String.Empty, "Id", System.String.Empty);
-                            attr.Value = ocxValueOCSP.Id;
+                            attr.Value = ocspValue.Id;
                             nodeOCSP.Attributes.Append(attr);
                         }
-                        if (!System.String.IsNullOrEmpty(ocxValueOCSP.Encoding))
+                        if (!System.String.IsNullOrEmpty(ocspValue.Encoding))
                         {
                             attr = document.CreateAttribute(System.String.Empty, "Encoding", System.String.Empty);
-                            attr.Value = ocxValueOCSP.Encoding;
+                            attr.Value = ocspValue.Encoding;
                             nodeOCSP.Attributes.Append(attr);
                         }
                         // Only a byte[] value can be written; any other object in Value makes this
                         // cast throw InvalidCastException.
-                        nodeOCSP.InnerText = Convert.ToBase64String((byte[])ocxValueOCSP.Value);
+                        nodeOCSP.InnerText = Convert.ToBase64String((byte[])ocspValue.Value);
                         element.AppendChild(nodeOCSP);
                     }
                     else
@@ -251,7 +251,7 @@ namespace XAdES
                         // Anything that is neither a CRL nor an OCSP value is treated as
                         // OtherValue, and its element is appended directly; an element owned by
                         // another document makes AppendChild throw.
-                        element.AppendChild((ocxValue as OtherValue).Value);
+                        element.AppendChild((revocationValue as OtherValue).Value);
                     }
                 }
             }

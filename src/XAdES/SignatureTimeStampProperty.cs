@@ -25,7 +25,7 @@ namespace XAdES
 				ArrayList arrayList = new ArrayList();
                 foreach (object timeStamp in timeStamps)
 				{
-					if (timeStamp is EncapsulatedTimeStamp) arrayList.Add((EncapsulatedTimeStamp) timeStamp);
+					if (timeStamp is EncapsulatedTimeStamp) arrayList.Add(timeStamp);
 				}
 				return ArrayList.ReadOnly(arrayList);
 			}

@@ -67,10 +67,7 @@ namespace XAdES
 		{
 			// The "s" format has no zone designator and "Z" is appended whatever the DateTime Kind
 			// is, so the value is expected to already be UTC.
-			return
-				Convert.ToString(
-					this.value.ToString( "s" ) + "Z"
-				);
+			return this.value.ToString( "s" ) + "Z";
 		}
 
 		/// <summary>

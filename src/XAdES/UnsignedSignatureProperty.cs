@@ -76,7 +76,7 @@ namespace XAdES
                 ArrayList values = new ArrayList();
                 foreach (object value in this.revocationValues)
                 {
-                    if (value is EncapsulatedOCSPValue) values.Add((EncapsulatedOCSPValue)value);
+                    if (value is EncapsulatedOCSPValue) values.Add(value);
                 }
                 return ArrayList.ReadOnly(values);
             }
@@ -91,7 +91,7 @@ namespace XAdES
                 ArrayList values = new ArrayList();
                 foreach (object value in this.revocationValues)
                 {
-                    if (value is OtherValue) values.Add((OtherValue)value);
+                    if (value is OtherValue) values.Add(value);
                 }
                 return ArrayList.ReadOnly(values);
             }

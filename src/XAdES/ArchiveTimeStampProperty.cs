@@ -30,12 +30,12 @@ namespace XAdES
 		{
 			get
 			{
-				ArrayList arrayList = new ArrayList();
+				ArrayList encapsulatedTimeStamps = new ArrayList();
 				foreach (object timeStamp in timeStamps)
 				{
-					if (timeStamp is EncapsulatedTimeStamp) arrayList.Add(timeStamp);
+					if (timeStamp is EncapsulatedTimeStamp) encapsulatedTimeStamps.Add(timeStamp);
 				}
-				return ArrayList.ReadOnly(arrayList);
+				return ArrayList.ReadOnly(encapsulatedTimeStamps);
 			}
 		}
 
@@ -129,21 +129,21 @@ namespace XAdES
 			        if (timeStamp is EncapsulatedTimeStamp)
 			        {
 				        EncapsulatedTimeStamp encapsulatedTimeStamp = (EncapsulatedTimeStamp) timeStamp;
-				        XmlElement element = document.CreateElement(prefix, "EncapsulatedTimeStamp", "http://uri.etsi.org/01903/v1.3.2#");
+				        XmlElement tsElement = document.CreateElement(prefix, "EncapsulatedTimeStamp", "http://uri.etsi.org/01903/v1.3.2#");
 				        if (!encapsulatedTimeStamp.Id.Equals(string.Empty))
 				        {
 					        attribute = document.CreateAttribute(string.Empty, "Id", string.Empty);
 					        attribute.Value = encapsulatedTimeStamp.Id;
-					        element.Attributes.Append(attribute);
+					        tsElement.Attributes.Append(attribute);
 				        }
 				        if (!encapsulatedTimeStamp.Encoding.Equals(string.Empty))
 				        {
 					        XmlAttribute encodingAttribute = document.CreateAttribute(string.Empty, "Encoding", string.Empty);
 					        encodingAttribute.Value = encapsulatedTimeStamp.Encoding;
-					        element.Attributes.Append(encodingAttribute);
+					        tsElement.Attributes.Append(encodingAttribute);
 				        }
-				        element.InnerText = System.Convert.ToBase64String(encapsulatedTimeStamp.Value.Response.timeStampToken.Encode());
-				        value.AppendChild(element);
+				        tsElement.InnerText = System.Convert.ToBase64String(encapsulatedTimeStamp.Value.Response.timeStampToken.Encode());
+				        value.AppendChild(tsElement);
 			        }
                     else
                     {
@@ -343,15 +343,15 @@ namespace XAdES
 				bytes = GetSignatureElementBytes(signature, "KeyInfo", transform, canonizeCarriageReturn);
 				memoryStream.Write(bytes, 0, bytes.Length);
 
-				XmlNodeList qualifyingPropertyList = signature.GetXml().GetElementsByTagName("UnsignedSignatureProperties", "http://uri.etsi.org/01903/v1.3.2#");
+				XmlNodeList unsignedSignaturePropertiesList = signature.GetXml().GetElementsByTagName("UnsignedSignatureProperties", "http://uri.etsi.org/01903/v1.3.2#");
 				bool ignoreFirstArchiveTimeStamp = true;
-				if (qualifyingPropertyList.Count > 0)
+				if (unsignedSignaturePropertiesList.Count > 0)
 				{
-                    for (int i = 0; i < qualifyingPropertyList[0].ChildNodes.Count; i++)
+                    for (int i = 0; i < unsignedSignaturePropertiesList[0].ChildNodes.Count; i++)
                     {
                         try
                         {
-                            XmlElement item = (XmlElement) qualifyingPropertyList[0].ChildNodes[i];
+                            XmlElement item = (XmlElement) unsignedSignaturePropertiesList[0].ChildNodes[i];
                             if (item.LocalName == "ArchiveTimeStamp")
                             {
                                 if (ignoreFirstArchiveTimeStamp && item.InnerXml.Equals(archiveTimeStamp.InnerXml))

@@ -22,12 +22,12 @@ namespace XAdES
 		{
 			get
 			{
-				ArrayList arrayList = new ArrayList();
+				ArrayList encapsulatedTimeStamps = new ArrayList();
                 foreach (object timeStamp in timeStamps)
 				{
-					if (timeStamp is EncapsulatedTimeStamp) arrayList.Add(timeStamp);
+					if (timeStamp is EncapsulatedTimeStamp) encapsulatedTimeStamps.Add(timeStamp);
 				}
-				return ArrayList.ReadOnly(arrayList);
+				return ArrayList.ReadOnly(encapsulatedTimeStamps);
 			}
 		}
 

@@ -42,10 +42,8 @@ namespace XAdES
 
         public virtual void CopyTo(Array dataObjectFormats, int index)
         {
-            foreach (object o in this.dataObjectFormats)
+            foreach (DataObjectFormat dataObjectFormat in this.dataObjectFormats)
             {
-                DataObjectFormat dataObjectFormat = (DataObjectFormat)o;
-
                 dataObjectFormats.SetValue(dataObjectFormat, index);
                 index++;
             }

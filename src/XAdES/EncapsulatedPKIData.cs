@@ -184,7 +184,7 @@ namespace XAdES
                 // The cursor stops at Count, so extra MoveNext calls after the end keep returning
                 // false instead of running past it.
                 if (Cursor < this.crls.Count) this.Cursor++;
-                return (this.Cursor == this.crls.Count) ? false : true;
+                return this.Cursor != this.crls.Count;
             }
 
             object System.Collections.IEnumerator.Current

@@ -498,8 +498,7 @@ namespace XAdES
         /// </summary>
         public XmlElement GetXml()
         {
-            XmlElement node;
-            node = base.GetXml();
+            XmlElement node = base.GetXml();
             SetSignedXmlPrefix(node);
             return node;
         }

@@ -122,8 +122,7 @@ namespace XAdES
 		#region public string UniqGuidString()
 		public string UniqGuidString()
 		{
-			string guidString = null;
-			guidString = Guid.NewGuid().ToString().ToLower().Replace("-",String.Empty);
+			string guidString = Guid.NewGuid().ToString().ToLower().Replace("-",String.Empty);
 			// The Guid is regenerated until it does not occur in the document text, so identifiers
 			// built from it stay unique within the document.
 			while (this.InnerText.ToLower().Contains(guidString))

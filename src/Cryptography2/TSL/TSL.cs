@@ -194,7 +194,7 @@ namespace Cryptography2.TSL
          try
          {
             this.signature = new SignedXml(this.document.DocumentElement);
-            XmlNodeList certificatesNodes = (XmlNodeList)this.document.GetElementsByTagName(@"Signature", "http://www.w3.org/2000/09/xmldsig#");
+            XmlNodeList certificatesNodes = this.document.GetElementsByTagName(@"Signature", "http://www.w3.org/2000/09/xmldsig#");
             if (certificatesNodes.Count == 0)
             {
                throw new CryptographicException(@"Brak elementu Signature"); 

@@ -194,13 +194,13 @@ namespace Cryptography2.TSL
          try
          {
             this.signature = new SignedXml(this.document.DocumentElement);
-            XmlNodeList certificatesNodes = this.document.GetElementsByTagName(@"Signature", "http://www.w3.org/2000/09/xmldsig#");
-            if (certificatesNodes.Count == 0)
+            XmlNodeList signatureNodes = this.document.GetElementsByTagName(@"Signature", "http://www.w3.org/2000/09/xmldsig#");
+            if (signatureNodes.Count == 0)
             {
                throw new CryptographicException(@"Brak elementu Signature"); 
             }          
-            this.signature.LoadXml(certificatesNodes[0] as XmlElement);
-            this.signatureElement = (XmlElement)certificatesNodes[0];
+            this.signature.LoadXml(signatureNodes[0] as XmlElement);
+            this.signatureElement = (XmlElement)signatureNodes[0];
          }
          catch (Exception ex)
          {

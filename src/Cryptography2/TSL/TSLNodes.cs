@@ -136,11 +136,11 @@ namespace Cryptography2.TSL
 
     public class Address
     {
-        private PostalAddressesList postalAdresses;
-        private ElectronicAddressesList electronicAdresses;
+        private PostalAddressesList postalAddresses;
+        private ElectronicAddressesList electronicAddresses;
 
-        public PostalAddressesList PostalAdresses { get { return postalAdresses; } }
-        public ElectronicAddressesList ElectronicAdresses { get { return electronicAdresses; } }
+        public PostalAddressesList PostalAddresses { get { return postalAddresses; } }
+        public ElectronicAddressesList ElectronicAddresses { get { return electronicAddresses; } }
 
 		public Address()
 		{
@@ -160,14 +160,14 @@ namespace Cryptography2.TSL
             {
                 // When there is no PostalAddresses element, the list is left empty, not null.
                 XmlNodeList nodelist = value.GetElementsByTagName("PostalAddresses", TSL.XmlTSLNamespaceUrl);
-                postalAdresses = new PostalAddressesList();
+                postalAddresses = new PostalAddressesList();
                 if (nodelist.Count > 0)
                 {
                     // Only the first PostalAddresses element is read. Every PostalAddress beneath
                     // it, at any depth, is added in document order.
                     foreach (XmlElement xmlelement in (nodelist[0] as XmlElement).GetElementsByTagName("PostalAddress", TSL.XmlTSLNamespaceUrl))
                     {
-                        postalAdresses.Add(new PostalAddress(xmlelement));
+                        postalAddresses.Add(new PostalAddress(xmlelement));
                     }
                 }
             }
@@ -178,12 +178,12 @@ namespace Cryptography2.TSL
                 // The element found here is the ElectronicAddress container. Its URI descendants
                 // become the list entries.
                 XmlNodeList nodelist = value.GetElementsByTagName("ElectronicAddress", TSL.XmlTSLNamespaceUrl);
-                electronicAdresses = new ElectronicAddressesList();
+                electronicAddresses = new ElectronicAddressesList();
                 if (nodelist.Count > 0)
                 {
                     foreach (XmlElement xmlelement in (nodelist[0] as XmlElement).GetElementsByTagName("URI", TSL.XmlTSLNamespaceUrl))
                     {
-                        electronicAdresses.Add(new ElectronicAddress(xmlelement));
+                        electronicAddresses.Add(new ElectronicAddress(xmlelement));
                     }
                 }
             }

@@ -882,9 +882,7 @@ namespace Cryptography2.TSL
         }
         public TSPServiceStatus IsTrusted(DateTime validationTime)
         {
-            TSPServiceStatus tspServiceStatus = TSPServiceStatus.UnTrusted;
-
-            return tspServiceStatus;
+            return TSPServiceStatus.UnTrusted;
         }
     }
 

@@ -27,8 +27,7 @@ namespace Cryptography2.TSL
 		//Create an instance of the item type
 		public TrustServiceProvider Add()  
 		{
-			TrustServiceProvider tempInstance = new TrustServiceProvider();
-			return Add(tempInstance);
+			return Add(new TrustServiceProvider());
 		}
 	}
 }

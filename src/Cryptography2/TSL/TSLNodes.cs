@@ -470,32 +470,32 @@ namespace Cryptography2.TSL
                 // the later ones are ignored for that element.
                 foreach (XmlElement xmlelement in value.GetElementsByTagName("OtherInformation", TSL.XmlTSLNamespaceUrl))
                 {
-                    XmlNodeList tslTypeNodelist = xmlelement.GetElementsByTagName(("TSLType"), TSL.XmlTSLNamespaceUrl);
-                    if (tslTypeNodelist.Count > 0)
+                    XmlNodeList nodelist = xmlelement.GetElementsByTagName(("TSLType"), TSL.XmlTSLNamespaceUrl);
+                    if (nodelist.Count > 0)
                     {
                         // The comparison is exact and case-sensitive. Any TSLType text other than
                         // the two known URIs counts as NonEUCountry.
-                        if (((XmlElement)tslTypeNodelist[0]).InnerText.Equals(TSL.EUlistofthelistsUri))
+                        if (((XmlElement)nodelist[0]).InnerText.Equals(TSL.EUlistofthelistsUri))
                             additionalInformation.Add(TSLTypes.EUlistofthelists);
-                        else if (((XmlElement)tslTypeNodelist[0]).InnerText.Equals(TSL.EUgenericUri))
+                        else if (((XmlElement)nodelist[0]).InnerText.Equals(TSL.EUgenericUri))
                             additionalInformation.Add(TSLTypes.EUCountry);
                         else
                             additionalInformation.Add(TSLTypes.NonEUCountry);
                     }
                     else
                     {
-                        tslTypeNodelist = xmlelement.GetElementsByTagName(("SchemeTerritory"), TSL.XmlTSLNamespaceUrl);
-                        if (tslTypeNodelist.Count > 0)
-                            additionalInformation.Add(((XmlElement)tslTypeNodelist[0]).InnerText);
+                        nodelist = xmlelement.GetElementsByTagName(("SchemeTerritory"), TSL.XmlTSLNamespaceUrl);
+                        if (nodelist.Count > 0)
+                            additionalInformation.Add(((XmlElement)nodelist[0]).InnerText);
                         else
                         {
-                            tslTypeNodelist = xmlelement.GetElementsByTagName(("SchemeOperatorName"), TSL.XmlTSLNamespaceUrl);
-                            if (tslTypeNodelist.Count > 0)
+                            nodelist = xmlelement.GetElementsByTagName(("SchemeOperatorName"), TSL.XmlTSLNamespaceUrl);
+                            if (nodelist.Count > 0)
                             {
                                 InternationalNames names = new InternationalNames();
-                                foreach (XmlElement xmlelement2 in (tslTypeNodelist[0] as XmlElement).GetElementsByTagName("Name", TSL.XmlTSLNamespaceUrl))
+                                foreach (XmlElement nameElement in (nodelist[0] as XmlElement).GetElementsByTagName("Name", TSL.XmlTSLNamespaceUrl))
                                 {
-                                    names.Add(new MultiLangNormString(xmlelement2));
+                                    names.Add(new MultiLangNormString(nameElement));
                                 }
                                 additionalInformation.Add(names);
                             }
@@ -504,14 +504,14 @@ namespace Cryptography2.TSL
                                 // MimeType is looked up in the additional-types namespace, not the
                                 // main list namespace. An element placed in the main namespace is
                                 // not matched.
-                                tslTypeNodelist = xmlelement.GetElementsByTagName(("MimeType"), TSL.XmlTSLAdditionalTypes);
-                                if (tslTypeNodelist.Count > 0)
+                                nodelist = xmlelement.GetElementsByTagName(("MimeType"), TSL.XmlTSLAdditionalTypes);
+                                if (nodelist.Count > 0)
                                 {
                                     // A MimeType other than TSLXmlMimeType adds nothing, so the
                                     // list can be shorter than the number of OtherInformation
                                     // elements.
-                                    if((tslTypeNodelist[0] as XmlElement).InnerText.Equals(TSL.TSLXmlMimeType))
-                                        additionalInformation.Add((tslTypeNodelist[0] as XmlElement).InnerText);
+                                    if((nodelist[0] as XmlElement).InnerText.Equals(TSL.TSLXmlMimeType))
+                                        additionalInformation.Add((nodelist[0] as XmlElement).InnerText);
                                 }
                             }
                         }

@@ -97,7 +97,7 @@ namespace Cryptography2.NTP
 		private bool synchronizeLocalClock;
 
 		/*** NTP message sent to server and data returned from server. */
-		private byte[] ntpMessage = new byte[48];
+		private byte[] ntpMessage = new byte[ntpMessageLength];
 
 		/*** Destination timestamp, necessary to compute round trip delay and local clock offset. */
 		private DateTime destinationTimestamp;

@@ -113,9 +113,9 @@ namespace Cryptography2.NTP
 		}
 
 		/*** Constructor sets local address to given ones, and initializes NTP transmition. */
-		public NTP(String serwerAddress, int versionNumber, bool synchronizeLocalClock)
+		public NTP(String serverAddress, int versionNumber, bool synchronizeLocalClock)
 		{
-			this.serverAddress = serwerAddress;
+			this.serverAddress = serverAddress;
 			this.versionNumber = versionNumber;
 			this.synchronizeLocalClock = synchronizeLocalClock;
 		}

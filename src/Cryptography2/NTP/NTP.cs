@@ -393,7 +393,7 @@ namespace Cryptography2.NTP
       for more details why the first call to API function <b>SetLocalTime</b> always fails. */
 		private bool SetLocalTime(DateTime time)
 		{   
-		    bool tresult = true;
+		    bool result = true;
             try
             {
                 SYSTEMTIME st;
@@ -408,10 +408,10 @@ namespace Cryptography2.NTP
                 st.milliseconds = (short)time.Millisecond;
                 // Overload resolution sends this call to the kernel32 import (ref SYSTEMTIME), not
                 // back into this method.
-                tresult = SetLocalTime(ref st);
+                result = SetLocalTime(ref st);
             }
-            catch{ tresult = false; }
-            return tresult;
+            catch{ result = false; }
+            return result;
 		}
 
 		/*** Analize ReceviedMessage and return true if all are accurate. */
@@ -428,7 +428,7 @@ namespace Cryptography2.NTP
 		/*** Exchange NTP message with the server. */
 		public bool Synchronize()
 		{
-		    bool tstatus = true;
+		    bool succeeded = true;
             try
             {
                 // Only the first resolved address is used, and the socket takes its address family.
@@ -458,10 +458,10 @@ namespace Cryptography2.NTP
                 // The arrival time is taken as local time and only after the reply has passed the
                 // check. A failed exchange leaves it unchanged.
                 destinationTimestamp = DateTime.Now;
-                if (synchronizeLocalClock) tstatus = SetLocalTime(DateTime.Now.AddMilliseconds(LocalClockOffset()));
+                if (synchronizeLocalClock) succeeded = SetLocalTime(DateTime.Now.AddMilliseconds(LocalClockOffset()));
             }
-            catch { tstatus = false; }
-            return tstatus;
+            catch { succeeded = false; }
+            return succeeded;
 		}
 		#endregion
 	}

@@ -265,24 +265,24 @@ namespace Cryptography2.eIDAS
                     store.Open(OpenFlags.ReadWrite);
 
                     foreach (TSPService service in services)
-                        foreach (ServiceDigitalIdentity digitalId in service.ServiceInformation.ServiceDigitalIdentities)
-                            if (digitalId.DigitalId.X509Certificate != null)
+                        foreach (ServiceDigitalIdentity identity in service.ServiceInformation.ServiceDigitalIdentities)
+                            if (identity.DigitalId.X509Certificate != null)
                             {
-                                store.Add(digitalId.DigitalId.X509Certificate);
+                                store.Add(identity.DigitalId.X509Certificate);
                                 if (serviceSupplyPoints != null)
                                 {
                                     foreach (Uri uri in service.ServiceInformation.ServiceSupplyPoints)
                                         if (uri.AbsoluteUri.ToUpper().EndsWith(".CRL"))
                                         {
-                                            System.Windows.Forms.ListViewItem item2 = new System.Windows.Forms.ListViewItem(digitalId.DigitalId.X509Certificate.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false).ToString());
+                                            System.Windows.Forms.ListViewItem item2 = new System.Windows.Forms.ListViewItem(identity.DigitalId.X509Certificate.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false).ToString());
                                             item2.Name=item2.Text;
                                             item2.SubItems.Add(uri.AbsoluteUri);
                                             serviceSupplyPoints.Add(item2);
                                             break;
                                         }
-                                    foreach (string uri in new Certificate(digitalId.DigitalId.X509Certificate).CRLDistrubitionPoints)
+                                    foreach (string uri in new Certificate(identity.DigitalId.X509Certificate).CRLDistrubitionPoints)
                                     {
-                                        System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem(digitalId.DigitalId.X509Certificate.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false).ToString());
+                                        System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem(identity.DigitalId.X509Certificate.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false).ToString());
                                         item.Name=item.Text;
                                         item.SubItems.Add(uri);
 

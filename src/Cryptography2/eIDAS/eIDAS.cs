@@ -274,10 +274,10 @@ namespace Cryptography2.eIDAS
                                     foreach (Uri uri in service.ServiceInformation.ServiceSupplyPoints)
                                         if (uri.AbsoluteUri.ToUpper().EndsWith(".CRL"))
                                         {
-                                            System.Windows.Forms.ListViewItem item2 = new System.Windows.Forms.ListViewItem(identity.DigitalId.X509Certificate.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false).ToString());
-                                            item2.Name=item2.Text;
-                                            item2.SubItems.Add(uri.AbsoluteUri);
-                                            serviceSupplyPoints.Add(item2);
+                                            System.Windows.Forms.ListViewItem supplyPointItem = new System.Windows.Forms.ListViewItem(identity.DigitalId.X509Certificate.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false).ToString());
+                                            supplyPointItem.Name=supplyPointItem.Text;
+                                            supplyPointItem.SubItems.Add(uri.AbsoluteUri);
+                                            serviceSupplyPoints.Add(supplyPointItem);
                                             break;
                                         }
                                     foreach (string uri in new Certificate(identity.DigitalId.X509Certificate).CRLDistrubitionPoints)

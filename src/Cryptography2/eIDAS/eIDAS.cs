@@ -95,17 +95,17 @@ namespace Cryptography2.eIDAS
         }
         private ArrayList GetTSLCountryCodes(string tslCountryCodesStringList)
         {
-            ArrayList tslCountryCodes = new ArrayList();
+            ArrayList codes = new ArrayList();
             try
             {
             for (int i = 0; i < (tslCountryCodesStringList.Length / 2); i++)
-                tslCountryCodes.Add(tslCountryCodesStringList.Substring(i * 2, 2));
+                codes.Add(tslCountryCodesStringList.Substring(i * 2, 2));
             }
             catch
             {
-                tslCountryCodes = new ArrayList(new string[] { "PL" });
+                codes = new ArrayList(new string[] { "PL" });
             }
-            return tslCountryCodes;
+            return codes;
     }
         public static bool RebuildTSLRepository()
         {
@@ -219,7 +219,7 @@ namespace Cryptography2.eIDAS
         }
         public System.Collections.ArrayList GetTSLDistributionPoints()
         {
-            System.Collections.ArrayList TSLDistributionPoints = new System.Collections.ArrayList();
+            System.Collections.ArrayList distributionPoints = new System.Collections.ArrayList();
             try
             {
                 string code;
@@ -240,7 +240,7 @@ namespace Cryptography2.eIDAS
                                     // Miejsce wygenerowania TSL
                                     location = tslPointer.TSLLocation.Uri;
                                     // Dodanie do listy miejsc publikacji TSL
-                                    TSLDistributionPoints.Add(location);
+                                    distributionPoints.Add(location);
                                     break;
                                 }
                             if (location != null)
@@ -251,9 +251,9 @@ namespace Cryptography2.eIDAS
             }
             catch
             {
-                TSLDistributionPoints = new ArrayList();
+                distributionPoints = new ArrayList();
             }
-            return TSLDistributionPoints;
+            return distributionPoints;
         }
         public static bool UpdateX509StoreAndCRLDistributionPointsRepository(StoreName storeName, StoreLocation storeLocation, TSPServicesList services, string countryCode,ArrayList serviceSupplyPoints) 
         {

@@ -416,11 +416,11 @@ namespace Cryptography2.TSL
     public class OtherTSLPointer
     {
         private ServiceDigitalIdentityList serviceDigitalIdentities;
-        private NonEmptyMultiLangURI tSLlocation;
+        private NonEmptyMultiLangURI tslLocation;
         private ArrayList additionalInformation;
 
         public ServiceDigitalIdentityList ServiceDigitalIdentities { get { return serviceDigitalIdentities; } }
-        public NonEmptyMultiLangURI TSLLocation { get { return tSLlocation; } }
+        public NonEmptyMultiLangURI TSLLocation { get { return tslLocation; } }
         public ArrayList AdditionalInformation { get { return additionalInformation; } }
 
         public OtherTSLPointer()
@@ -453,7 +453,7 @@ namespace Cryptography2.TSL
             try
             {
                 XmlNodeList nodelist = value.GetElementsByTagName("TSLLocation", TSL.XmlTSLNamespaceUrl);
-                tSLlocation = new NonEmptyMultiLangURI((XmlElement)nodelist[0]);
+                tslLocation = new NonEmptyMultiLangURI((XmlElement)nodelist[0]);
             }
             catch { throw new CryptographicException("Błąd parsowania TSLLocation"); }
 

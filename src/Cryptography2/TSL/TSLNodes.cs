@@ -136,11 +136,11 @@ namespace Cryptography2.TSL
 
     public class Address
     {
-        private PostalAddressesList postalAdresses;
-        private ElectronicAddressesList electronicAdresses;
+        private PostalAddressesList postalAddresses;
+        private ElectronicAddressesList electronicAddresses;
 
-        public PostalAddressesList PostalAdresses { get { return postalAdresses; } }
-        public ElectronicAddressesList ElectronicAdresses { get { return electronicAdresses; } }
+        public PostalAddressesList PostalAddresses { get { return postalAddresses; } }
+        public ElectronicAddressesList ElectronicAddresses { get { return electronicAddresses; } }
 
 		public Address()
 		{
@@ -160,14 +160,14 @@ namespace Cryptography2.TSL
             {
                 // When there is no PostalAddresses element, the list is left empty, not null.
                 XmlNodeList nodelist = value.GetElementsByTagName("PostalAddresses", TSL.XmlTSLNamespaceUrl);
-                postalAdresses = new PostalAddressesList();
+                postalAddresses = new PostalAddressesList();
                 if (nodelist.Count > 0)
                 {
                     // Only the first PostalAddresses element is read. Every PostalAddress beneath
                     // it, at any depth, is added in document order.
                     foreach (XmlElement xmlelement in (nodelist[0] as XmlElement).GetElementsByTagName("PostalAddress", TSL.XmlTSLNamespaceUrl))
                     {
-                        postalAdresses.Add(new PostalAddress(xmlelement));
+                        postalAddresses.Add(new PostalAddress(xmlelement));
                     }
                 }
             }
@@ -178,12 +178,12 @@ namespace Cryptography2.TSL
                 // The element found here is the ElectronicAddress container. Its URI descendants
                 // become the list entries.
                 XmlNodeList nodelist = value.GetElementsByTagName("ElectronicAddress", TSL.XmlTSLNamespaceUrl);
-                electronicAdresses = new ElectronicAddressesList();
+                electronicAddresses = new ElectronicAddressesList();
                 if (nodelist.Count > 0)
                 {
                     foreach (XmlElement xmlelement in (nodelist[0] as XmlElement).GetElementsByTagName("URI", TSL.XmlTSLNamespaceUrl))
                     {
-                        electronicAdresses.Add(new ElectronicAddress(xmlelement));
+                        electronicAddresses.Add(new ElectronicAddress(xmlelement));
                     }
                 }
             }
@@ -416,11 +416,11 @@ namespace Cryptography2.TSL
     public class OtherTSLPointer
     {
         private ServiceDigitalIdentityList serviceDigitalIdentities;
-        private NonEmptyMultiLangURI tSLlocation;
+        private NonEmptyMultiLangURI tslLocation;
         private ArrayList additionalInformation;
 
         public ServiceDigitalIdentityList ServiceDigitalIdentities { get { return serviceDigitalIdentities; } }
-        public NonEmptyMultiLangURI TSLLocation { get { return tSLlocation; } }
+        public NonEmptyMultiLangURI TSLLocation { get { return tslLocation; } }
         public ArrayList AdditionalInformation { get { return additionalInformation; } }
 
         public OtherTSLPointer()
@@ -453,7 +453,7 @@ namespace Cryptography2.TSL
             try
             {
                 XmlNodeList nodelist = value.GetElementsByTagName("TSLLocation", TSL.XmlTSLNamespaceUrl);
-                tSLlocation = new NonEmptyMultiLangURI((XmlElement)nodelist[0]);
+                tslLocation = new NonEmptyMultiLangURI((XmlElement)nodelist[0]);
             }
             catch { throw new CryptographicException("Błąd parsowania TSLLocation"); }
 
@@ -470,32 +470,32 @@ namespace Cryptography2.TSL
                 // the later ones are ignored for that element.
                 foreach (XmlElement xmlelement in value.GetElementsByTagName("OtherInformation", TSL.XmlTSLNamespaceUrl))
                 {
-                    XmlNodeList tslTypeNodelist = xmlelement.GetElementsByTagName(("TSLType"), TSL.XmlTSLNamespaceUrl);
-                    if (tslTypeNodelist.Count > 0)
+                    XmlNodeList nodelist = xmlelement.GetElementsByTagName(("TSLType"), TSL.XmlTSLNamespaceUrl);
+                    if (nodelist.Count > 0)
                     {
                         // The comparison is exact and case-sensitive. Any TSLType text other than
                         // the two known URIs counts as NonEUCountry.
-                        if (((XmlElement)tslTypeNodelist[0]).InnerText.Equals(TSL.EUlistofthelistsUri))
+                        if (((XmlElement)nodelist[0]).InnerText.Equals(TSL.EUlistofthelistsUri))
                             additionalInformation.Add(TSLTypes.EUlistofthelists);
-                        else if (((XmlElement)tslTypeNodelist[0]).InnerText.Equals(TSL.EUgenericUri))
+                        else if (((XmlElement)nodelist[0]).InnerText.Equals(TSL.EUgenericUri))
                             additionalInformation.Add(TSLTypes.EUCountry);
                         else
                             additionalInformation.Add(TSLTypes.NonEUCountry);
                     }
                     else
                     {
-                        tslTypeNodelist = xmlelement.GetElementsByTagName(("SchemeTerritory"), TSL.XmlTSLNamespaceUrl);
-                        if (tslTypeNodelist.Count > 0)
-                            additionalInformation.Add(((XmlElement)tslTypeNodelist[0]).InnerText);
+                        nodelist = xmlelement.GetElementsByTagName(("SchemeTerritory"), TSL.XmlTSLNamespaceUrl);
+                        if (nodelist.Count > 0)
+                            additionalInformation.Add(((XmlElement)nodelist[0]).InnerText);
                         else
                         {
-                            tslTypeNodelist = xmlelement.GetElementsByTagName(("SchemeOperatorName"), TSL.XmlTSLNamespaceUrl);
-                            if (tslTypeNodelist.Count > 0)
+                            nodelist = xmlelement.GetElementsByTagName(("SchemeOperatorName"), TSL.XmlTSLNamespaceUrl);
+                            if (nodelist.Count > 0)
                             {
                                 InternationalNames names = new InternationalNames();
-                                foreach (XmlElement xmlelement2 in (tslTypeNodelist[0] as XmlElement).GetElementsByTagName("Name", TSL.XmlTSLNamespaceUrl))
+                                foreach (XmlElement nameElement in (nodelist[0] as XmlElement).GetElementsByTagName("Name", TSL.XmlTSLNamespaceUrl))
                                 {
-                                    names.Add(new MultiLangNormString(xmlelement2));
+                                    names.Add(new MultiLangNormString(nameElement));
                                 }
                                 additionalInformation.Add(names);
                             }
@@ -504,14 +504,14 @@ namespace Cryptography2.TSL
                                 // MimeType is looked up in the additional-types namespace, not the
                                 // main list namespace. An element placed in the main namespace is
                                 // not matched.
-                                tslTypeNodelist = xmlelement.GetElementsByTagName(("MimeType"), TSL.XmlTSLAdditionalTypes);
-                                if (tslTypeNodelist.Count > 0)
+                                nodelist = xmlelement.GetElementsByTagName(("MimeType"), TSL.XmlTSLAdditionalTypes);
+                                if (nodelist.Count > 0)
                                 {
                                     // A MimeType other than TSLXmlMimeType adds nothing, so the
                                     // list can be shorter than the number of OtherInformation
                                     // elements.
-                                    if((tslTypeNodelist[0] as XmlElement).InnerText.Equals(TSL.TSLXmlMimeType))
-                                        additionalInformation.Add((tslTypeNodelist[0] as XmlElement).InnerText);
+                                    if((nodelist[0] as XmlElement).InnerText.Equals(TSL.TSLXmlMimeType))
+                                        additionalInformation.Add((nodelist[0] as XmlElement).InnerText);
                                 }
                             }
                         }
@@ -882,9 +882,7 @@ namespace Cryptography2.TSL
         }
         public TSPServiceStatus IsTrusted(DateTime validationTime)
         {
-            TSPServiceStatus tspServiceStatus = TSPServiceStatus.UnTrusted;
-
-            return tspServiceStatus;
+            return TSPServiceStatus.UnTrusted;
         }
     }
 

@@ -95,17 +95,17 @@ namespace Cryptography2.eIDAS
         }
         private ArrayList GetTSLCountryCodes(string tslCountryCodesStringList)
         {
-            ArrayList tslCountryCodes = new ArrayList();
+            ArrayList codes = new ArrayList();
             try
             {
             for (int i = 0; i < (tslCountryCodesStringList.Length / 2); i++)
-                tslCountryCodes.Add(tslCountryCodesStringList.Substring(i * 2, 2));
+                codes.Add(tslCountryCodesStringList.Substring(i * 2, 2));
             }
             catch
             {
-                tslCountryCodes = new ArrayList(new string[] { "PL" });
+                codes = new ArrayList(new string[] { "PL" });
             }
-            return tslCountryCodes;
+            return codes;
     }
         public static bool RebuildTSLRepository()
         {
@@ -219,7 +219,7 @@ namespace Cryptography2.eIDAS
         }
         public System.Collections.ArrayList GetTSLDistributionPoints()
         {
-            System.Collections.ArrayList TSLDistributionPoints = new System.Collections.ArrayList();
+            System.Collections.ArrayList distributionPoints = new System.Collections.ArrayList();
             try
             {
                 string code;
@@ -240,7 +240,7 @@ namespace Cryptography2.eIDAS
                                     // Miejsce wygenerowania TSL
                                     location = tslPointer.TSLLocation.Uri;
                                     // Dodanie do listy miejsc publikacji TSL
-                                    TSLDistributionPoints.Add(location);
+                                    distributionPoints.Add(location);
                                     break;
                                 }
                             if (location != null)
@@ -251,9 +251,9 @@ namespace Cryptography2.eIDAS
             }
             catch
             {
-                TSLDistributionPoints = new ArrayList();
+                distributionPoints = new ArrayList();
             }
-            return TSLDistributionPoints;
+            return distributionPoints;
         }
         public static bool UpdateX509StoreAndCRLDistributionPointsRepository(StoreName storeName, StoreLocation storeLocation, TSPServicesList services, string countryCode,ArrayList serviceSupplyPoints) 
         {
@@ -265,24 +265,24 @@ namespace Cryptography2.eIDAS
                     store.Open(OpenFlags.ReadWrite);
 
                     foreach (TSPService service in services)
-                        foreach (ServiceDigitalIdentity digitalId in service.ServiceInformation.ServiceDigitalIdentities)
-                            if (digitalId.DigitalId.X509Certificate != null)
+                        foreach (ServiceDigitalIdentity identity in service.ServiceInformation.ServiceDigitalIdentities)
+                            if (identity.DigitalId.X509Certificate != null)
                             {
-                                store.Add(digitalId.DigitalId.X509Certificate);
+                                store.Add(identity.DigitalId.X509Certificate);
                                 if (serviceSupplyPoints != null)
                                 {
                                     foreach (Uri uri in service.ServiceInformation.ServiceSupplyPoints)
                                         if (uri.AbsoluteUri.ToUpper().EndsWith(".CRL"))
                                         {
-                                            System.Windows.Forms.ListViewItem item2 = new System.Windows.Forms.ListViewItem(digitalId.DigitalId.X509Certificate.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false).ToString());
-                                            item2.Name=item2.Text;
-                                            item2.SubItems.Add(uri.AbsoluteUri);
-                                            serviceSupplyPoints.Add(item2);
+                                            System.Windows.Forms.ListViewItem supplyPointItem = new System.Windows.Forms.ListViewItem(identity.DigitalId.X509Certificate.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false).ToString());
+                                            supplyPointItem.Name=supplyPointItem.Text;
+                                            supplyPointItem.SubItems.Add(uri.AbsoluteUri);
+                                            serviceSupplyPoints.Add(supplyPointItem);
                                             break;
                                         }
-                                    foreach (string uri in new Certificate(digitalId.DigitalId.X509Certificate).CRLDistrubitionPoints)
+                                    foreach (string uri in new Certificate(identity.DigitalId.X509Certificate).CRLDistrubitionPoints)
                                     {
-                                        System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem(digitalId.DigitalId.X509Certificate.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false).ToString());
+                                        System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem(identity.DigitalId.X509Certificate.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false).ToString());
                                         item.Name=item.Text;
                                         item.SubItems.Add(uri);
 

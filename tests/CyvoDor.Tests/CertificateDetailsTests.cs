@@ -52,7 +52,7 @@ namespace CyvoDor.Tests
             Assert.Contains("1.3.6.1.5.5.7.3.4", shown["2.5.29.37"]);
             Assert.Equal("[1] Zasady certyfikatu:\n   Identyfikator zasad=1.2.616.1.113527.2.5.1.1\n[2] Zasady certyfikatu:\n   Identyfikator zasad=0.4.0.194112.1.2", shown["2.5.29.32"]);
             Assert.Equal("Oświadczenie wydawcy=Certyfikat jest certyfikatem kwalifikowanym", shown["1.3.6.1.5.5.7.1.3"]);
-            Assert.Equal(new object[] { "http://127.0.0.1:8180/ca.crl" }, signer.CRLDistrubitionPoints.ToArray());
+            Assert.Equal(new object[] { "http://127.0.0.1:8180/ca.crl" }, signer.CRLDistributionPoints.ToArray());
             Assert.Equal("[1] Punkt dystrybucji listy CRL:\n   Nazwa punktu dystrybucji:\n      Pełna nazwa:\n         URL=http://127.0.0.1:8180/ca.crl", shown["2.5.29.31"]);
             Extension access = new Extension(signer.Extensions["1.3.6.1.5.5.7.1.1"]);
             Assert.Equal("Dostęp do informacji o urzędach", access.Oid.FriendlyName);
@@ -65,7 +65,7 @@ namespace CyvoDor.Tests
         {
             Certificate certificate = Made("1", "crlDistributionPoints = a, b\nqcStatements = ASN1:SEQUENCE:statements\n[a]\nfullname = URI:http://127.0.0.1:8180/a.crl\n[b]\nfullname = URI:http://127.0.0.1:8180/b.crl\n" +
                 "[statements]\na = SEQUENCE:other\nb = SEQUENCE:compliance\n[other]\no = OID:1.2.3.4\nv = INTEGER:5\n[compliance]\no = OID:0.4.0.1862.1.1\n");
-            Assert.Equal(new object[] { "http://127.0.0.1:8180/a.crl", "http://127.0.0.1:8180/b.crl" }, certificate.CRLDistrubitionPoints.ToArray());
+            Assert.Equal(new object[] { "http://127.0.0.1:8180/a.crl", "http://127.0.0.1:8180/b.crl" }, certificate.CRLDistributionPoints.ToArray());
             System.Threading.Tasks.Task<string> shown = System.Threading.Tasks.Task.Run(() => new Extension(certificate.Extensions["1.3.6.1.5.5.7.1.3"]).Format(false));
             Assert.True(shown.Wait(10000));
             Assert.Equal("Oświadczenie wydawcy=Certyfikat jest certyfikatem kwalifikowanym", shown.Result);

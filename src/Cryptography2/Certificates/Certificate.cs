@@ -371,7 +371,7 @@ namespace Cryptography2.Certificates
         /// <summary>
         /// Właściwość zwracająca listę z punktami dystrybucji CRL wyciągniętych z certyfikatu
         /// </summary>
-        public ArrayList CRLDistrubitionPoints
+        public ArrayList CRLDistributionPoints
         {
             get
             {

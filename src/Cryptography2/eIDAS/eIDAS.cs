@@ -280,7 +280,7 @@ namespace Cryptography2.eIDAS
                                             serviceSupplyPoints.Add(item2);
                                             break;
                                         }
-                                    foreach (string uri in new Certificate(digitalId.DigitalId.X509Certificate).CRLDistrubitionPoints)
+                                    foreach (string uri in new Certificate(digitalId.DigitalId.X509Certificate).CRLDistributionPoints)
                                     {
                                         System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem(digitalId.DigitalId.X509Certificate.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false).ToString());
                                         item.Name=item.Text;

@@ -245,35 +245,35 @@ namespace Cryptography2.Certificates
             memoryStream.Write(issuerName.RawData, 0, issuerName.RawData.Length);
             memoryStream.Position = 0;
 
-            long dataLength = 0;
-            int index = 0;
+            long lengthSize = 0;
+            int length = 0;
             byte[] value = null;
 
             // Expects the DER outer SEQUENCE (0x30). Each loop pass then reads one RDN: a set
             // header, an inner SEQUENCE, an OID (tag 0x06) and a value.
-            byte value1 = (byte)memoryStream.ReadByte();
-            if (value1 == 0x30)
-                index = ASNProcessor.DataLengthDecode(memoryStream, ref dataLength);
+            byte tag = (byte)memoryStream.ReadByte();
+            if (tag == 0x30)
+                length = ASNProcessor.DataLengthDecode(memoryStream, ref lengthSize);
 
             string oid = String.Empty;
-            value1 = (byte)memoryStream.ReadByte();
+            tag = (byte)memoryStream.ReadByte();
             while (memoryStream.Position < memoryStream.Length)
             {
-                index = ASNProcessor.DataLengthDecode(memoryStream, ref dataLength);
-                value1 = (byte)memoryStream.ReadByte();
+                length = ASNProcessor.DataLengthDecode(memoryStream, ref lengthSize);
+                tag = (byte)memoryStream.ReadByte();
                 
-                if (value1 == 0x30)
-                    index = ASNProcessor.DataLengthDecode(memoryStream, ref dataLength);
+                if (tag == 0x30)
+                    length = ASNProcessor.DataLengthDecode(memoryStream, ref lengthSize);
                 
-                value1 = (byte)memoryStream.ReadByte();
+                tag = (byte)memoryStream.ReadByte();
 
                 // Any attribute type not encoded as an OID closes the stream and throws
                 // InvalidDataException.
-                if (value1 == 0x06)
+                if (tag == 0x06)
                 {
-                    index = ASNProcessor.DataLengthDecode(memoryStream, ref dataLength);
-                    value = new byte[index + dataLength + 1];
-                    memoryStream.Position = (memoryStream.Position - dataLength - 1);
+                    length = ASNProcessor.DataLengthDecode(memoryStream, ref lengthSize);
+                    value = new byte[length + lengthSize + 1];
+                    memoryStream.Position = (memoryStream.Position - lengthSize - 1);
                     memoryStream.Read(value, 0, value.Length);
                     oid = ASNProcessor.OidDecode(value);
                 }
@@ -285,13 +285,13 @@ namespace Cryptography2.Certificates
 
                 // The attribute value is read as a buffer without checking its tag, and
                 // X509DistinguishedName decodes or hex-dumps it.
-                value1 = (byte)memoryStream.ReadByte();
-                index = ASNProcessor.DataLengthDecode(memoryStream, ref dataLength);
-                value = new byte[index + dataLength + 1];
-                memoryStream.Position = (memoryStream.Position - dataLength - 1);
+                tag = (byte)memoryStream.ReadByte();
+                length = ASNProcessor.DataLengthDecode(memoryStream, ref lengthSize);
+                value = new byte[length + lengthSize + 1];
+                memoryStream.Position = (memoryStream.Position - lengthSize - 1);
                 memoryStream.Read(value, 0, value.Length);
                 x509DistinguishedNameList.Add(X509DistinguishedName(oid, value));
-                value1 = (byte)memoryStream.ReadByte();
+                tag = (byte)memoryStream.ReadByte();
             }
 
             StringBuilder rfc2253IssuerName = new StringBuilder();

@@ -705,15 +705,15 @@ namespace Cryptography2.Certificates
                     {
                        if (crl.IssuedBy(caCert))
                         {
-                            Certificate verify = new Certificate(caCert);
-                            if (verify.Verify(eidas, StoreName.CertificateAuthority, StoreLocation.CurrentUser, dateTime) == X509CertificateStatus.Valid)
+                            Certificate caCertificate = new Certificate(caCert);
+                            if (caCertificate.Verify(eidas, StoreName.CertificateAuthority, StoreLocation.CurrentUser, dateTime) == X509CertificateStatus.Valid)
                             {
                                 // When qualified is true, a CRL signer is accepted only if the
                                 // trust list classifies it as a qualified service. Without that
                                 // flag, any valid signer is enough.
                                 if (qualified)
                                 {
-                                    if (TrustService.GetType(eidas.GetX509CertificateType(verify)).Equals(ServiceType.Qualified))
+                                    if (TrustService.GetType(eidas.GetX509CertificateType(caCertificate)).Equals(ServiceType.Qualified))
                                     {
                                         issuerCrls.Add(crl);
                                         break;
@@ -789,15 +789,15 @@ namespace Cryptography2.Certificates
                         {
                             if (crl.IssuedBy(caCert))
                             {
-                                Certificate verify = new Certificate(caCert);
+                                Certificate caCertificate = new Certificate(caCert);
                                 // The candidate is verified against the same in-memory
                                 // certificates and CRLs, so a CRL signer goes through the full
                                 // chain and revocation checks of its own.
-                                if (verify.Verify(eidas, certificates, crls, dateTime) == X509CertificateStatus.Valid)
+                                if (caCertificate.Verify(eidas, certificates, crls, dateTime) == X509CertificateStatus.Valid)
                                 {
                                     if (qualified)
                                     {
-                                        if (TrustService.GetType(eidas.GetX509CertificateType(verify)).Equals(ServiceType.Qualified))
+                                        if (TrustService.GetType(eidas.GetX509CertificateType(caCertificate)).Equals(ServiceType.Qualified))
                                         {
                                             issuerCrls.Add(crl);
                                             break;
@@ -1000,10 +1000,10 @@ namespace Cryptography2.Certificates
                 // entry still overrides it, while Revoked ends the loop.
                 foreach (CRL crl in issuerCrls)
                 {
-                    X509CertificateStatus mstatus = RevocationStatus(crl, subject, dateTime);
+                    X509CertificateStatus crlStatus = RevocationStatus(crl, subject, dateTime);
                     
-                    if (mstatus != X509CertificateStatus.Valid)
-                        status = mstatus;
+                    if (crlStatus != X509CertificateStatus.Valid)
+                        status = crlStatus;
 
                     if (status == X509CertificateStatus.Revoked)
                         break;

@@ -52,7 +52,7 @@ namespace Cryptography2.Certificates
         {
             // Builds a separate X509Certificate2 of the same certificate, so callers get the base
             // type without this class's overridden members.
-            get { return new X509Certificate2((X509Certificate)this); }
+            get { return new X509Certificate2(this); }
         }
 
         /// <summary>

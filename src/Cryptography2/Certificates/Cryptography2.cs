@@ -76,7 +76,7 @@ namespace Cryptography2.Certificates
             return result.Trim();
         }
 
-        private string InvalityDateExtension()
+        private string InvalidityDateExtension()
         {
             DateTime date = ASNProcessor.GeneralizedTimeDecode(this.RawData);
             return string.Format("{0} {1}", date.ToString("dd MMMM yyyy"), date.ToLongTimeString());
@@ -586,7 +586,7 @@ namespace Cryptography2.Certificates
             }
             else if (base.Oid.Value == "2.5.29.24")
             {
-                result = InvalityDateExtension();
+                result = InvalidityDateExtension();
             }
             else if (base.Oid.Value == "2.5.29.32")
             {
@@ -615,7 +615,7 @@ namespace Cryptography2.Certificates
             return result;
         }
 
-        private string OidFiendlyName()
+        private string OidFriendlyName()
         {
             ArrayList names = new ArrayList();
             names.Add("2.5.29.9");
@@ -647,7 +647,7 @@ namespace Cryptography2.Certificates
         {
             get
             {
-                base.Oid.FriendlyName = OidFiendlyName();
+                base.Oid.FriendlyName = OidFriendlyName();
                 return base.Oid;
             }
         }

@@ -206,7 +206,7 @@ namespace Cryptography2.Certificates
 			this.columnHeaderValidTo = new System.Windows.Forms.ColumnHeader();
 			this.columnHeaderIssuer = new System.Windows.Forms.ColumnHeader();
 			this.buttonCertificate = new System.Windows.Forms.Button();
-			this.columnHeaderFGriendlyName = new System.Windows.Forms.ColumnHeader();
+			this.columnHeaderFriendlyName = new System.Windows.Forms.ColumnHeader();
 			this.columnHeaderSubject = new System.Windows.Forms.ColumnHeader();
 			this.listViewCertificates = new System.Windows.Forms.ListView();
 			this.imageList = new System.Windows.Forms.ImageList(this.components);
@@ -238,10 +238,10 @@ namespace Cryptography2.Certificates
 			this.buttonCertificate.UseVisualStyleBackColor = true;
 			this.buttonCertificate.Click += new System.EventHandler(this.buttonCertificate_Click);
 			// 
-			// columnHeaderFGriendlyName
+			// columnHeaderFriendlyName
 			// 
-			this.columnHeaderFGriendlyName.Text = "Przyjazna nazwa";
-			this.columnHeaderFGriendlyName.Width = 100;
+			this.columnHeaderFriendlyName.Text = "Przyjazna nazwa";
+			this.columnHeaderFriendlyName.Width = 100;
 			// 
 			// columnHeaderSubject
 			// 
@@ -254,7 +254,7 @@ namespace Cryptography2.Certificates
 									this.columnHeaderSubject,
 									this.columnHeaderIssuer,
 									this.columnHeaderValidTo,
-									this.columnHeaderFGriendlyName});
+									this.columnHeaderFriendlyName});
 			this.listViewCertificates.Enabled = false;
 			this.listViewCertificates.FullRowSelect = true;
 			listViewGroup1.Header = "Kwalifikowane";
@@ -341,7 +341,7 @@ namespace Cryptography2.Certificates
 		private System.Windows.Forms.ColumnHeader columnHeaderValidTo;
 		private System.Windows.Forms.ColumnHeader columnHeaderIssuer;
 		private System.Windows.Forms.Button buttonCertificate;
-		private System.Windows.Forms.ColumnHeader columnHeaderFGriendlyName;
+		private System.Windows.Forms.ColumnHeader columnHeaderFriendlyName;
 		private System.Windows.Forms.ColumnHeader columnHeaderSubject;
 		private System.Windows.Forms.ListView listViewCertificates;
 		private System.Windows.Forms.Button buttonCancel;

@@ -9,21 +9,21 @@ namespace Cryptography2.CertificatesStore
 		{
 			X509Store store = new X509Store(storeName, storeLocation);
 			store.Open(OpenFlags.OpenExistingOnly);
-			X509Certificate2Collection c = onlyValid ? store.Certificates.Find(X509FindType.FindByTimeValid, DateTime.Now, false) : new X509Certificate2Collection(store.Certificates);
+			X509Certificate2Collection certificates = onlyValid ? store.Certificates.Find(X509FindType.FindByTimeValid, DateTime.Now, false) : new X509Certificate2Collection(store.Certificates);
 			store.Close();
 			// Find's validOnly runs X509Certificate2.Verify, whose online revocation check never
 			// passes under Mono; a chain to a trusted root stands for it here, and revocation is
 			// left to the program's own CRL checks.
 			if (onlyValid)
-				foreach (X509Certificate2 x509 in new X509Certificate2Collection(c))
+				foreach (X509Certificate2 x509 in new X509Certificate2Collection(certificates))
 				{
 					X509Chain chain = new X509Chain();
 					chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
 					if (!chain.Build(x509))
-						c.Remove(x509);
+						certificates.Remove(x509);
 				}
 			
-			return c;
+			return certificates;
 		}
 
 

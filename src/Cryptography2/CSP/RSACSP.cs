@@ -61,7 +61,7 @@ namespace Cryptography2.CSP
 
                 // The strings are marshalled into managed strings, so freeing the buffer in
                 // finally leaves them valid.
-                CRYPT_KEY_PROV_INFO CryptKeyProvInfo = (CRYPT_KEY_PROV_INFO)Marshal.PtrToStructure(pProvInfo, typeof(CRYPT_KEY_PROV_INFO));
+                CRYPT_KEY_PROV_INFO keyProvInfo = (CRYPT_KEY_PROV_INFO)Marshal.PtrToStructure(pProvInfo, typeof(CRYPT_KEY_PROV_INFO));
 
                 CspParameters rsaParams = new CspParameters();
                 // This is the parent window for any provider prompt, such as a PIN dialog. A
@@ -70,14 +70,14 @@ namespace Cryptography2.CSP
                 if (password != null)
                     rsaParams.KeyPassword = password;
 
-                rsaParams.KeyContainerName = CryptKeyProvInfo.pwszContainerName;
-                rsaParams.ProviderName = CryptKeyProvInfo.pwszProvName;
-                rsaParams.ProviderType = CryptKeyProvInfo.dwProvType;
-                rsaParams.KeyNumber = CryptKeyProvInfo.dwKeySpec;
+                rsaParams.KeyContainerName = keyProvInfo.pwszContainerName;
+                rsaParams.ProviderName = keyProvInfo.pwszProvName;
+                rsaParams.ProviderType = keyProvInfo.dwProvType;
+                rsaParams.KeyNumber = keyProvInfo.dwKeySpec;
                 // Only the recorded key is opened, never a new one made, and in the machine's
                 // key store when the flags say so (CRYPT_MACHINE_KEYSET).
                 rsaParams.Flags = CspProviderFlags.UseExistingKey |
-                                  (((CryptKeyProvInfo.dwFlags & CRYPT_MACHINE_KEYSET) != 0) ? CspProviderFlags.UseMachineKeyStore : CspProviderFlags.NoFlags);
+                                  (((keyProvInfo.dwFlags & CRYPT_MACHINE_KEYSET) != 0) ? CspProviderFlags.UseMachineKeyStore : CspProviderFlags.NoFlags);
 
                 rsaService = new RSACryptoServiceProvider(rsaParams);
             }

@@ -74,7 +74,7 @@ namespace Cryptography2.BigInteger
             }
 
             // Approximate the quotient and remainder
-            long q = ((((((long)BigInteger.UnsignedLongRightShiftOperator(n , 1)))) / (BigInteger.UnsignedLongRightShiftOperator(dLong, 1))));
+            long q = BigInteger.UnsignedLongRightShiftOperator(n, 1) / BigInteger.UnsignedLongRightShiftOperator(dLong, 1);
             long r = n - q * dLong;
 
             // Correct the approximation
@@ -125,7 +125,7 @@ namespace Cryptography2.BigInteger
             }
             else
             {
-                quotient.value[0] = (int)((long)rem / divisorLong);
+                quotient.value[0] = (int)(rem / divisorLong);
                 nIndex = (int)(rem - ((quotient.value[0]) * divisorLong));
 
                 rem = (long)nIndex & 0xffffffffL;
@@ -137,12 +137,12 @@ namespace Cryptography2.BigInteger
 				long longValue = ((rem << 32)) | (((long)value[offset + intLen - quotientIndex]) & 0xffffffffL);
 				if (longValue >= 0L)
 				{
-					result[0] = (int)(((long)((longValue) / (divisorLong))));
+					result[0] = (int)(longValue / divisorLong);
 					result[1] = (int)(longValue - ((result[0]) * divisorLong));
 				}
 				else
 				{
-					DivWord(result, (long) longValue, divisor);
+					DivWord(result, longValue, divisor);
 				}
 				quotient.value[intLen - quotientIndex] = result[0];
 				nIndex = result[1];
@@ -265,7 +265,7 @@ namespace Cryptography2.BigInteger
                 result[1] = 0;
                 return;
             }
-            long q = ((((((long)BigInteger.UnsignedLongRightShiftOperator(n , 1)))) / (BigInteger.UnsignedLongRightShiftOperator(dLong, 1))));
+            long q = BigInteger.UnsignedLongRightShiftOperator(n, 1) / BigInteger.UnsignedLongRightShiftOperator(dLong, 1);
             long r = n - q * dLong;
             while (r < 0)
             {
@@ -297,10 +297,10 @@ namespace Cryptography2.BigInteger
 
             for (int j = len - 1; j >= 0; j--)
             {
-				long product = (((long)(a[j] & LONG_MASK)) * xLong + carry);
+				long product = (a[j] & LONG_MASK) * xLong + carry;
 				long difference = ((long)q[offset]) - product;
                 q[offset--] = (int)difference;
-                carry = (long)BigInteger.UnsignedLongRightShiftOperator(product , 32)
+                carry = BigInteger.UnsignedLongRightShiftOperator(product, 32)
                          + (((difference & 0xffffffffL) >
                      ((~(int)product) & 0xffffffffL)) ? 1 : 0);
             }
@@ -317,7 +317,7 @@ namespace Cryptography2.BigInteger
                 long sum = ((((long)a[j]) & 0xffffffffL) +
                              ((long)result[j+offset] & 0xffffffffL) + carry);
                 result[j+offset] = (int)sum;
-				carry = (long)BigInteger.UnsignedLongRightShiftOperator(sum, 32);
+				carry = BigInteger.UnsignedLongRightShiftOperator(sum, 32);
             }
             return (int)carry;
         }
@@ -479,12 +479,12 @@ namespace Cryptography2.BigInteger
                     long nChunk = (long)nh << 32 | (nm & 0xffffffffL);
 				    if (nChunk >= 0L)
 				    {
-					    qhat = (int)(((long)((nChunk) / (dhLong))));
+					    qhat = (int)(nChunk / dhLong);
 					    qrem = (int)(nChunk - ((qhat) * dhLong));
 				    }
 				    else
 				    {
-					    DivWord(qWord, (long) nChunk, dh);
+					    DivWord(qWord, nChunk, dh);
 					    qhat = qWord[0];
 					    qrem = qWord[1];
 				    }

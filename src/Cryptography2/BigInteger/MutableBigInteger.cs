@@ -31,8 +31,8 @@ namespace Cryptography2.BigInteger
             
             for (int i = 0; i < intLen; i++)
             {
-                int b1 = (int) (value[offset + i] + (-2147483648));
-                int b2 = (int) (b.value[b.offset + i]  + (-2147483648));
+                int b1 = value[offset + i] + int.MinValue;
+                int b2 = b.value[b.offset + i] + int.MinValue;
 
                 if (b1 < b2)
                     return -1;
@@ -64,7 +64,7 @@ namespace Cryptography2.BigInteger
         
         private void divWord(int[] result, long n, int d)
         {
-            long dLong = (long)d & 0xffffffffL;
+            long dLong = (long)d & LONG_MASK;
 
             if (dLong == 1)
             {
@@ -97,10 +97,10 @@ namespace Cryptography2.BigInteger
         public void DivideOneWord(int divisor, MutableBigInteger quotient)
         {
 
-            long divisorLong = (long)divisor & 0xffffffffL;
+            long divisorLong = (long)divisor & LONG_MASK;
             if (intLen == 1)
             {
-                long dividendValue = (long)value[offset] & 0xffffffffL;
+                long dividendValue = (long)value[offset] & LONG_MASK;
 
 				quotient.value[0] = (int)(dividendValue / divisorLong);
 				quotient.intLen = (quotient.value[0] == 0 ? 0 : 1);
@@ -118,7 +118,7 @@ namespace Cryptography2.BigInteger
             int shift = 32 - BigInteger.BitLen(divisor);
 
             int nIndex = value[offset];
-            long rem = (long)nIndex & 0xffffffffL;
+            long rem = (long)nIndex & LONG_MASK;
             if (rem < divisorLong)
             {
                 quotient.value[0] = 0;
@@ -128,13 +128,13 @@ namespace Cryptography2.BigInteger
                 quotient.value[0] = (int)(rem / divisorLong);
                 nIndex = (int)(rem - ((quotient.value[0]) * divisorLong));
 
-                rem = (long)nIndex & 0xffffffffL;
+                rem = (long)nIndex & LONG_MASK;
             }
             int quotientIndex = intLen;
             int[] result = new int[2];
 			while ((--quotientIndex) > 0)
 			{
-				long longValue = ((rem << 32)) | (((long)value[offset + intLen - quotientIndex]) & 0xffffffffL);
+				long longValue = ((rem << 32)) | (((long)value[offset + intLen - quotientIndex]) & LONG_MASK);
 				if (longValue >= 0L)
 				{
 					result[0] = (int)(longValue / divisorLong);
@@ -146,7 +146,7 @@ namespace Cryptography2.BigInteger
 				}
 				quotient.value[intLen - quotientIndex] = result[0];
 				nIndex = result[1];
-				rem = (long)nIndex & 0xffffffffL;
+				rem = (long)nIndex & LONG_MASK;
 			}
 
             if (shift > 0)
@@ -257,7 +257,7 @@ namespace Cryptography2.BigInteger
         
         private void DivWord(int[] result, long n, int d)
         {
-            long dLong = (long)d & 0xffffffffL;
+            long dLong = (long)d & LONG_MASK;
 
             if (dLong == 1)
             {
@@ -290,7 +290,7 @@ namespace Cryptography2.BigInteger
         
         private int Mulsub(int[] q, int[] a, int x, int len, int offset)
         {
-            long xLong = (long)x & 0xffffffffL;
+            long xLong = (long)x & LONG_MASK;
             long carry = 0;
 
             offset += len;
@@ -301,8 +301,8 @@ namespace Cryptography2.BigInteger
 				long difference = ((long)q[offset]) - product;
                 q[offset--] = (int)difference;
                 carry = BigInteger.UnsignedLongRightShiftOperator(product, 32)
-                         + (((difference & 0xffffffffL) >
-                     ((~(int)product) & 0xffffffffL)) ? 1 : 0);
+                         + (((difference & LONG_MASK) >
+                     ((~(int)product) & LONG_MASK)) ? 1 : 0);
             }
             return (int)carry;
         }
@@ -314,8 +314,8 @@ namespace Cryptography2.BigInteger
 
             for (int j = a.Length - 1; j >= 0; j--)
             {
-                long sum = ((((long)a[j]) & 0xffffffffL) +
-                             ((long)result[j+offset] & 0xffffffffL) + carry);
+                long sum = ((((long)a[j]) & LONG_MASK) +
+                             ((long)result[j+offset] & LONG_MASK) + carry);
                 result[j+offset] = (int)sum;
 				carry = BigInteger.UnsignedLongRightShiftOperator(sum, 32);
             }
@@ -451,7 +451,7 @@ namespace Cryptography2.BigInteger
 
             
             int dh = divisor[0];
-            long dhLong = ((long) dh & 0xffffffffL);
+            long dhLong = ((long) dh & LONG_MASK);
             int dl = divisor[1];
             int[] qWord = new int[2];
 
@@ -464,7 +464,7 @@ namespace Cryptography2.BigInteger
                 bool skipCorrection = false;
                 
                 int nh = rem.value[j+rem.offset];
-                int nh2 =  (int) (nh + (-2147483648));
+                int nh2 = nh + int.MinValue;
                 int nm = rem.value[j+1+rem.offset];
                 
                 if (nh == dh)
@@ -472,11 +472,11 @@ namespace Cryptography2.BigInteger
                     qhat = -1;
                     qrem = nh +	nm;
 	                        
-		    skipCorrection = (int)(qrem + (-2147483648)) < nh2;
+		    skipCorrection = qrem + int.MinValue < nh2;
                 }
                 else
                 {
-                    long nChunk = (long)nh << 32 | (nm & 0xffffffffL);
+                    long nChunk = (long)nh << 32 | (nm & LONG_MASK);
 				    if (nChunk >= 0L)
 				    {
 					    qhat = (int)(nChunk / dhLong);
@@ -494,22 +494,22 @@ namespace Cryptography2.BigInteger
                 {
                     if (!skipCorrection)
                     {
-			long nl = (long) rem.value[j+2 + rem.offset] & 0xffffffffL;
+			long nl = (long) rem.value[j+2 + rem.offset] & LONG_MASK;
                         
-			long rs = ((qrem & 0xffffffffL) << 32) | nl;
+			long rs = ((qrem & LONG_MASK) << 32) | nl;
 
-                        long estProduct = ((dl & 0xffffffffL) * (qhat & 0xffffffffL));
+                        long estProduct = ((dl & LONG_MASK) * (qhat & LONG_MASK));
 
                         if (UnsignedLongCompare(estProduct, rs))
                         {
                             qhat--;
                             
 			    qrem = (int)( ( qrem & LONG_MASK ) + dhLong );
-                            if ((qrem & 0xffffffffL) >= (dh & 0xffffffffL))
+                            if ((qrem & LONG_MASK) >= (dh & LONG_MASK))
                             {
-                                estProduct = ((dl & 0xffffffffL) * (qhat & 0xffffffffL));
+                                estProduct = ((dl & LONG_MASK) * (qhat & LONG_MASK));
 
-                                rs = ((qrem & 0xffffffffL) << 32) | nl;
+                                rs = ((qrem & LONG_MASK) << 32) | nl;
 
                                 if (UnsignedLongCompare(estProduct, rs))
                                     qhat--;
@@ -521,7 +521,7 @@ namespace Cryptography2.BigInteger
                     int borrow = Mulsub(rem.value, divisor, qhat, dlen, j+rem.offset);
 
                     
-                    int borrowAdjusted = (int) ( borrow + ( -2147483648 ) );
+                    int borrowAdjusted = borrow + int.MinValue;
                     if (borrowAdjusted > nh2)
                     {
                         Divadd(divisor, rem.value, j+1+rem.offset);

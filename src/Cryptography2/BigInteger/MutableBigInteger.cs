@@ -117,8 +117,8 @@ namespace Cryptography2.BigInteger
 
             int shift = 32 - BigInteger.BitLen(divisor);
 
-            int nIndex = value[offset];
-            long rem = (long)nIndex & LONG_MASK;
+            int remWord = value[offset];
+            long rem = (long)remWord & LONG_MASK;
             if (rem < divisorLong)
             {
                 quotient.value[0] = 0;
@@ -126,9 +126,9 @@ namespace Cryptography2.BigInteger
             else
             {
                 quotient.value[0] = (int)(rem / divisorLong);
-                nIndex = (int)(rem - ((quotient.value[0]) * divisorLong));
+                remWord = (int)(rem - ((quotient.value[0]) * divisorLong));
 
-                rem = (long)nIndex & LONG_MASK;
+                rem = (long)remWord & LONG_MASK;
             }
             int quotientIndex = intLen;
             int[] result = new int[2];
@@ -145,17 +145,17 @@ namespace Cryptography2.BigInteger
 					DivWord(result, longValue, divisor);
 				}
 				quotient.value[intLen - quotientIndex] = result[0];
-				nIndex = result[1];
-				rem = (long)nIndex & LONG_MASK;
+				remWord = result[1];
+				rem = (long)remWord & LONG_MASK;
 			}
 
             if (shift > 0)
             {
-                value[0] = nIndex = ((int)(nIndex % divisor));
+                value[0] = remWord = ((int)(remWord % divisor));
             }
             else
             {
-                value[0] = nIndex;
+                value[0] = remWord;
             }
 
             intLen = (value[0] == 0 ? 0 : 1);

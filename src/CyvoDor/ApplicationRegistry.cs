@@ -847,7 +847,7 @@ namespace CyvoDor
 						if (TrustService.GetType(eidas.GetX509CertificateType(Cert))
 								.Equals(ServiceType.Qualified))
 						{
-							temp = string.Format("{0} (Kwalifikowany, ważny do: {1})", Cert.SubjectSimplyName, Cert.GetExpirationDateString());
+							temp = string.Format("{0} (Kwalifikowany, ważny do: {1})", Cert.SubjectSimpleName, Cert.GetExpirationDateString());
 							Item = new SignerComboBoxItem(temp, Cert.X509Certificate2.Thumbprint.ToString());
 							items.Add(Item);
 						}

@@ -1367,7 +1367,7 @@ namespace CyvoDor
                             {
                                 comboBoxItem = new SignerComboBoxItem(
                                     string.Format("{0} (Kwalifikowany, ważny do: {1})",
-                                    storeDialog.Certificate.SubjectSimplyName, storeDialog.Certificate.GetExpirationDateString()),
+                                    storeDialog.Certificate.SubjectSimpleName, storeDialog.Certificate.GetExpirationDateString()),
                                     storeDialog.Certificate.X509Certificate2.Thumbprint);
                                 break;
                             }
@@ -1376,7 +1376,7 @@ namespace CyvoDor
                             {
                                 comboBoxItem = new SignerComboBoxItem(
                                     string.Format("{0} (Niekwalifikowany, ważny do: {1})",
-                                    storeDialog.Certificate.SubjectSimplyName, storeDialog.Certificate.GetExpirationDateString()),
+                                    storeDialog.Certificate.SubjectSimpleName, storeDialog.Certificate.GetExpirationDateString()),
                                     storeDialog.Certificate.X509Certificate2.Thumbprint);
                                 break;
                             }
@@ -1385,7 +1385,7 @@ namespace CyvoDor
                             {
                                 comboBoxItem = new SignerComboBoxItem(
                                     string.Format("{0} (Nieznanego typu, ważny do: {1})",
-                                    storeDialog.Certificate.SubjectSimplyName, storeDialog.Certificate.GetExpirationDateString()),
+                                    storeDialog.Certificate.SubjectSimpleName, storeDialog.Certificate.GetExpirationDateString()),
                                     storeDialog.Certificate.X509Certificate2.Thumbprint);
                                 break;
                             }
@@ -2128,19 +2128,19 @@ namespace CyvoDor
             {
                 case Cryptography2.TSL.ServiceType.Qualified:
                 {
-                    str = string.Format("{0} ({1}", x509.SubjectSimplyName, "Kwalifikowany");
+                    str = string.Format("{0} ({1}", x509.SubjectSimpleName, "Kwalifikowany");
                     break;
                 }
                 case Cryptography2.TSL.ServiceType.NotQualified:
                 case Cryptography2.TSL.ServiceType.NotQualifiedLocal:
                 {
-                    str = string.Format("{0} ({1}", x509.SubjectSimplyName, "Niekwalifikowany");
+                    str = string.Format("{0} ({1}", x509.SubjectSimpleName, "Niekwalifikowany");
                     break;
                 }
                 case Cryptography2.TSL.ServiceType.NotRecognized:
                 case Cryptography2.TSL.ServiceType.UnknownStatus:
                 {
-                    str = string.Format("{0} ({1}", x509.SubjectSimplyName, "Nierozpoznany");
+                    str = string.Format("{0} ({1}", x509.SubjectSimpleName, "Nierozpoznany");
                     break;
                 }
             }

@@ -137,7 +137,7 @@ namespace CyvoDor
             this.richTextBoxSignDetails.AppendText(string.Format(" • status weryfikacji: {0}\n\r", XAdESXmlDocument.StatusFriendlyName(documentStatus)));
             // podpis
             this.richTextBoxSignDetails.AppendText("Podpis:\n");
-            this.richTextBoxSignDetails.AppendText(string.Format(" • podpisujący: {0}\n", certificate.SubjectSimplyName));
+            this.richTextBoxSignDetails.AppendText(string.Format(" • podpisujący: {0}\n", certificate.SubjectSimpleName));
             this.richTextBoxSignDetails.AppendText(string.Format(" • rodzaj: {0}\n", signatureInfo.countersignature ? "Kontrasygnata" : "Podpis"));
             // Only RSA with SHA-1, SHA-256, SHA-384 and SHA-512 are named; any other algorithm
             // identifier is shown as unknown.
@@ -213,7 +213,7 @@ namespace CyvoDor
                     this.richTextBoxSignDetails.AppendText(string.Format(" • rodzaj: {0}\n", "Nieznanego typu"));
                     break;
             }
-            this.richTextBoxSignDetails.AppendText(string.Format(" • wystawiony przez: {0}\n", certificate.IssuerSimplyName));
+            this.richTextBoxSignDetails.AppendText(string.Format(" • wystawiony przez: {0}\n", certificate.IssuerSimpleName));
             this.richTextBoxSignDetails.AppendText(string.Format(" • ważny do: {0}\n", certificate.GetExpirationDateTimeString()));
             // Certificate status is meaningful only when a verification moment exists, so with
             // neither signing time nor timestamp the status is replaced by a note.
@@ -290,7 +290,7 @@ namespace CyvoDor
                     if (signatureInfo.x509TSA != null)
                     {
                         Certificate certificateTSA = new Certificate(signatureInfo.x509TSA);
-                        this.richTextBoxSignDetails.AppendText(string.Format(" • wystawiony przez: {0}\n", certificateTSA.SubjectSimplyName));
+                        this.richTextBoxSignDetails.AppendText(string.Format(" • wystawiony przez: {0}\n", certificateTSA.SubjectSimpleName));
                         switch (TrustService.GetType(eidas.GetX509CertificateType(certificateTSA)))
                         {
                             case ServiceType.Qualified:

@@ -186,7 +186,7 @@ namespace Cryptography2.Certificates
         /// <summary>
         /// Właściwość zwracająca prostą nazwę podmiotu wydającego certyfikat
         /// </summary>
-        public string IssuerSimplyName
+        public string IssuerSimpleName
         {
             get { return GetNameInfo(X509NameType.SimpleName, true).ToString(); }
         }
@@ -331,7 +331,7 @@ namespace Cryptography2.Certificates
         /// <summary>
         /// Właściwość zwracająca prostą nazwę podmiotu wydającego certyfikat
         /// </summary>
-        public string SubjectSimplyName
+        public string SubjectSimpleName
         {
             get { return GetNameInfo(X509NameType.SimpleName, false).ToString(); }
         }

@@ -141,8 +141,8 @@ namespace Cryptography2.Certificates
             // Wypełniamy informacje o certyfikacie
             labelCertificateType.Text = TrustService.ServiceDescription(eidas.GetX509CertificateType(certificate));
             labelCertificateSerialValue.Text = certificate.SerialNumber;
-            labelCertificateIssuerValue.Text = certificate.IssuerSimplyName;
-            labelCertificateSubjectValue.Text = certificate.SubjectSimplyName;
+            labelCertificateIssuerValue.Text = certificate.IssuerSimpleName;
+            labelCertificateSubjectValue.Text = certificate.SubjectSimpleName;
             // Converted to UTC first so the converter always starts from the same base, then to
             // local time. The text uses month names of the current culture.
             labelCertificateValidFromValue.Text = timeZoneConverter.ToLocalTime(certificate.NotBefore.ToUniversalTime()).ToString("dd MMMM yyyy");
@@ -160,7 +160,7 @@ namespace Cryptography2.Certificates
                 ChainElementInfo chainElementInfo = new ChainElementInfo();
 
                 // Tworzymy węzeł łańcucha certyfikacji
-                treeNode = new TreeNode(certificate.SubjectSimplyName);
+                treeNode = new TreeNode(certificate.SubjectSimpleName);
                 // With the five images of imageList, Count - 1 is index 4, the certificate icon.
                 // Adding images later would change which one is picked.
                 treeNode.ImageIndex = imageList.Images.Count - 1;
@@ -300,11 +300,11 @@ namespace Cryptography2.Certificates
 
             // Wypełniamy informację o wydawcy i właścicielu
             UpdateCertificateProperty(
-                certificate.IssuerSimplyName,
+                certificate.IssuerSimpleName,
                 certificate.IssuerName.Format(true),
                 6);
             UpdateCertificateProperty(
-                certificate.SubjectSimplyName,
+                certificate.SubjectSimpleName,
                 certificate.SubjectName.Format(true),
                 7);
 

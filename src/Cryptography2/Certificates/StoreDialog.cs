@@ -72,8 +72,8 @@ namespace Cryptography2.Certificates
 			foreach (X509Certificate2 x509 in Store.Certificates(storeName, storeLocation, onlyValid))
 			{
 				Certificate cer = new Certificate(x509);
-				ListViewItem item = new ListViewItem(cer.SubjectSimplyName);
-				item.SubItems.Add(cer.IssuerSimplyName);
+				ListViewItem item = new ListViewItem(cer.SubjectSimpleName);
+				item.SubItems.Add(cer.IssuerSimpleName);
 				TimeZone.TimeZoneConverter tzc = new TimeZone.TimeZoneConverter();
 				// The expiry is converted twice, first by the framework and then by
 				// TimeZoneConverter.

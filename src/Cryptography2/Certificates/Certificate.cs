@@ -52,7 +52,7 @@ namespace Cryptography2.Certificates
         {
             // Builds a separate X509Certificate2 of the same certificate, so callers get the base
             // type without this class's overridden members.
-            get { return new X509Certificate2((X509Certificate)this); }
+            get { return new X509Certificate2(this); }
         }
 
         /// <summary>
@@ -186,7 +186,7 @@ namespace Cryptography2.Certificates
         /// <summary>
         /// Właściwość zwracająca prostą nazwę podmiotu wydającego certyfikat
         /// </summary>
-        public string IssuerSimplyName
+        public string IssuerSimpleName
         {
             get { return GetNameInfo(X509NameType.SimpleName, true).ToString(); }
         }
@@ -245,35 +245,35 @@ namespace Cryptography2.Certificates
             memoryStream.Write(issuerName.RawData, 0, issuerName.RawData.Length);
             memoryStream.Position = 0;
 
-            long dataLength = 0;
-            int index = 0;
+            long lengthSize = 0;
+            int length = 0;
             byte[] value = null;
 
             // Expects the DER outer SEQUENCE (0x30). Each loop pass then reads one RDN: a set
             // header, an inner SEQUENCE, an OID (tag 0x06) and a value.
-            byte value1 = (byte)memoryStream.ReadByte();
-            if (value1 == 0x30)
-                index = ASNProcessor.DataLengthDecode(memoryStream, ref dataLength);
+            byte tag = (byte)memoryStream.ReadByte();
+            if (tag == 0x30)
+                length = ASNProcessor.DataLengthDecode(memoryStream, ref lengthSize);
 
             string oid = String.Empty;
-            value1 = (byte)memoryStream.ReadByte();
+            tag = (byte)memoryStream.ReadByte();
             while (memoryStream.Position < memoryStream.Length)
             {
-                index = ASNProcessor.DataLengthDecode(memoryStream, ref dataLength);
-                value1 = (byte)memoryStream.ReadByte();
+                length = ASNProcessor.DataLengthDecode(memoryStream, ref lengthSize);
+                tag = (byte)memoryStream.ReadByte();
                 
-                if (value1 == 0x30)
-                    index = ASNProcessor.DataLengthDecode(memoryStream, ref dataLength);
+                if (tag == 0x30)
+                    length = ASNProcessor.DataLengthDecode(memoryStream, ref lengthSize);
                 
-                value1 = (byte)memoryStream.ReadByte();
+                tag = (byte)memoryStream.ReadByte();
 
                 // Any attribute type not encoded as an OID closes the stream and throws
                 // InvalidDataException.
-                if (value1 == 0x06)
+                if (tag == 0x06)
                 {
-                    index = ASNProcessor.DataLengthDecode(memoryStream, ref dataLength);
-                    value = new byte[index + dataLength + 1];
-                    memoryStream.Position = (memoryStream.Position - dataLength - 1);
+                    length = ASNProcessor.DataLengthDecode(memoryStream, ref lengthSize);
+                    value = new byte[length + lengthSize + 1];
+                    memoryStream.Position = (memoryStream.Position - lengthSize - 1);
                     memoryStream.Read(value, 0, value.Length);
                     oid = ASNProcessor.OidDecode(value);
                 }
@@ -285,13 +285,13 @@ namespace Cryptography2.Certificates
 
                 // The attribute value is read as a buffer without checking its tag, and
                 // X509DistinguishedName decodes or hex-dumps it.
-                value1 = (byte)memoryStream.ReadByte();
-                index = ASNProcessor.DataLengthDecode(memoryStream, ref dataLength);
-                value = new byte[index + dataLength + 1];
-                memoryStream.Position = (memoryStream.Position - dataLength - 1);
+                tag = (byte)memoryStream.ReadByte();
+                length = ASNProcessor.DataLengthDecode(memoryStream, ref lengthSize);
+                value = new byte[length + lengthSize + 1];
+                memoryStream.Position = (memoryStream.Position - lengthSize - 1);
                 memoryStream.Read(value, 0, value.Length);
                 x509DistinguishedNameList.Add(X509DistinguishedName(oid, value));
-                value1 = (byte)memoryStream.ReadByte();
+                tag = (byte)memoryStream.ReadByte();
             }
 
             StringBuilder rfc2253IssuerName = new StringBuilder();
@@ -331,7 +331,7 @@ namespace Cryptography2.Certificates
         /// <summary>
         /// Właściwość zwracająca prostą nazwę podmiotu wydającego certyfikat
         /// </summary>
-        public string SubjectSimplyName
+        public string SubjectSimpleName
         {
             get { return GetNameInfo(X509NameType.SimpleName, false).ToString(); }
         }
@@ -371,7 +371,7 @@ namespace Cryptography2.Certificates
         /// <summary>
         /// Właściwość zwracająca listę z punktami dystrybucji CRL wyciągniętych z certyfikatu
         /// </summary>
-        public ArrayList CRLDistrubitionPoints
+        public ArrayList CRLDistributionPoints
         {
             get
             {
@@ -705,15 +705,15 @@ namespace Cryptography2.Certificates
                     {
                        if (crl.IssuedBy(caCert))
                         {
-                            Certificate verify = new Certificate(caCert);
-                            if (verify.Verify(eidas, StoreName.CertificateAuthority, StoreLocation.CurrentUser, dateTime) == X509CertificateStatus.Valid)
+                            Certificate caCertificate = new Certificate(caCert);
+                            if (caCertificate.Verify(eidas, StoreName.CertificateAuthority, StoreLocation.CurrentUser, dateTime) == X509CertificateStatus.Valid)
                             {
                                 // When qualified is true, a CRL signer is accepted only if the
                                 // trust list classifies it as a qualified service. Without that
                                 // flag, any valid signer is enough.
                                 if (qualified)
                                 {
-                                    if (TrustService.GetType(eidas.GetX509CertificateType(verify)).Equals(ServiceType.Qualified))
+                                    if (TrustService.GetType(eidas.GetX509CertificateType(caCertificate)).Equals(ServiceType.Qualified))
                                     {
                                         issuerCrls.Add(crl);
                                         break;
@@ -789,15 +789,15 @@ namespace Cryptography2.Certificates
                         {
                             if (crl.IssuedBy(caCert))
                             {
-                                Certificate verify = new Certificate(caCert);
+                                Certificate caCertificate = new Certificate(caCert);
                                 // The candidate is verified against the same in-memory
                                 // certificates and CRLs, so a CRL signer goes through the full
                                 // chain and revocation checks of its own.
-                                if (verify.Verify(eidas, certificates, crls, dateTime) == X509CertificateStatus.Valid)
+                                if (caCertificate.Verify(eidas, certificates, crls, dateTime) == X509CertificateStatus.Valid)
                                 {
                                     if (qualified)
                                     {
-                                        if (TrustService.GetType(eidas.GetX509CertificateType(verify)).Equals(ServiceType.Qualified))
+                                        if (TrustService.GetType(eidas.GetX509CertificateType(caCertificate)).Equals(ServiceType.Qualified))
                                         {
                                             issuerCrls.Add(crl);
                                             break;
@@ -1000,10 +1000,10 @@ namespace Cryptography2.Certificates
                 // entry still overrides it, while Revoked ends the loop.
                 foreach (CRL crl in issuerCrls)
                 {
-                    X509CertificateStatus mstatus = RevocationStatus(crl, subject, dateTime);
+                    X509CertificateStatus crlStatus = RevocationStatus(crl, subject, dateTime);
                     
-                    if (mstatus != X509CertificateStatus.Valid)
-                        status = mstatus;
+                    if (crlStatus != X509CertificateStatus.Valid)
+                        status = crlStatus;
 
                     if (status == X509CertificateStatus.Revoked)
                         break;

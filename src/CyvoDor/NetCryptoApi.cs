@@ -104,44 +104,44 @@ namespace CyvoDor
 
     public static X509Certificate2Collection GetCertificateValues(XAdESSignedXml signature)
     {
-      X509Certificate2Collection x509Certificate2s = new X509Certificate2Collection();
+      X509Certificate2Collection certificates = new X509Certificate2Collection();
       try
       {
         CertificateValuesProperty certificateValues = new CertificateValuesProperty();
         certificateValues.LoadXml((XmlElement)signature.GetXml().GetElementsByTagName("CertificateValues", "http://uri.etsi.org/01903/v1.3.2#")[0]);
         foreach (EncapsulatedX509Certificate encapsulatedX509Certificate in certificateValues.EncapsulatedX509Certificates)
         {
-          x509Certificate2s.Add(encapsulatedX509Certificate.Value.X509Certificate2);
+          certificates.Add(encapsulatedX509Certificate.Value.X509Certificate2);
         }
       }
       catch
       {
         // Any failure, including an absent CertificateValues element, gives null rather than an
         // empty collection. Callers treat null as BadFormat.
-        x509Certificate2s = null;
+        certificates = null;
       }
-      return x509Certificate2s;
+      return certificates;
     }
 
     public static CRLCollection GetRevocationValues(XAdESSignedXml signature)
     {
-      CRLCollection cRLCollections = new CRLCollection();
+      CRLCollection crls = new CRLCollection();
       try
       {
         RevocationValuesProperty revocationValues = new RevocationValuesProperty();
         revocationValues.LoadXml((XmlElement)signature.GetXml().GetElementsByTagName("RevocationValues", "http://uri.etsi.org/01903/v1.3.2#")[0]);
         foreach (EncapsulatedCRLValue encapsulatedCRLValue in revocationValues.CRLValues)
         {
-          cRLCollections.Add(encapsulatedCRLValue.Value);
+          crls.Add(encapsulatedCRLValue.Value);
         }
       }
       catch
       {
         // As with certificates, a missing or unreadable RevocationValues element gives null, which
         // callers report as BadFormat.
-        cRLCollections = null;
+        crls = null;
       }
-      return cRLCollections;
+      return crls;
     }
 
     public static X509Chain ExtraStoreX509Chain(X509Certificate2 certificate, X509Certificate2Collection certificates)
@@ -264,15 +264,15 @@ namespace CyvoDor
         idAttribute.Value = String.Format("sp-id-{0}", signature.Signature.Id.Substring(5));
         signedPropertiesElement.Attributes.Append(idAttribute);
 
-        XmlElement signedSignaturePropertienElement = document.CreateElement("xades", "SignedSignatureProperties", "http://uri.etsi.org/01903/v1.3.2#");
-        signedPropertiesElement.AppendChild(signedSignaturePropertienElement);
+        XmlElement signedSignaturePropertiesElement = document.CreateElement("xades", "SignedSignatureProperties", "http://uri.etsi.org/01903/v1.3.2#");
+        signedPropertiesElement.AppendChild(signedSignaturePropertiesElement);
 
         SigningTimeProperty signingTimeProperty = new SigningTimeProperty(signingTimeUTC);
-        signedSignaturePropertienElement.AppendChild(document.ImportNode(signingTimeProperty.GetXml(), true));
+        signedSignaturePropertiesElement.AppendChild(document.ImportNode(signingTimeProperty.GetXml(), true));
 
         SigningCertificateProperty signingCertificateProperty = new SigningCertificateProperty();
         signingCertificateProperty.AddCertID(new CertID(new Certificate(x509)));
-        signedSignaturePropertienElement.AppendChild(document.ImportNode(signingCertificateProperty.GetXml(), true));
+        signedSignaturePropertiesElement.AppendChild(document.ImportNode(signingCertificateProperty.GetXml(), true));
 
         qualifyingPropertiesElement.AppendChild(signedPropertiesElement);
 
@@ -292,7 +292,7 @@ namespace CyvoDor
       return result;
     }
 
-    private static Boolean AddXAdESTimeStampObject(XAdESXmlDocument document, XAdESSignedXml signature, byte[] timetStamp)
+    private static Boolean AddXAdESTimeStampObject(XAdESXmlDocument document, XAdESSignedXml signature, byte[] timeStamp)
     {
       Boolean result = true;
 
@@ -303,16 +303,16 @@ namespace CyvoDor
         unsignedPropertiesElement.AppendChild(unsignedSignaturePropertiesElement);
 
         SignatureTimeStampProperty signatureTimeStampProperty = new SignatureTimeStampProperty();
-        signatureTimeStampProperty.AddEncapsulatedTimeStamp(new EncapsulatedTimeStamp(String.Empty, String.Empty, new TimeStamp(timetStamp)));
+        signatureTimeStampProperty.AddEncapsulatedTimeStamp(new EncapsulatedTimeStamp(String.Empty, String.Empty, new TimeStamp(timeStamp)));
         unsignedSignaturePropertiesElement.AppendChild(document.ImportNode(signatureTimeStampProperty.GetXml(), true));
 
         XmlElement signatureElement = signature.GetXml();
-        XmlNodeList qualifyingPropertieles = signatureElement.GetElementsByTagName("QualifyingProperties", "http://uri.etsi.org/01903/v1.3.2#");
-        qualifyingPropertieles[0].AppendChild(unsignedPropertiesElement);
+        XmlNodeList qualifyingPropertiesNodes = signatureElement.GetElementsByTagName("QualifyingProperties", "http://uri.etsi.org/01903/v1.3.2#");
+        qualifyingPropertiesNodes[0].AppendChild(unsignedPropertiesElement);
         // The xmlns attribute is removed from the first child of QualifyingProperties before the
         // element is reloaded, so the reloaded signature carries the element in this modified
         // form.
-        qualifyingPropertieles[0].FirstChild.Attributes.RemoveNamedItem("xmlns");
+        qualifyingPropertiesNodes[0].FirstChild.Attributes.RemoveNamedItem("xmlns");
         // The signature is reloaded from its edited XML so that later GetXml calls include the new
         // UnsignedProperties.
         signature.LoadXml(signatureElement);
@@ -447,7 +447,7 @@ namespace CyvoDor
           // response that does not echo this request is rejected.
           Int64 nonce = DateTime.Now.Ticks;
 
-          TimeStamp timeStampV2 = new TimeStamp(
+          TimeStamp timeStamp = new TimeStamp(
             tsaConfig.MessageImprintAlgorithmOid, // Hash alghoritm
             hash, // Hash byte array
             tsaConfig.Policy, // Policy
@@ -459,22 +459,22 @@ namespace CyvoDor
           {
             // When the TSA requires authorization, the request is signed with the signer's own key
             // together with the configured authorizing certificate.
-            if (!timeStampV2.SignRequest(tsaConfig.AuthorizingX509Certificate, "1.3.14.3.2.26", signerRSACryptoServiceProvider))
+            if (!timeStamp.SignRequest(tsaConfig.AuthorizingX509Certificate, "1.3.14.3.2.26", signerRSACryptoServiceProvider))
             {
               throw new Exception("SignRequestFailt");
             }
           }
 
-          if (!timeStampV2.GetResponse(tsaConfig.Uri.AbsoluteUri, tsaConfig.UseProxy ? proxy : null))
+          if (!timeStamp.GetResponse(tsaConfig.Uri.AbsoluteUri, tsaConfig.UseProxy ? proxy : null))
           {
             throw new Exception("GetResponseFailt");
           }
 
-          if (!timeStampV2.VerifyResponse())
+          if (!timeStamp.VerifyResponse())
           {
             throw new Exception("ResponseVerificationFailt");
           }
-          else if (timeStampV2.Response.status.status != PkiStatus.Granted && timeStampV2.Response.status.status != PkiStatus.GrantedWithMods || nonce != timeStampV2.Response.tstInfo.nonce)
+          else if (timeStamp.Response.status.status != PkiStatus.Granted && timeStamp.Response.status.status != PkiStatus.GrantedWithMods || nonce != timeStamp.Response.tstInfo.nonce)
           {
             throw new Exception("ResponseBadStatus");
           }
@@ -482,14 +482,14 @@ namespace CyvoDor
           // A qualified signer certificate requires a qualified TSA. A non-qualified signer
           // accepts any TSA that passed the checks above.
           Boolean validCertificate = TrustService.GetType(eidas.GetX509CertificateType(new Certificate(x509))).Equals(ServiceType.Qualified);
-          Boolean validTimeStamp = TrustService.GetType(eidas.GetX509CertificateType(new Certificate(timeStampV2.X509Tsa))).Equals(ServiceType.Qualified);
+          Boolean validTimeStamp = TrustService.GetType(eidas.GetX509CertificateType(new Certificate(timeStamp.X509Tsa))).Equals(ServiceType.Qualified);
 
           if (validCertificate == true && validTimeStamp == false)
           {
             throw new Exception("NotQualifiedTimeStamp");
           }
 
-          if (!AddXAdESTimeStampObject(document, xadesSignedXml, timeStampV2.Response.rawData))
+          if (!AddXAdESTimeStampObject(document, xadesSignedXml, timeStamp.Response.rawData))
           {
             throw new Exception("AddSignatureAttributeFailt");
           }

@@ -146,7 +146,7 @@ namespace CyvoDor
             /// <summary>
             /// Algorytm skrótu certyfikatu podpisującego.
             /// </summary>
-            public string signingCertificateHashAlghoritm;
+            public string signingCertificateHashAlgorithm;
             /// <summary>
             /// Skrót certyfikatu podpisującego.
             /// </summary>

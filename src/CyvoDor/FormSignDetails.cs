@@ -250,7 +250,7 @@ namespace CyvoDor
             this.richTextBoxSignDetails.AppendText("2. Podpisany atrybut - Identyfikator certyfikatu podpisującego\n");
             // The digest identifiers are compared as exact strings, so the same algorithm under
             // another identifier shows as unknown.
-            switch (signatureInfo.signingCertificateHashAlghoritm)
+            switch (signatureInfo.signingCertificateHashAlgorithm)
             {
                 case "http://www.w3.org/2000/09/xmldsig#sha1":
                     this.richTextBoxSignDetails.AppendText(" • algorytm odcisku palca: SHA-1\n");

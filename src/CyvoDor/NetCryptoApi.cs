@@ -634,7 +634,7 @@ namespace CyvoDor
             throw new Exception("BadFormat");
           }
 
-          signatureInfo.signingCertificateHashAlghoritm = signingCertificateProperty.CertIds[0].CertDigest.DigestMethod;
+          signatureInfo.signingCertificateHashAlgorithm = signingCertificateProperty.CertIds[0].CertDigest.DigestMethod;
           signatureInfo.signingCertificateHash = signingCertificateProperty.CertIds[0].CertDigest.DigestValue;
 
           CertificateCollection certs = new CertificateCollection();
@@ -826,7 +826,7 @@ namespace CyvoDor
             throw new Exception("BadFormat");
           }
 
-          signatureInfo.signingCertificateHashAlghoritm = signingCertificateProperty.CertIds[0].CertDigest.DigestMethod;
+          signatureInfo.signingCertificateHashAlgorithm = signingCertificateProperty.CertIds[0].CertDigest.DigestMethod;
           signatureInfo.signingCertificateHash = signingCertificateProperty.CertIds[0].CertDigest.DigestValue;
 
           CertificateCollection certs = new CertificateCollection();

@@ -848,7 +848,7 @@ namespace CyvoDor
 								.Equals(ServiceType.Qualified))
 						{
 							temp = string.Format("{0} (Kwalifikowany, ważny do: {1})", Cert.SubjectSimplyName, Cert.GetExpirationDateString());
-							Item = new SignerComboBoxItem(temp, Cert.X509Certificate2.Thumbprint.ToString());
+							Item = new SignerComboBoxItem(temp, Cert.X509Certificate2.Thumbprint);
 							items.Add(Item);
 						}
 						Cert.Reset();

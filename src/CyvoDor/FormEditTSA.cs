@@ -224,7 +224,7 @@ namespace CyvoDor
 			if (storeDialog.ShowDialog() == DialogResult.OK)
 			{
 				// The fingerprint is only replaced on OK, so cancelling keeps the previous choice.
-				this.authorizationCertificateFingerprint = storeDialog.Certificate.X509Certificate2.Thumbprint.ToString();
+				this.authorizationCertificateFingerprint = storeDialog.Certificate.X509Certificate2.Thumbprint;
 			}
 			storeDialog.Dispose();
 		}

@@ -721,11 +721,11 @@ namespace CyvoDor
                 Application.DoEvents();
 
                 string str = string.Format("Wskazany dokument {0} \r\nnie zawiera podpisów lub jest niepoprawny.\r\n\r\n" +
-                    "Dokument nie zostanie otwarty.", openFileDialog.FileName.ToString());
+                    "Dokument nie zostanie otwarty.", openFileDialog.FileName);
 
                 // On failure `str` keeps the default message, unless DocumentOpen replaced it
                 // through the ref parameter.
-                if (DocumentOpen(openFileDialog.FileName.ToString(), ref str))
+                if (DocumentOpen(openFileDialog.FileName, ref str))
                 {
                     // Ustawienie iteracyjnego kursora systemu...
                     Cursor = Cursors.WaitCursor;
@@ -738,7 +738,7 @@ namespace CyvoDor
                     // current directory, so it is switched before verifying.
                     System.IO.Directory.SetCurrentDirectory(path);
 
-                    documentStatus = VerifyDocument(openFileDialog.FileName.ToString());
+                    documentStatus = VerifyDocument(openFileDialog.FileName);
 
                     // Bad format - document or signature cannot be parse...
                     if (documentStatus != DocumentStatus.BadFormat)
@@ -833,7 +833,7 @@ namespace CyvoDor
                 TreeViewDocumentTag tag = (TreeViewDocumentTag)(treeViewDocument.Nodes[0].Tag);
                 // Only the first selected file's folder is compared. The dialog returns files from
                 // one folder, so this covers the whole selection.
-                if (tag.path.ToLower() != (FileIO.FilePath(openFileDialog.FileNames[0].ToString())).ToLower())
+                if (tag.path.ToLower() != (FileIO.FilePath(openFileDialog.FileNames[0])).ToLower())
                 {
                     string str = string.Format("Wskazane referencje nie znajdują się w lokalizacji tworzonego dokumentu." +
                                                 "\r\nPrzenieś wskazane referencje do lokalizacji {0}\r\n" +
@@ -1677,7 +1677,7 @@ namespace CyvoDor
             {
                 // Odświeżenie stanu checkboxa checkBoxCloseAfterCrl na podstawie wartości zwróconej
                 // przez klasę formCrlRefresh (checkBoxCloseAfter) jej wywołania ...
-                checkBoxCloseAfterCrl.Checked = (bool)formCrlRefresh.CloseAfter;
+                checkBoxCloseAfterCrl.Checked = formCrlRefresh.CloseAfter;
 
                 // Odświeżenie listy CRL...
                 RefreshDocumentStatus(items);

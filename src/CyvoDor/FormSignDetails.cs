@@ -164,7 +164,7 @@ namespace CyvoDor
             // undetermined.
             if (signatureInfo.verificationOnSigningTime)
             {
-                this.richTextBoxSignDetails.AppendText(string.Format(" • moment weryfikacji{0} (UTC PL)\n", signatureInfo.signingTimeUtc == DateTime.MinValue ? ": Nieokreślony" : string.Format(" (moment złożenia podpisu): {0} {1}", signatureInfo.signingTimeUtc.ToLocalTime().ToString("dd MMMM yyyy"), signatureInfo.signingTimeUtc.ToLocalTime().ToLocalTime().ToLongTimeString())));
+                this.richTextBoxSignDetails.AppendText(string.Format(" • moment weryfikacji{0} (UTC PL)\n", signatureInfo.signingTimeUtc == DateTime.MinValue ? ": Nieokreślony" : string.Format(" (moment złożenia podpisu): {0} {1}", signatureInfo.signingTimeUtc.ToLocalTime().ToString("dd MMMM yyyy"), signatureInfo.signingTimeUtc.ToLocalTime().ToLongTimeString())));
             }
             else
             {

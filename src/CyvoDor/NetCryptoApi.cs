@@ -657,7 +657,7 @@ namespace CyvoDor
         // NotValid.
         signingTimeProperty.LoadXml((XmlElement)signature.GetXml().GetElementsByTagName("SigningTime", "http://uri.etsi.org/01903/v1.3.2#")[0]);
         signatureInfo.verificationOnSigningTime = signingTimeProperty.Verify(true);
-        signatureInfo.signingTimeStatus = (SignatureAttributesStatus)(signatureInfo.verificationOnSigningTime ? SignatureAttributesStatus.Valid : SignatureAttributesStatus.NotValid);
+        signatureInfo.signingTimeStatus = signatureInfo.verificationOnSigningTime ? SignatureAttributesStatus.Valid : SignatureAttributesStatus.NotValid;
 
         if (!signatureInfo.verificationOnSigningTime)
         {
@@ -864,7 +864,7 @@ namespace CyvoDor
         SigningTimeProperty signingTimeProperty = new SigningTimeProperty();
         signingTimeProperty.LoadXml((XmlElement)signature.GetXml().GetElementsByTagName("SigningTime", "http://uri.etsi.org/01903/v1.3.2#")[0]);
         signatureInfo.verificationOnSigningTime = signingTimeProperty.Verify(false);
-        signatureInfo.signingTimeStatus = (SignatureAttributesStatus)(signatureInfo.verificationOnSigningTime ? SignatureAttributesStatus.Valid : SignatureAttributesStatus.NotValid);
+        signatureInfo.signingTimeStatus = signatureInfo.verificationOnSigningTime ? SignatureAttributesStatus.Valid : SignatureAttributesStatus.NotValid;
 
         if (!signatureInfo.verificationOnSigningTime)
         {

@@ -16,7 +16,7 @@ namespace CyvoDor
             // The first command-line argument, when present, is passed to the main form; any
             // further arguments are ignored.
             if(arg.Length>0)
-                SingleInstance.SingleInstance.Run(new FormMain(arg[0].ToString()));
+                SingleInstance.SingleInstance.Run(new FormMain(arg[0]));
             else
                 SingleInstance.SingleInstance.Run(new FormMain());
         }

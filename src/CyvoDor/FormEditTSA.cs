@@ -159,13 +159,13 @@ namespace CyvoDor
 			}
 			this.authorize = authorize;
 			this.radioButtonTSADontAuthorize.Checked = (this.authorize == 0);
-			this.radioButtonSignerAuthorization.Checked = (this.authorize == 1);
-			this.radioButtonAuthorization.Checked = (this.authorize == 2);
+			this.radioButtonSignerAuthorization.Checked = (this.authorize == (int)TspAuthorization.UseCertificateDigitalSignature);
+			this.radioButtonAuthorization.Checked = (this.authorize == (int)TspAuthorization.UseCertificateLocalStore);
 			// Only in mode 2 is the fingerprint read from the Tag of column 3 of the edited row,
 			// so index must then point at an existing row. Otherwise it starts empty, which is
 			// what the closing check treats as "no certificate chosen".
-			this.authorizationCertificateFingerprint = ((this.authorize == 2) ? ((string)this.listViewItems[index].SubItems[3].Tag) : string.Empty);
-			this.buttonSelectAuthirizingCertificate.Enabled = (this.authorize == 2);
+			this.authorizationCertificateFingerprint = ((this.authorize == (int)TspAuthorization.UseCertificateLocalStore) ? ((string)this.listViewItems[index].SubItems[3].Tag) : string.Empty);
+			this.buttonSelectAuthirizingCertificate.Enabled = (this.authorize == (int)TspAuthorization.UseCertificateLocalStore);
 			this.useProxy = useProxy;
 			this.checkBoxUseProxy.Checked = useProxy;
 			this.eidas = eidas;
@@ -205,7 +205,7 @@ namespace CyvoDor
 		private void radioButtonTSADontAuthorize_Click(object sender, EventArgs e)
 		{
 			this.authorize = Convert.ToInt32((sender as RadioButton).Tag);
-			this.buttonSelectAuthirizingCertificate.Enabled = (this.authorize == 2);
+			this.buttonSelectAuthirizingCertificate.Enabled = (this.authorize == (int)TspAuthorization.UseCertificateLocalStore);
 		}
 
 		private void buttonSelectAuthirizingCertificate_Click(object sender, EventArgs e)
@@ -248,7 +248,7 @@ namespace CyvoDor
 					e.Cancel = true;
 					return;
 				}
-				if (this.authorize == 2 && this.authorizationCertificateFingerprint.Equals(string.Empty))
+				if (this.authorize == (int)TspAuthorization.UseCertificateLocalStore && this.authorizationCertificateFingerprint.Equals(string.Empty))
 				{
 					MessageBox.Show("Nie wskazano certyfikatu uwierzytelniającego żądania znakowania czasem.\nInformacja nie może być zapisana.", "Informacja", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 					e.Cancel = true;

@@ -1708,8 +1708,8 @@ namespace CyvoDor
                 lvi.Tag = f_et.Authorize;
                 switch ((int)lvi.Tag)
                 {
-                    case 1: lvi.SubItems.Add("Certyfikatem podpisującego"); break;
-                    case 2:
+                    case (int)TspAuthorization.UseCertificateDigitalSignature: lvi.SubItems.Add("Certyfikatem podpisującego"); break;
+                    case (int)TspAuthorization.UseCertificateLocalStore:
                         lvi.SubItems.Add("Certyfikatem uwierzytelniającym");
                         // Here the fingerprint goes on SubItems[3]. SignatureWithTimeStamp and
                         // TimeStampConfig read it from SubItems[3] as well.
@@ -1793,11 +1793,11 @@ namespace CyvoDor
                 listViewTSA.SelectedItems[0].Tag = f_et.Authorize;
                 switch ((int)listViewTSA.SelectedItems[0].Tag)
                 {
-                    case 1:
+                    case (int)TspAuthorization.UseCertificateDigitalSignature:
                         listViewTSA.SelectedItems[0].SubItems[4].Text = "Certyfikatem podpisującego";
                         listViewTSA.SelectedItems[0].SubItems[3].Tag = null;
                         break;
-                    case 2:
+                    case (int)TspAuthorization.UseCertificateLocalStore:
                         listViewTSA.SelectedItems[0].SubItems[4].Text = "Certyfikatem uwierzytelniającym";
                         // The fingerprint goes on SubItems[3].Tag, where add and the readers keep it.
                         listViewTSA.SelectedItems[0].SubItems[3].Tag = f_et.AuthorizationCertificateFingerprint;
@@ -2740,7 +2740,7 @@ namespace CyvoDor
                 address = listViewTSA.Items[tsaIndex].SubItems[2].Text;
                 authorize = (int)listViewTSA.Items[tsaIndex].Tag;
 
-                if (authorize == 2)
+                if (authorize == (int)TspAuthorization.UseCertificateLocalStore)
                 {
                     x509TSAAuthorizing = Cryptography2.CertificatesStore.Store.FindCertificate(
                         StoreName.My, StoreLocation.CurrentUser, listViewTSA.Items[tsaIndex].SubItems[3].Tag.ToString());
@@ -2787,13 +2787,13 @@ namespace CyvoDor
                             tsaAuthorizingX509Certificate = null;
                             break;
                         }
-                    case 1:
+                    case (int)TspAuthorization.UseCertificateDigitalSignature:
                         {
                             tsaAuthorizationMode = TSAAuthorizationMode.BySigner;
                             tsaAuthorizingX509Certificate = signerX509Certificate; 
                             break;
                         }
-                    case 2:
+                    case (int)TspAuthorization.UseCertificateLocalStore:
                         {
                             tsaAuthorizationMode = TSAAuthorizationMode.ByOther;
                             tsaAuthorizingX509Certificate =
@@ -3076,7 +3076,7 @@ private void buttonCountersign_Click(object sender, EventArgs e)
             }
         }
         else
-            if ((signerX509Certificate != null) && ((tsaAuthorize == 2)
+            if ((signerX509Certificate != null) && ((tsaAuthorize == (int)TspAuthorization.UseCertificateLocalStore)
                 && x509TSAAuthorizing == null))
             {
                 // Certyfikat podpisującego istnieje, znakowanie autoryzowane innym certyfikatem, brak certyfikatu uwierzytelniającego...

@@ -167,40 +167,40 @@ namespace CyvoDor
         private System.Net.WebProxy proxy;
         private DocumentStatus documentStatus;
         public eIDAS eidas;
-        private string startUpparam = string.Empty;
+        private string startupFile = string.Empty;
 
-        public FormMain(string startUpparam)
+        public FormMain(string startupFile)
         {
             InitializeComponent();
             InitializeApplication();
             
-            this.startUpparam = startUpparam;
-            if (this.startUpparam != string.Empty)
+            this.startupFile = startupFile;
+            if (this.startupFile != string.Empty)
             {
                 Application.UseWaitCursor = true;
                 Application.DoEvents();
 
                 string str = string.Format("Wskazany dokument {0} \r\nnie zawiera podpisów lub jest niepoprawny.\r\n\r\n" +
-                    "Dokument nie zostanie otwarty.", startUpparam);
+                    "Dokument nie zostanie otwarty.", startupFile);
 
-                string dirName = System.IO.Path.GetDirectoryName(this.startUpparam);
+                string dirName = System.IO.Path.GetDirectoryName(this.startupFile);
                 // A bare file name has an empty directory part. It is prefixed with the current
                 // directory so later path splitting works.
                 if (dirName.Equals(string.Empty))
                 {
                     dirName = System.IO.Directory.GetCurrentDirectory();
-                    this.startUpparam = string.Format("{0}\\{1}", dirName, this.startUpparam);
+                    this.startupFile = string.Format("{0}\\{1}", dirName, this.startupFile);
                 }
                 System.IO.Directory.SetCurrentDirectory(dirName);
                 Properties.Settings.Default.lastWorkingPath = dirName;
-                saveFileDialog.FileName = this.startUpparam;
-                if (System.IO.File.Exists(this.startUpparam))
+                saveFileDialog.FileName = this.startupFile;
+                if (System.IO.File.Exists(this.startupFile))
                 {
-                    if (DocumentOpen(this.startUpparam, ref str))
+                    if (DocumentOpen(this.startupFile, ref str))
                     {
                         // The field is assigned both here and inside VerifyDocument. Both hold the
                         // same value.
-                        documentStatus = VerifyDocument(startUpparam);
+                        documentStatus = VerifyDocument(startupFile);
 
                         // Bad format - document or signature cannot be parse...
                         if (documentStatus != DocumentStatus.BadFormat)
@@ -220,7 +220,7 @@ namespace CyvoDor
                             treeViewSigns.Refresh();
                             
                             str = string.Format("Wskazany dokument {0} \r\nnie zawiera podpisów lub jest niepoprawny." +
-                                                "\r\n\r\nDokument nie zostanie otwarty.", startUpparam);
+                                                "\r\n\r\nDokument nie zostanie otwarty.", startupFile);
                             MessageBox.Show(str, "Otwieranie dokumentu", MessageBoxButtons.OK, MessageBoxIcon.Information);
                         }
                     }
@@ -233,10 +233,10 @@ namespace CyvoDor
                 {
                     // A non-existent .sxml path starts a new document at that location instead of
                     // opening one. Other extensions are ignored silently.
-                    string ext = System.IO.Path.GetExtension(this.startUpparam).ToLower();
+                    string ext = System.IO.Path.GetExtension(this.startupFile).ToLower();
                     if (ext.Equals(".sxml"))
                     {
-                        saveFileDialog.FileName = this.startUpparam;
+                        saveFileDialog.FileName = this.startupFile;
                         if (FileIO.ValidFileName(FileIO.FileName(saveFileDialog.FileName)))
                         {
                             TreeViewDocumentTag tag = default(TreeViewDocumentTag);
@@ -1687,13 +1687,13 @@ namespace CyvoDor
         private void buttonTSAAdd_Click(object sender, EventArgs e)
         {
             // A new TSA starts with the SHA-1 imprint OID, no authorization (0) and no proxy.
-            FormEditTSA f_et = new FormEditTSA(eidas, -1, listViewTSA.Items, string.Empty, string.Empty, string.Empty, "1.3.14.3.2.26", 0, false);//rodzaj skrótu, autoryzacja
-            if (f_et.ShowDialog() == DialogResult.OK)
+            FormEditTSA formEditTSA = new FormEditTSA(eidas, -1, listViewTSA.Items, string.Empty, string.Empty, string.Empty, "1.3.14.3.2.26", 0, false);//rodzaj skrótu, autoryzacja
+            if (formEditTSA.ShowDialog() == DialogResult.OK)
             {
-                ListViewItem lvi = new ListViewItem(f_et.textBoxTSAName.Text);
-                lvi.SubItems.Add(f_et.textBoxTSAPolicy.Text);
-                lvi.SubItems.Add(f_et.textBoxTSAURL.Text);
-                switch (f_et.MessageImprintAlgorithm)
+                ListViewItem lvi = new ListViewItem(formEditTSA.textBoxTSAName.Text);
+                lvi.SubItems.Add(formEditTSA.textBoxTSAPolicy.Text);
+                lvi.SubItems.Add(formEditTSA.textBoxTSAURL.Text);
+                switch (formEditTSA.MessageImprintAlgorithm)
                 {
                     // OIDs map to display names: 1.3.14.3.2.26 is SHA-1, 2.16.840.1.101.3.4.2.1 is
                     // SHA-256 and 2.16.840.1.101.3.4.2.3 is SHA-512. Other OIDs add no column,
@@ -1705,7 +1705,7 @@ namespace CyvoDor
 
                 // Item Tag holds the authorization mode: 0 none, 1 by signer certificate, 2 by a
                 // separate certificate whose fingerprint is stored on a sub-item Tag.
-                lvi.Tag = f_et.Authorize;
+                lvi.Tag = formEditTSA.Authorize;
                 switch ((int)lvi.Tag)
                 {
                     case (int)TspAuthorization.UseCertificateDigitalSignature: lvi.SubItems.Add("Certyfikatem podpisującego"); break;
@@ -1713,11 +1713,11 @@ namespace CyvoDor
                         lvi.SubItems.Add("Certyfikatem uwierzytelniającym");
                         // Here the fingerprint goes on SubItems[3]. SignatureWithTimeStamp and
                         // TimeStampConfig read it from SubItems[3] as well.
-                        lvi.SubItems[3].Tag = f_et.AuthorizationCertificateFingerprint;
+                        lvi.SubItems[3].Tag = formEditTSA.AuthorizationCertificateFingerprint;
                         break;
                     default: lvi.SubItems.Add("Nie"); break;
                 }
-                lvi.SubItems.Add((f_et.UseProxy) ? "Tak" : "Nie");
+                lvi.SubItems.Add((formEditTSA.UseProxy) ? "Tak" : "Nie");
                 // The TSA icon is the last image in imageListSmallIcons, the watch at index 2.
                 lvi.ImageIndex = imageListSmallIcons.Images.Count - 1;
 
@@ -1768,7 +1768,7 @@ namespace CyvoDor
                 case "SHA-512": messageImprintAlgorithm = "2.16.840.1.101.3.4.2.3"; break;
             }
 
-            FormEditTSA f_et = new FormEditTSA(eidas, 
+            FormEditTSA formEditTSA = new FormEditTSA(eidas, 
                                                 listViewTSA.SelectedItems[0].Index, 
                                                 listViewTSA.Items, 
                                                 listViewTSA.SelectedItems[0].Text, 
@@ -1778,19 +1778,19 @@ namespace CyvoDor
                                                 (int)listViewTSA.SelectedItems[0].Tag,
                                                 listViewTSA.SelectedItems[0].SubItems[5].Text.ToUpper().Trim() == "TAK");
 
-            if (f_et.ShowDialog() == DialogResult.OK)
+            if (formEditTSA.ShowDialog() == DialogResult.OK)
             {
-                listViewTSA.SelectedItems[0].Text = f_et.textBoxTSAName.Text;
-                listViewTSA.SelectedItems[0].SubItems[1].Text = f_et.textBoxTSAPolicy.Text;
-                listViewTSA.SelectedItems[0].SubItems[2].Text = f_et.textBoxTSAURL.Text;
-                switch (f_et.MessageImprintAlgorithm)
+                listViewTSA.SelectedItems[0].Text = formEditTSA.textBoxTSAName.Text;
+                listViewTSA.SelectedItems[0].SubItems[1].Text = formEditTSA.textBoxTSAPolicy.Text;
+                listViewTSA.SelectedItems[0].SubItems[2].Text = formEditTSA.textBoxTSAURL.Text;
+                switch (formEditTSA.MessageImprintAlgorithm)
                 {
                     case "1.3.14.3.2.26": listViewTSA.SelectedItems[0].SubItems[3].Text = "SHA-1"; break;
                     case "2.16.840.1.101.3.4.2.1": listViewTSA.SelectedItems[0].SubItems[3].Text = "SHA-256"; break;
                     case "2.16.840.1.101.3.4.2.3": listViewTSA.SelectedItems[0].SubItems[3].Text = "SHA-512"; break;
                 }
 
-                listViewTSA.SelectedItems[0].Tag = f_et.Authorize;
+                listViewTSA.SelectedItems[0].Tag = formEditTSA.Authorize;
                 switch ((int)listViewTSA.SelectedItems[0].Tag)
                 {
                     case (int)TspAuthorization.UseCertificateDigitalSignature:
@@ -1800,14 +1800,14 @@ namespace CyvoDor
                     case (int)TspAuthorization.UseCertificateLocalStore:
                         listViewTSA.SelectedItems[0].SubItems[4].Text = "Certyfikatem uwierzytelniającym";
                         // The fingerprint goes on SubItems[3].Tag, where add and the readers keep it.
-                        listViewTSA.SelectedItems[0].SubItems[3].Tag = f_et.AuthorizationCertificateFingerprint;
+                        listViewTSA.SelectedItems[0].SubItems[3].Tag = formEditTSA.AuthorizationCertificateFingerprint;
                         break;
                     default:
                         listViewTSA.SelectedItems[0].SubItems[4].Text = "Nie";
                         listViewTSA.SelectedItems[0].SubItems[3].Tag = null;
                         break;
                 }
-                if (f_et.UseProxy)
+                if (formEditTSA.UseProxy)
                 {
                     listViewTSA.SelectedItems[0].SubItems[5].Text = "Tak";
                 }
@@ -2187,7 +2187,7 @@ namespace CyvoDor
             // built and returned.
             node = SignatureNode(countersignature);
 
-            ArrayList sublings = new ArrayList();
+            ArrayList countersignedSignatures = new ArrayList();
             foreach (object current in countersignature.references)
             {
                 Reference reference = ((Reference)current);
@@ -2200,24 +2200,24 @@ namespace CyvoDor
                     // countersignature becomes its child node.
                     if (signatureValueId.ToUpper() == signature.signatureValueId.ToUpper())
                     {
-                        sublings.Add(signature);
+                        countersignedSignatures.Add(signature);
                     }
                 }
             }
 
-            SortSignatureAscendingSigningTime(sublings);
+            SortSignatureAscendingSigningTime(countersignedSignatures);
 
-            foreach (SignatureInfo signedbyCoutersignature in sublings)
+            foreach (SignatureInfo signedByCountersignature in countersignedSignatures)
             {
-                if (!signedbyCoutersignature.countersignature)
+                if (!signedByCountersignature.countersignature)
                 {
-                    node.Nodes.Add(SignatureNode(signedbyCoutersignature));
+                    node.Nodes.Add(SignatureNode(signedByCountersignature));
                 }
                 else
                 {
                     // Recursion follows nested countersignatures. The depth of the tree equals the
                     // length of the countersignature chain.
-                    node.Nodes.Add(CountersignatureNode(node, signedbyCoutersignature, signaturesList));
+                    node.Nodes.Add(CountersignatureNode(node, signedByCountersignature, signaturesList));
                 }
             }
 
@@ -2361,13 +2361,13 @@ namespace CyvoDor
                 }//foreach
 
                 // Referencje kontrgsygnatur nie mogą wyjść poza pierwszą kontsrsygnaturę...
-                ArrayList _signatures = new ArrayList(signatures);
+                ArrayList signaturesCopy = new ArrayList(signatures);
                 // Iterates over a copy because the loop body replaces entries of the signatures
                 // list with RemoveAt/Insert. Enumerating the list being modified would throw.
-                foreach (SignatureInfo signature in _signatures)
+                foreach (SignatureInfo signature in signaturesCopy)
                 {
                     bool isCountersigned = false;
-                    foreach (SignatureInfo sign in _signatures)
+                    foreach (SignatureInfo sign in signaturesCopy)
                     {
                         // A signature counts as countersigned when some other signature holds a
                         // reference whose URI is "#" plus its SignatureValue id, compared
@@ -2463,9 +2463,9 @@ namespace CyvoDor
                     XAdESXmlDocument subdoc = new XAdESXmlDocument(string.Format("{0}{1}", path, reference));
                     if (subdoc.IsSigned)
                     {
-                        foreach (string subreference1 in subdoc.DataReferences)
+                        foreach (string subdocumentReference in subdoc.DataReferences)
                         {
-                            if (referenceName.ToUpper() == subreference1.ToUpper())
+                            if (referenceName.ToUpper() == subdocumentReference.ToUpper())
                             {
                                 subreference = true;
                                 break;
@@ -2757,7 +2757,7 @@ namespace CyvoDor
 
         private TSAConfig TimeStampConfig(X509Certificate2 signerX509Certificate)
         {
-            TSAConfig c = null;
+            TSAConfig tsaConfig = null;
             try
             {
                 int tsaIndex = (int)((TsaComboBoxItem)comboBoxTSA.SelectedItem).Tag;
@@ -2814,7 +2814,7 @@ namespace CyvoDor
                     throw (new Exception("NotExistAuthorizingX509Certificate"));
                 }
 
-                c = new TSAConfig(new Uri(tsaAddress),
+                tsaConfig = new TSAConfig(new Uri(tsaAddress),
                     tsaAuthorizationUseProxy,
                     tsaPolicy, tsaMessageImprintAlgorithm,
                     tsaAuthorizationMode,
@@ -2822,13 +2822,13 @@ namespace CyvoDor
             }
             catch
             {
-                c = null;
+                tsaConfig = null;
             }
 
-            return c;
+            return tsaConfig;
         }
         
-        private string SignPrompt(X509Certificate2 x509, XAdES.SignatureType signatureType, bool signatureWithTtimestamp, 
+        private string SignPrompt(X509Certificate2 x509, XAdES.SignatureType signatureType, bool signatureWithTimestamp, 
             int referencesCount)
         {
             Cryptography2.Certificates.Certificate certificate = new Cryptography2.Certificates.Certificate(x509);
@@ -2841,7 +2841,7 @@ namespace CyvoDor
                                     (Cryptography2.TSL.TrustService.GetType(
                                         eidas.GetX509CertificateType(certificate))).Equals(
                                             Cryptography2.TSL.ServiceType.Qualified) ? "kwalifikowanego" : string.Empty);
-            str = string.Format("{0}{1}", str, (signatureWithTtimestamp) ? "\r\ni oznaczenie podpisu znacznikiem czasu.\r\n\r\n" : ".\r\n");
+            str = string.Format("{0}{1}", str, (signatureWithTimestamp) ? "\r\ni oznaczenie podpisu znacznikiem czasu.\r\n\r\n" : ".\r\n");
             str = string.Format("{0}{1}{2}", str, 
                 (signatureType == XAdES.SignatureType.CounterSignature) ? "\r\nIlość podpisów do kontrasygnowania: " :
                 "\r\nIlość referencji dokumentu do podpisania: ", referencesCount);

@@ -221,18 +221,18 @@ namespace CyvoDor
               if (tsl.Verify(validationDateTime, otherTSLPointers) == TSLVerificationStatus.Valid)
               {
                 Cryptography2.eIDAS.eIDAS.SaveTSLInTSLRepository(tsl);
-                // Each trust service type updates the certificate store and fills lvi with the CRL
+                // Each trust service type updates the certificate store and fills crlItems with the CRL
                 // distribution points that type yields.
-                foreach (TrustServiceType tst in Cryptography2.eIDAS.eIDAS.TrustServices)
+                foreach (TrustServiceType serviceType in Cryptography2.eIDAS.eIDAS.TrustServices)
                 {
-                  TSPServicesList tspServices = tsl.GetTSPServicesByServiceType(tst);
-                  ArrayList       lvi         = new ArrayList();
+                  TSPServicesList tspServices = tsl.GetTSPServicesByServiceType(serviceType);
+                  ArrayList       crlItems    = new ArrayList();
  
-                  Cryptography2.eIDAS.eIDAS.UpdateX509StoreAndCRLDistributionPointsRepository(StoreName.CertificateAuthority, StoreLocation.CurrentUser, tspServices, tslFriendlyNames[i], lvi);
+                  Cryptography2.eIDAS.eIDAS.UpdateX509StoreAndCRLDistributionPointsRepository(StoreName.CertificateAuthority, StoreLocation.CurrentUser, tspServices, tslFriendlyNames[i], crlItems);
 
                   if (tslRefreshCRL)
                   {
-                    foreach (ListViewItem item in lvi)
+                    foreach (ListViewItem item in crlItems)
                     {
                       item.ImageIndex   = 1;
                       bool add          = false;
@@ -251,7 +251,7 @@ namespace CyvoDor
                       {
                         item.Text   = String.Format("[TSL-{0}] {1}", tslFriendlyNames[i], item.Text);
                         item.Name   = item.Text;
-                        int idx     = 0;
+                        int suffix  = 0;
 
                         // The loop repeats until no existing item has the same text; each clash
                         // appends an increasing two-digit suffix, e.g. "[TSL-PL] name (01)", then
@@ -267,7 +267,7 @@ namespace CyvoDor
                             {
                               // The suffix is built from item.Name, which holds the unsuffixed
                               // text, so suffixes replace each other instead of piling up.
-                              item.Text = String.Format("{0} ({1:D2})", item.Name, ++idx);
+                              item.Text = String.Format("{0} ({1:D2})", item.Name, ++suffix);
                               break;
                             }
                           }                    

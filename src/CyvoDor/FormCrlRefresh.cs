@@ -187,7 +187,7 @@ namespace CyvoDor
         while (!result.IsCompleted)
         {
           System.Windows.Forms.Application.DoEvents();
-          result.AsyncWaitHandle.WaitOne(-1, false);
+          result.AsyncWaitHandle.WaitOne(System.Threading.Timeout.Infinite, false);
         }
 
         if (backgroundWorkerCrlRefresh.CancellationPending)
@@ -311,7 +311,7 @@ namespace CyvoDor
           while (!result.IsCompleted)
           {
             System.Windows.Forms.Application.DoEvents();
-            result.AsyncWaitHandle.WaitOne(-1, false);
+            result.AsyncWaitHandle.WaitOne(System.Threading.Timeout.Infinite, false);
           }
 
           if (backgroundWorkerCrlRefresh.CancellationPending)
@@ -374,7 +374,7 @@ namespace CyvoDor
           while (!result.IsCompleted)
           {
             System.Windows.Forms.Application.DoEvents();
-            result.AsyncWaitHandle.WaitOne(-1, false);
+            result.AsyncWaitHandle.WaitOne(System.Threading.Timeout.Infinite, false);
           }
 
           if (backgroundWorkerCrlRefresh.CancellationPending)

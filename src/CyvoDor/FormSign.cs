@@ -26,7 +26,7 @@ namespace CyvoDor
 		private X509Certificate2 x509;
 		private System.Collections.ArrayList references;
 		
-		private string signatureInfo = String.Empty;
+		private string signingStatusText = String.Empty;
 		
 		private RSACryptoServiceProvider signerRSACryptoServiceProvider;
 		private XAdESXmlDocument document;
@@ -56,7 +56,7 @@ namespace CyvoDor
 			this.proxy = proxy;
 			this.tsaConfig = tsaConfig;
 			this.eidas = eidas;
-			this.signatureInfo = (this.signatureType != SignatureType.CounterSignature)
+			this.signingStatusText = (this.signatureType != SignatureType.CounterSignature)
 				? "Składanie podpisu"
 				: "Składanie kontrasygnaty";
 			this.refreshProgress = new RefreshProgress(OnRefreshProgress);
@@ -97,7 +97,7 @@ namespace CyvoDor
 				IAsyncResult asyncResult;
 				// UI labels may be touched only on the UI thread; the worker waits until the
 				// update has run before signing.
-				asyncResult = this.BeginInvoke(this.refreshProgress, new object[] { signatureInfo, 0, 0 });
+				asyncResult = this.BeginInvoke(this.refreshProgress, new object[] { signingStatusText, 0, 0 });
 				while (!asyncResult.IsCompleted)
 				{
 					Application.DoEvents();

@@ -23,7 +23,7 @@ namespace CyvoDor
 		/// Decides whether the "don't show again" checkbox is shown and, on closing, whether its
 		/// state or dontCheckUpdates is what gets written to the registry.
 		/// </summary>
-		public bool showDontRemaind;
+		public bool showDontRemind;
 
 		/// <summary>
 		/// Flaga określająca, czy użytkownik nie chce sprawdzać ponownie, czy istnieje nowsza wersja:
@@ -71,11 +71,11 @@ namespace CyvoDor
 		/// The registry flag and the last checked version must be read before showCheckUpdates is
 		/// computed, because the expression below uses both.
 		/// </summary>
-		public FormCheckUpdates(WebProxy proxy, bool showDontRemaind)
+		public FormCheckUpdates(WebProxy proxy, bool showDontRemind)
 		{
 			InitializeComponent();
 			this.proxy = proxy;
-			this.showDontRemaind = showDontRemaind;
+			this.showDontRemind = showDontRemind;
 			checkBoxDontRemain.Checked = false;
 			// The checkbox first starts unchecked and is then overwritten with the stored flag.
 			ApplicationRegistry.GetCheckUpdates(out dontCheckUpdates);
@@ -91,7 +91,7 @@ namespace CyvoDor
 			showCheckUpdates =
 				this.CheckUpdates() &&
 				(!lastVersion.Equals(lastVersionChecked) ||
-                showDontRemaind == false ||
+                showDontRemind == false ||
                 dontCheckUpdates == false);
 
 			// Ustaw etykiety.
@@ -222,7 +222,7 @@ namespace CyvoDor
                         "Brak aktywnego połączenia internetowego.\r\n" +
                         "Sprawdź powyższe informacje i spróbuj ponownie.";
 
-                    checkBoxDontRemain.Visible = showDontRemaind;
+                    checkBoxDontRemain.Visible = showDontRemind;
 
                     break;
 				// Uruchomiono starą wersję.
@@ -236,7 +236,7 @@ namespace CyvoDor
 						"Sprawdź na stronie podmiotu, z którego będziesz otrzymywać elektroniczne dokumenty, czy do poprawnej ich weryfikacji nie jest wymagana aktualizacja posiadanej wersji aplikacji.\r\n\r\n" +
 						"Informacje o wymaganej minimalnej wersji aplikacji i jej instalator znajdziesz na stronie podmiotu.";
 
-                    checkBoxDontRemain.Visible = showDontRemaind;
+                    checkBoxDontRemain.Visible = showDontRemind;
 
 					break;
 				// Uruchomiono aktualną wersję.
@@ -246,7 +246,7 @@ namespace CyvoDor
 					labelInformationContent.Text =
 						"Aplikacja nie wymaga aktualizacji.";
 
-                    checkBoxDontRemain.Visible = showDontRemaind;
+                    checkBoxDontRemain.Visible = showDontRemind;
                     break;
 				// Uruchomiono wersję nieistniejącą.
 				case VersionStatus.Error:
@@ -277,7 +277,7 @@ namespace CyvoDor
 		private void FormCheckUpdates_FormClosing(object sender, FormClosingEventArgs e)
 		{
 			// Ustaw parametr aktualności wersji.
-			if (showDontRemaind)
+			if (showDontRemind)
 				ApplicationRegistry.SetCheckUpdates(checkBoxDontRemain.Checked);
 			else
 				ApplicationRegistry.SetCheckUpdates(dontCheckUpdates);

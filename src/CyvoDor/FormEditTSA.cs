@@ -37,7 +37,7 @@ namespace CyvoDor
 
 		private GroupBox groupBoxAuthorize;
 
-		private Button buttonSelectAuthirizingCertificate;
+		private Button buttonSelectAuthorizingCertificate;
 
 		private RadioButton radioButtonTSADontAuthorize;
 
@@ -165,7 +165,7 @@ namespace CyvoDor
 			// so index must then point at an existing row. Otherwise it starts empty, which is
 			// what the closing check treats as "no certificate chosen".
 			this.authorizationCertificateFingerprint = ((this.authorize == (int)TspAuthorization.UseCertificateLocalStore) ? ((string)this.listViewItems[index].SubItems[3].Tag) : string.Empty);
-			this.buttonSelectAuthirizingCertificate.Enabled = (this.authorize == (int)TspAuthorization.UseCertificateLocalStore);
+			this.buttonSelectAuthorizingCertificate.Enabled = (this.authorize == (int)TspAuthorization.UseCertificateLocalStore);
 			this.useProxy = useProxy;
 			this.checkBoxUseProxy.Checked = useProxy;
 			this.eidas = eidas;
@@ -202,13 +202,13 @@ namespace CyvoDor
 		/// Shared by all three radio buttons. The Tag ("0", "1", "2") becomes the mode, so Tags
 		/// must match the values tested elsewhere.
 		/// </summary>
-		private void radioButtonTSADontAuthorize_Click(object sender, EventArgs e)
+		private void radioButtonAuthorize_Click(object sender, EventArgs e)
 		{
 			this.authorize = Convert.ToInt32((sender as RadioButton).Tag);
-			this.buttonSelectAuthirizingCertificate.Enabled = (this.authorize == (int)TspAuthorization.UseCertificateLocalStore);
+			this.buttonSelectAuthorizingCertificate.Enabled = (this.authorize == (int)TspAuthorization.UseCertificateLocalStore);
 		}
 
-		private void buttonSelectAuthirizingCertificate_Click(object sender, EventArgs e)
+		private void buttonSelectAuthorizingCertificate_Click(object sender, EventArgs e)
 		{
 			StoreDialog storeDialog;
 			// A previously chosen thumbprint is passed on to the store dialog; otherwise the
@@ -294,7 +294,7 @@ namespace CyvoDor
 			this.textBoxTSAURL = new TextBox();
 			this.textBoxTSAName = new TextBox();
 			this.textBoxTSAPolicy = new TextBox();
-			this.buttonSelectAuthirizingCertificate = new Button();
+			this.buttonSelectAuthorizingCertificate = new Button();
 			this.labelTSAURL = new Label();
 			this.labelTSAName = new Label();
 			this.labelTSAPolicy = new Label();
@@ -341,16 +341,16 @@ namespace CyvoDor
 			this.textBoxTSAPolicy.Size = new Size(494, 26);
 			this.textBoxTSAPolicy.TabIndex = 3;
 			this.toolTip.SetToolTip(this.textBoxTSAPolicy, "Adres punktu dystrybucji crl");
-			this.buttonSelectAuthirizingCertificate.Enabled = false;
-			this.buttonSelectAuthirizingCertificate.Location = new Point(444, 102);
-			this.buttonSelectAuthirizingCertificate.Margin = new Padding(4, 5, 4, 5);
-			this.buttonSelectAuthirizingCertificate.Name = "buttonSelectAuthirizingCertificate";
-			this.buttonSelectAuthirizingCertificate.Size = new Size(38, 35);
-			this.buttonSelectAuthirizingCertificate.TabIndex = 3;
-			this.buttonSelectAuthirizingCertificate.Text = "...";
-			this.toolTip.SetToolTip(this.buttonSelectAuthirizingCertificate, "Certyfikaty użytkownika");
-			this.buttonSelectAuthirizingCertificate.UseVisualStyleBackColor = true;
-			this.buttonSelectAuthirizingCertificate.Click += new EventHandler(this.buttonSelectAuthirizingCertificate_Click);
+			this.buttonSelectAuthorizingCertificate.Enabled = false;
+			this.buttonSelectAuthorizingCertificate.Location = new Point(444, 102);
+			this.buttonSelectAuthorizingCertificate.Margin = new Padding(4, 5, 4, 5);
+			this.buttonSelectAuthorizingCertificate.Name = "buttonSelectAuthorizingCertificate";
+			this.buttonSelectAuthorizingCertificate.Size = new Size(38, 35);
+			this.buttonSelectAuthorizingCertificate.TabIndex = 3;
+			this.buttonSelectAuthorizingCertificate.Text = "...";
+			this.toolTip.SetToolTip(this.buttonSelectAuthorizingCertificate, "Certyfikaty użytkownika");
+			this.buttonSelectAuthorizingCertificate.UseVisualStyleBackColor = true;
+			this.buttonSelectAuthorizingCertificate.Click += new EventHandler(this.buttonSelectAuthorizingCertificate_Click);
 			this.labelTSAURL.AutoSize = true;
 			this.labelTSAURL.Location = new Point(14, 168);
 			this.labelTSAURL.Margin = new Padding(4, 0, 4, 0);
@@ -381,7 +381,7 @@ namespace CyvoDor
 			this.checkBoxUseProxy.Text = "Połączenie przez serwer proxy";
 			this.checkBoxUseProxy.UseVisualStyleBackColor = true;
 			this.checkBoxUseProxy.Click += new EventHandler(this.checkBoxUseProxy_Click);
-			this.groupBoxAuthorize.Controls.Add(this.buttonSelectAuthirizingCertificate);
+			this.groupBoxAuthorize.Controls.Add(this.buttonSelectAuthorizingCertificate);
 			this.groupBoxAuthorize.Controls.Add(this.radioButtonTSADontAuthorize);
 			this.groupBoxAuthorize.Controls.Add(this.radioButtonAuthorization);
 			this.groupBoxAuthorize.Controls.Add(this.radioButtonSignerAuthorization);
@@ -404,7 +404,7 @@ namespace CyvoDor
 			this.radioButtonTSADontAuthorize.Tag = "0";
 			this.radioButtonTSADontAuthorize.Text = "Brak";
 			this.radioButtonTSADontAuthorize.UseVisualStyleBackColor = true;
-			this.radioButtonTSADontAuthorize.Click += new EventHandler(this.radioButtonTSADontAuthorize_Click);
+			this.radioButtonTSADontAuthorize.Click += new EventHandler(this.radioButtonAuthorize_Click);
 			this.radioButtonAuthorization.AutoSize = true;
 			this.radioButtonAuthorization.Location = new Point(30, 106);
 			this.radioButtonAuthorization.Margin = new Padding(4, 5, 4, 5);
@@ -414,7 +414,7 @@ namespace CyvoDor
 			this.radioButtonAuthorization.Tag = "2";
 			this.radioButtonAuthorization.Text = "Certyfikatem uwierzytelniającym";
 			this.radioButtonAuthorization.UseVisualStyleBackColor = true;
-			this.radioButtonAuthorization.Click += new EventHandler(this.radioButtonTSADontAuthorize_Click);
+			this.radioButtonAuthorization.Click += new EventHandler(this.radioButtonAuthorize_Click);
 			this.radioButtonSignerAuthorization.AutoSize = true;
 			this.radioButtonSignerAuthorization.Location = new Point(30, 71);
 			this.radioButtonSignerAuthorization.Margin = new Padding(4, 5, 4, 5);
@@ -424,7 +424,7 @@ namespace CyvoDor
 			this.radioButtonSignerAuthorization.Tag = "1";
 			this.radioButtonSignerAuthorization.Text = "Certyfikatem podpisującego";
 			this.radioButtonSignerAuthorization.UseVisualStyleBackColor = true;
-			this.radioButtonSignerAuthorization.Click += new EventHandler(this.radioButtonTSADontAuthorize_Click);
+			this.radioButtonSignerAuthorization.Click += new EventHandler(this.radioButtonAuthorize_Click);
 			this.labelTSAMessageImprintAlgorithm.AutoSize = true;
 			this.labelTSAMessageImprintAlgorithm.Location = new Point(14, 242);
 			this.labelTSAMessageImprintAlgorithm.Margin = new Padding(4, 0, 4, 0);

@@ -500,13 +500,13 @@ namespace CyvoDor
 
 			try
 			{
-				string temp = string.Empty;
+				string joinedCodes = string.Empty;
 				// Codes are joined with no separator, for example {"PL", "DE"} becomes "PLDE".
 				// Readers must split on fixed two-character width, so every entry has to be
 				// exactly two letters. An empty list stores the encryption of an empty string.
-				foreach (string two in countryCodes)
+				foreach (string code in countryCodes)
 				{
-					temp += two;
+					joinedCodes += code;
 				}
 				Key = Registry.CurrentUser.OpenSubKey(application, true);
 				if (Key == null)
@@ -514,7 +514,7 @@ namespace CyvoDor
 					Key = Registry.CurrentUser.CreateSubKey(application);
 				}
 				System.Text.Encoding oEncoding = new System.Text.UTF8Encoding();
-				byte[] bValue = oEncoding.GetBytes(temp);
+				byte[] bValue = oEncoding.GetBytes(joinedCodes);
 				// Stored as Base64 of the ciphertext so it fits a REG_SZ value. GetTSLList
 				// reverses the steps in the opposite order: Base64, then decrypt, then UTF-8.
 				string value = Convert.ToBase64String(Cryptography2.Symetric.TripleDES.Encrypt(bValue, TripleDESKey, TripleDESIV));
@@ -809,7 +809,7 @@ namespace CyvoDor
 		public static void GetSigners(eIDAS eidas, System.Windows.Forms.ComboBox.ObjectCollection items, ref int index)
 		{
 			RegistryKey Key = null;
-			bool SomeError = false;
+			bool signerMissing = false;
 
 			try
 			{
@@ -833,7 +833,7 @@ namespace CyvoDor
 				X509Certificate2Collection Certificates = Store.Certificates;
 				X509Certificate2Collection Certs;
 				Certificate Cert;
-				string temp;
+				string label;
 				SignerComboBoxItem Item;
 				foreach (string oEntry in Key.GetValueNames())
 				{
@@ -843,12 +843,12 @@ namespace CyvoDor
 						Cert = new Certificate(Certs[0]);
 						// Only certificates that the eIDAS trusted-service check classes as
 						// qualified are offered. Others are skipped silently and do not set
-						// SomeError.
+						// signerMissing.
 						if (TrustService.GetType(eidas.GetX509CertificateType(Cert))
 								.Equals(ServiceType.Qualified))
 						{
-							temp = string.Format("{0} (Kwalifikowany, ważny do: {1})", Cert.SubjectSimplyName, Cert.GetExpirationDateString());
-							Item = new SignerComboBoxItem(temp, Cert.X509Certificate2.Thumbprint);
+							label = string.Format("{0} (Kwalifikowany, ważny do: {1})", Cert.SubjectSimplyName, Cert.GetExpirationDateString());
+							Item = new SignerComboBoxItem(label, Cert.X509Certificate2.Thumbprint);
 							items.Add(Item);
 						}
 						Cert.Reset();
@@ -857,10 +857,10 @@ namespace CyvoDor
 					{
 						// A stored thumbprint with no matching certificate in the store, for
 						// example a removed or renewed card, marks the saved selection as stale.
-						SomeError = true;
+						signerMissing = true;
 					}
 				}
-				if (SomeError)
+				if (signerMissing)
 				{
 					// When any stored signer is missing, the caller's index is overridden: 1 if
 					// items exist, otherwise -1. If nothing is missing, the index passed in is

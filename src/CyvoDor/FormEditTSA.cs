@@ -129,19 +129,18 @@ namespace CyvoDor
 			this.textBoxTSAName.Text = strTsaName;
 			this.textBoxTSAPolicy.Text = strTsaPolicy;
 			this.textBoxTSAURL.Text = strTsaUrl;
-			string algorithm = messageImprintAlgorithm;
-			if (algorithm != null)
+			if (messageImprintAlgorithm != null)
 			{
 				// OIDs map to combo positions in the order SHA1, SHA256, SHA512. An unknown or
 				// null OID leaves nothing selected, so messageImprintAlgorithm stays null until
 				// the user picks an entry.
-				if (algorithm == "1.3.14.3.2.26")
+				if (messageImprintAlgorithm == "1.3.14.3.2.26")
 				{
 					this.comboBoxMessageImprintAlgorithm.SelectedIndex = 0;
 				}
 				else
 				{
-					if (algorithm == "2.16.840.1.101.3.4.2.1")
+					if (messageImprintAlgorithm == "2.16.840.1.101.3.4.2.1")
 					{
 						// Setting SelectedIndex here raises SelectedIndexChanged, which is what
 						// fills messageImprintAlgorithm. The constructor never assigns it
@@ -150,7 +149,7 @@ namespace CyvoDor
 					}
 					else
 					{
-						if (algorithm == "2.16.840.1.101.3.4.2.3")
+						if (messageImprintAlgorithm == "2.16.840.1.101.3.4.2.3")
 						{
 							this.comboBoxMessageImprintAlgorithm.SelectedIndex = 2;
 						}

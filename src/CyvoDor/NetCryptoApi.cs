@@ -672,7 +672,7 @@ namespace CyvoDor
 
         // When the signature timestamp is valid, the certificate is checked at the timestamp's
         // genTime. Otherwise it is checked at the claimed signing time.
-        signatureInfo.verificationOnSigningTime = signatureInfo.timeStampStatus == SignatureAttributesStatus.Valid ? false : true;
+        signatureInfo.verificationOnSigningTime = signatureInfo.timeStampStatus != SignatureAttributesStatus.Valid;
 
         //Verify X509 Cryptograpy
         if (!signature.CheckSignature(signatureInfo.x509, true))
@@ -879,7 +879,7 @@ namespace CyvoDor
 
         signatureInfo.timeStampStatus = VerifySignatureTimeStamp(eidas, signature, signatureInfo.x509ChainTSA, signatureInfo.crlStore, SignedXml.XmlDsigSHA1Url, new XmlDsigExcC14NTransform(), ref signatureInfo.timestampDateTimeUtc, ref signatureInfo.x509TSA, ref signatureInfo.x509TSAStatus);
 
-        signatureInfo.verificationOnSigningTime = signatureInfo.timeStampStatus == SignatureAttributesStatus.Valid ? false : true;
+        signatureInfo.verificationOnSigningTime = signatureInfo.timeStampStatus != SignatureAttributesStatus.Valid;
         // The archive form requires a signature timestamp. Its absence is BadFormat, but an
         // invalid timestamp only changes the time the certificate is checked at.
         if (signatureInfo.timeStampStatus == SignatureAttributesStatus.NotExist)
@@ -905,7 +905,7 @@ namespace CyvoDor
 
         signatureInfo.x509ChainTSA = ExtraStoreX509Chain(null, certificates);
 
-        signatureInfo.verificationOnSigningTime = signatureInfo.timeStampStatus == SignatureAttributesStatus.Valid ? false : true;
+        signatureInfo.verificationOnSigningTime = signatureInfo.timeStampStatus != SignatureAttributesStatus.Valid;
         if (signatureInfo.timeStampStatus == SignatureAttributesStatus.NotExist)
         {
           throw new Exception("BadFormat");

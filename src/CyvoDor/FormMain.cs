@@ -2144,15 +2144,15 @@ namespace CyvoDor
                     break;
                 }
             }
-            string str2 = string.Empty;
+            string shownTime = string.Empty;
             if (signature.verificationOnSigningTime)
             {
                 // DateTime.MinValue means the time is absent, so no time is shown.
                 if (signature.signingTimeUtc != DateTime.MinValue)
                 {
-                    str2 = string.Format("{0} {1}", signature.signingTimeUtc.ToLocalTime().ToString("dd MMMM yyyy"),
+                    shownTime = string.Format("{0} {1}", signature.signingTimeUtc.ToLocalTime().ToString("dd MMMM yyyy"),
                         signature.signingTimeUtc.ToLocalTime().ToLongTimeString());
-                    str = string.Format("{0}, {1}", str, str2);
+                    str = string.Format("{0}, {1}", str, shownTime);
                 }
             }
             else
@@ -2160,9 +2160,9 @@ namespace CyvoDor
                 if (signature.timestampDateTimeUtc != DateTime.MinValue)
                 {
                     // Timestamp times are shown as local time, like the signing time.
-                    str2 = string.Format("{0} {1}", signature.timestampDateTimeUtc.ToLocalTime().ToString("dd MMMM yyyy"),
+                    shownTime = string.Format("{0} {1}", signature.timestampDateTimeUtc.ToLocalTime().ToString("dd MMMM yyyy"),
                         signature.timestampDateTimeUtc.ToLocalTime().ToLongTimeString());
-                    str = string.Format("{0}, {1}", str, str2);
+                    str = string.Format("{0}, {1}", str, shownTime);
                 }
             }
             str = string.Format("{0})", str);
@@ -2903,7 +2903,7 @@ private void buttonSign_Click(object sender, EventArgs e)
                     imageListDocument.Images.Clear();
                     treeViewSigns.Nodes.Clear();
 
-                    string str2 = string.Empty;
+                    string openMessage = string.Empty;
 
                     string path = System.IO.Path.GetDirectoryName(file);
                     System.IO.Directory.SetCurrentDirectory(path);
@@ -2914,7 +2914,7 @@ private void buttonSign_Click(object sender, EventArgs e)
 
                     // The signed document is reopened and re-verified. Adding and deleting
                     // references are then locked, because the document is no longer new.
-                    if (DocumentOpen(file, ref str2))
+                    if (DocumentOpen(file, ref openMessage))
                     {
                         treeViewDocument.Focus();
                         treeViewDocument.SelectedNode = treeViewDocument.Nodes[0];
@@ -3041,7 +3041,7 @@ private void buttonCountersign_Click(object sender, EventArgs e)
             imageListDocument.Images.Clear();
             treeViewSigns.Nodes.Clear();
 
-            string str2 = string.Empty;
+            string openMessage = string.Empty;
 
             string path = System.IO.Path.GetDirectoryName(file);
             System.IO.Directory.SetCurrentDirectory(path);
@@ -3050,7 +3050,7 @@ private void buttonCountersign_Click(object sender, EventArgs e)
             Application.UseWaitCursor = true;
             Application.DoEvents();
 
-            if (DocumentOpen(file, ref str2))
+            if (DocumentOpen(file, ref openMessage))
             {
                 treeViewDocument.Focus();
                 treeViewDocument.SelectedNode = treeViewDocument.Nodes[0];

@@ -164,7 +164,7 @@ namespace CyvoDor
             // undetermined.
             if (signatureInfo.verificationOnSigningTime)
             {
-                this.richTextBoxSignDetails.AppendText(string.Format(" • moment weryfikacji{0} (UTC PL)\n", signatureInfo.signingTimeUtc == DateTime.MinValue ? ": Nieokreślony" : string.Format(" (moment złożenia podpisu): {0} {1}", signatureInfo.signingTimeUtc.ToLocalTime().ToString("dd MMMM yyyy"), signatureInfo.signingTimeUtc.ToLocalTime().ToLocalTime().ToLongTimeString())));
+                this.richTextBoxSignDetails.AppendText(string.Format(" • moment weryfikacji{0} (UTC PL)\n", signatureInfo.signingTimeUtc == DateTime.MinValue ? ": Nieokreślony" : string.Format(" (moment złożenia podpisu): {0} {1}", signatureInfo.signingTimeUtc.ToLocalTime().ToString("dd MMMM yyyy"), signatureInfo.signingTimeUtc.ToLocalTime().ToLongTimeString())));
             }
             else
             {
@@ -250,7 +250,7 @@ namespace CyvoDor
             this.richTextBoxSignDetails.AppendText("2. Podpisany atrybut - Identyfikator certyfikatu podpisującego\n");
             // The digest identifiers are compared as exact strings, so the same algorithm under
             // another identifier shows as unknown.
-            switch (signatureInfo.signingCertificateHashAlghoritm)
+            switch (signatureInfo.signingCertificateHashAlgorithm)
             {
                 case "http://www.w3.org/2000/09/xmldsig#sha1":
                     this.richTextBoxSignDetails.AppendText(" • algorytm odcisku palca: SHA-1\n");

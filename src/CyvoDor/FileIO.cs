@@ -262,7 +262,7 @@ namespace CyvoDor
                 getData.Proxy = proxy;
                 getData.Method = "GET";
                 HttpWebResponse response = (HttpWebResponse)getData.GetResponse();
-                Int32 readed;
+                Int32 bytesRead;
                 buffer = new BufferedStream(response.GetResponseStream());
                 // Bez podanej długości (np. przesyłanie porcjami) dane czytane są do końca strumienia
                 if (response.ContentLength < 0)
@@ -275,15 +275,15 @@ namespace CyvoDor
                 }
                 data = new byte[response.ContentLength];
                 Int32 readFrom = 0;
-                readed = data.Length;
-                if (readed > data.Length) readed = data.Length;
+                bytesRead = data.Length;
+                if (bytesRead > data.Length) bytesRead = data.Length;
                 do
                 {
-                    readed = buffer.Read(data, readFrom, readed);
+                    bytesRead = buffer.Read(data, readFrom, bytesRead);
                     // Połączenie zamknięte przed odebraniem podanej długości
-                    if (readed == 0 && readFrom != data.Length) throw new EndOfStreamException();
-                    readFrom = readFrom + readed;
-                    if ((readFrom + readed) > (data.Length - 1)) readed = data.Length - readFrom;
+                    if (bytesRead == 0 && readFrom != data.Length) throw new EndOfStreamException();
+                    readFrom = readFrom + bytesRead;
+                    if ((readFrom + bytesRead) > (data.Length - 1)) bytesRead = data.Length - readFrom;
                 } while (readFrom != data.Length);
                 buffer.Flush();
                 buffer.Close();

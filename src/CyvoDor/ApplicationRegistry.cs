@@ -91,7 +91,6 @@ namespace CyvoDor
 				}
 				// Points the .sxml extension at the SymeraQuavelio.1 ProgID.
 				Key.SetValue(string.Empty, symeraQuavelio1, RegistryValueKind.String);
-				Key.SetValue(string.Empty, symeraQuavelio1, RegistryValueKind.String);
 				Key.Close();
 
 				Key = Registry.ClassesRoot.OpenSubKey(symeraQuavelio1, true);

@@ -90,7 +90,7 @@ namespace CyvoDor
       InitializeComponent();
 
       this.closeAfter                         = closeAfter;
-      // tslFriendlyNames and the distribution points read later at 179 are indexed in step, so
+      // tslFriendlyNames and the distribution points read later are indexed in step, so
       // index i names the country whose list sits at the same position in TSLDistributionPoints.
       tslFriendlyNames                        = (string[])eidas.TSLCountryCodes.ToArray(typeof(string));
       
